@@ -1,0 +1,146 @@
+using UnityEngine;
+using System.Globalization;
+using System.IO;
+using System.Linq;
+using System.Xml;
+using System.Collections.Generic;
+using System;
+
+[System.Serializable]
+public class AudioClipHolder : MonoBehaviour
+{
+    public string nodeNameForSound;
+    public AudioSourceFader musicFader;
+
+    //AudioClipData holds real AudioClip name and link to AudioSourceFader
+    public AudioClipData[] audioClips;
+    public AudioSourceFader[] audioSourceFaders;
+    public SoundsGroup[] groupedSounds;
+
+    public TextAsset xmlForImport;
+    private List<AudioClipData> importArray = new List<AudioClipData>();
+
+    public string GetGroupedSound(string pKey)
+    {
+        foreach (var element in groupedSounds)
+        {
+            if (element.name == pKey)
+            {
+                return element.array[UnityEngine.Random.Range(0, element.array.Length)];
+            }
+        }
+        return null;
+    }
+
+    public AudioClipData GetClipBySoundName(string pName)
+    {
+        foreach (var element in audioClips)
+        {
+            if (element.name == pName)
+            {
+                return element;
+            }
+        }
+        return null;
+    }
+
+    public AudioSourceFader GetFreeAudioFader()
+    {
+        foreach (var element in audioSourceFaders)
+        {
+            if (element.audioSource.clip == null)
+            {
+                return element;
+            }
+        }
+        return null;
+    }
+
+    public void PlayMusic(string pName)
+    {
+        var clip = GetClipBySoundName(pName);
+        clip.audioSourceFader = musicFader;
+        musicFader.audioSource.clip = SoundManager.Instance.LoadAudioClip(pName);
+        musicFader.audioSource.loop = true;
+        musicFader.FadeInSound(false, clip.volume);
+    }
+
+    public void StopMusic(bool withFade, Action actionAfter)
+    {
+        musicFader.FadeOutSound(!withFade, actionAfter, true);
+    }
+
+    public AudioClipData PlaySound(string pName, bool pLoop, bool withFadeIn = false, AudioClipData pacd = null, bool putInCache = true)
+    { 
+        var freeAudioFader = GetFreeAudioFader();
+
+        if (freeAudioFader != null)
+        {
+            var clip = GetClipBySoundName(pName);
+            clip.audioSourceFader = freeAudioFader;
+            var SmClip = SoundManager.Instance.GetClipFromCache(pName);
+            if (SmClip == null)
+            {
+                SmClip = SoundManager.Instance.LoadAudioClip(pName);
+                if (putInCache)
+                {
+                    SoundManager.Instance.PutClipInCache(pName, SmClip);
+                }
+            }
+
+            freeAudioFader.audioSource.clip = SmClip;
+            freeAudioFader.audioSource.loop = pLoop;
+            freeAudioFader.FadeInSound(!withFadeIn, clip.volume);
+            return clip;
+        }
+        return null;
+    }
+
+    public void StopSound(AudioClipData pACD, bool withFade, Action actionAfter, bool killClipAfterStop)
+    {
+        pACD.audioSourceFader.FadeOutSound(!withFade, actionAfter, killClipAfterStop);
+    }
+
+    public void ImportSoundsFromXML()
+    {
+        importArray.Clear();
+        XmlDocument soundsXML = new XmlDocument();
+        soundsXML.LoadXml(xmlForImport.text);
+        var soundsNodeList = soundsXML.GetElementsByTagName(nodeNameForSound);
+        List<SoundsGroup> grSounds = new List<SoundsGroup>();
+        foreach (XmlNode node in soundsNodeList)
+        {
+            string nodeName = node.Attributes["name"].Value;
+            string nodeFile = node.Attributes["file"].Value;
+            nodeFile = Path.GetFileNameWithoutExtension(nodeFile);
+            string volume = "1";
+            if (node.Attributes["volume"] != null)
+            {
+                volume = node.Attributes["volume"].Value;
+            }
+            var acd = new AudioClipData((float)Convert.ToDouble(volume, CultureInfo.InvariantCulture), null, node.Attributes["name"].Value);
+            importArray.Add(acd);
+
+            if (node.Attributes["isAmbient"] != null)
+            {
+                SoundsGroup gr;
+                gr.name = nodeName;
+
+                List<string> sl = new List<string>();
+                foreach (XmlNode childNode in node)
+                {
+                    string s = childNode.Attributes["name"].Value;
+                    int frequency = Convert.ToInt32(childNode.Attributes["freq"].Value);
+                    for (var i = 0; i < frequency; i++)
+                    {
+                        sl.Add(s);
+                    }
+                }
+                gr.array = sl.ToArray();
+                grSounds.Add(gr);
+            }
+            groupedSounds = grSounds.ToArray();
+        }
+        audioClips = importArray.ToArray();
+    }
+}

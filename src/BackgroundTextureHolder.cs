@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class BackgroundTextureHolder : MonoBehaviour
+{
+    public Sprite[] backgrounds;
+}

@@ -1,0 +1,37 @@
+using UnityEngine;
+
+public class FpsCounter : MonoBehaviour
+{
+    private float timeA;
+
+    private int fps;
+    private int lastFPS;
+
+    GUIStyle textStyle = new GUIStyle();
+
+    void OnGUI()
+    {
+        GUI.Label(new Rect(305, 5, 5, 5), string.Empty + lastFPS, textStyle);
+    }
+
+    void Awake()
+    {
+        timeA = Time.timeSinceLevelLoad;
+        textStyle.fontStyle = FontStyle.Bold;
+        textStyle.normal.textColor = Color.black;
+    }
+    void Update()
+    {
+        if (Time.timeSinceLevelLoad - timeA <= 1)
+        {
+            fps++;
+        }
+        else
+        {
+            lastFPS = fps+1;
+
+            timeA = Time.timeSinceLevelLoad;
+            fps = 0;
+        }
+    }
+}

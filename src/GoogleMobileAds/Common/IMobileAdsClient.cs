@@ -1,0 +1,11 @@
+namespace GoogleMobileAds.Common
+{
+    public interface IMobileAdsClient
+    {
+        void Initialize(string appId);
+
+        void SetApplicationVolume(float volume);
+
+        void SetApplicationMuted(bool muted);
+    }
+}

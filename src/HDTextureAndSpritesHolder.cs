@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public class HDTextureAndSpritesHolder : MonoBehaviour
+{
+	public string[] atlasesPaths;
+	public Sprite[] sprites;
+}

@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class JKMCProp : MonoBehaviour {
+    public int z;
+    public Vector2[] pointsForRaycast;
+}

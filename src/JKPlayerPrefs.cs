@@ -1,0 +1,393 @@
+using System;
+using System.Collections.Generic;
+using System.Text;
+using UnityEngine;
+
+public class JKPlayerPrefs
+{
+	private Dictionary<string, string> data = new Dictionary<string, string>();
+
+	public static JKPlayerPrefs instance = null;
+
+	public static JKPlayerPrefs Instance
+	{
+		get
+		{
+			if (instance == null)
+			{
+				instance = new JKPlayerPrefs();
+				instance.InitPlayerPrefs();
+			}
+			return instance;
+		}
+	}
+
+	public void EraseProgress()
+	{
+		this.data = new Dictionary<string, string>();
+		PlayerPrefs.DeleteAll();
+		this.InitPlayerPrefs();
+	}
+
+	public void InitPlayerPrefs()
+	{
+		if (PlayerPrefs.HasKey(MainFile.Instance.nameGame))
+		{
+			this.data = this.ParseDataString(PlayerPrefs.GetString(MainFile.Instance.nameGame));
+		}
+		
+		this.AddLevelSaves();
+		this.Save();
+	}
+
+	private void AddLevelSaves()
+	{
+		List<string> scenesAsList = MainFile.Instance.GetScenesAsList();
+		for (int i = 0; i < scenesAsList.Count; i++)
+		{
+			string text = scenesAsList[i];
+			if (text.StartsWith(MainFile.Instance.prefixLevel))
+			{
+				if (JKUtils.GetLevelParseNum(text).numRoom <= MainFile.Instance.openedRooms && !this.data.ContainsKey(text))
+				{
+					this.data[text] = "0#0";
+				}
+			}
+			else
+			{
+				this.data[text] = "present";
+			}
+		}
+	}
+
+	public Dictionary<string, string> GetData()
+	{
+		return this.data;
+	}
+
+	public void Save()
+	{
+		PlayerPrefs.SetString(MainFile.Instance.nameGame, this.GetStringForSave());
+		PlayerPrefs.Save();
+	}
+
+	public string  GetOldCO2ICloudString()
+	{
+		string text = string.Empty;
+		List<string> list = new List<string>();
+		foreach (string str in this.data.Keys)
+		{
+			if (str.StartsWith("prih_") && !(str == "prih_initdebugsession"))
+			{
+				string item = str.Split(new char[]
+				{
+					'_'
+				})[1];
+				if (!list.Contains(item) && !item.Contains("debugsession"))
+				{
+					list.Add(item);
+				}
+				continue;
+			}
+			if (str.StartsWith(MainFile.Instance.prefixLevel))
+			{
+				LevelFromSave levelFromPrefs = JKUtils.GetLevelFromPrefs(str);
+				LevelParseNum levelParseNum = JKUtils.GetLevelParseNum(str);
+				if (levelFromPrefs.state == LevelSaveState.CLOSED)
+				{
+					text = text + "stateOfLevel_" + levelParseNum.numRoom + "_" + levelParseNum.numLevel + "$closed@&@";
+				}
+				else if (levelFromPrefs.state == LevelSaveState.OPENED)
+				{
+					text = text + "stateOfLevel_" + levelParseNum.numRoom + "_" + levelParseNum.numLevel + "$open@&@";
+				}
+				else if (levelFromPrefs.state == LevelSaveState.HELMET)
+				{
+					text = string.Concat(new object[]
+					{
+						text,
+						"starsOfLevel_",
+						levelParseNum.numRoom,
+						"_",
+						levelParseNum.numLevel,
+						"$",
+						0,
+						"@&@"
+					});
+					text = string.Concat(new object[]
+					{
+						text,
+						"scoresOfLevel_",
+						levelParseNum.numRoom,
+						"_",
+						levelParseNum.numLevel,
+						"$",
+						0,
+						"@&@"
+					});
+					text = text + "stateOfLevel_" + levelParseNum.numRoom + "_" + levelParseNum.numLevel + "$passed@&@";
+					text = text + "levelUsedHelmet_" + levelParseNum.numRoom + "_" + levelParseNum.numLevel + "$yes@&@";
+				}
+				else if (levelFromPrefs.state == LevelSaveState.STAR_1)
+				{
+					text = string.Concat(new object[]
+					{
+						text,
+						"starsOfLevel_",
+						levelParseNum.numRoom,
+						"_",
+						levelParseNum.numLevel,
+						"$",
+						1,
+						"@&@"
+					});
+					text = string.Concat(new object[]
+					{
+						text,
+						"scoresOfLevel_",
+						levelParseNum.numRoom,
+						"_",
+						levelParseNum.numLevel,
+						"$",
+						levelFromPrefs.score.ToString(),
+						"@&@"
+					});
+					text = text + "stateOfLevel_" + levelParseNum.numRoom + "_" + levelParseNum.numLevel + "$passed@&@";
+					text = text + "levelUsedHelmet_" + levelParseNum.numRoom + "_" + levelParseNum.numLevel + "$no@&@";
+				}
+				else if (levelFromPrefs.state == LevelSaveState.STAR_2)
+				{
+					text = string.Concat(new object[]
+					{
+						text,
+						"starsOfLevel_",
+						levelParseNum.numRoom,
+						"_",
+						levelParseNum.numLevel,
+						"$",
+						2,
+						"@&@"
+					});
+					text = string.Concat(new object[]
+					{
+						text,
+						"scoresOfLevel_",
+						levelParseNum.numRoom,
+						"_",
+						levelParseNum.numLevel,
+						"$",
+						levelFromPrefs.score.ToString(),
+						"@&@"
+					});
+					text = text + "stateOfLevel_" + levelParseNum.numRoom + "_" + levelParseNum.numLevel + "$passed@&@";
+					text = text + "levelUsedHelmet_" + levelParseNum.numRoom + "_" + levelParseNum.numLevel + "$no@&@";
+				}
+				else if (levelFromPrefs.state == LevelSaveState.STAR_3)
+				{
+					text = string.Concat(new object[]
+					{
+						text,
+						"starsOfLevel_",
+						levelParseNum.numRoom,
+						"_",
+						levelParseNum.numLevel,
+						"$",
+						3,
+						"@&@"
+					});
+					text = string.Concat(new object[]
+					{
+						text,
+						"scoresOfLevel_",
+						levelParseNum.numRoom,
+						"_",
+						levelParseNum.numLevel,
+						"$",
+						levelFromPrefs.score.ToString(),
+						"@&@"
+					});
+					text = text + "stateOfLevel_" + levelParseNum.numRoom + "_" + levelParseNum.numLevel + "$passed@&@";
+					text = text + "levelUsedHelmet_" + levelParseNum.numRoom + "_" + levelParseNum.numLevel + "$no@&@";
+				}
+				continue;
+			}
+			if (str == "FIRST_PRESS_PLAY_BUTTON")
+			{
+				text = text + "isFirstPlayOfGameKey$" + ((!this.GetBool(str)) ? "no" : "yes") + "@&@";
+				continue;
+			}
+			if (str == "SYS_DEBUG_ER39_KEY_")
+			{
+				text = text + "isAskedRateMeKey$" + ((!this.GetBool(str)) ? "no" : "yes") + "@&@";
+				continue;
+			}
+			if (str == "GOT_FREE_NOTIFY_HELMET_KEY")
+			{
+				text = text + "GotFreeHelmetAfter10DaysKey$" + ((!this.GetBool(str)) ? "no" : "yes") + "@&@";
+				continue;
+			}
+			if (str == "TOTAL_TIME_STARS_KEY")
+			{
+				text = text + "countOfGottenTimeStars$" + this.data[str] + "@&@";
+				continue;
+			}
+			if (str == "TOTAL_ANIMAL_STARS_KEY")
+			{
+				text = text + "countOfGottenAnimalStars$" + this.data[str] + "@&@";
+				continue;
+			}
+			if (str == "SAVED_ORANGES_KEY")
+			{
+				text = text + "countofSavedOranges$" + this.data[str] + "@&@";
+				continue;
+			}
+			if (str == "SYSTEM_ERASE_FUNCTION_VERSION_2")
+			{
+				text = text + "isUnlimitedHelmetsAvailableKey$" + ((!this.GetBool(str)) ? "no" : "yes") + "@&@";
+				continue;
+			}
+			if (str == "SYSTEM_ERASE_FUNCTION_CRITICAL_3")
+			{
+				text = text + "isUnlockAllWorldsAvailableKey$" + ((!this.GetBool(str)) ? "no" : "yes") + "@&@";
+				continue;
+			}
+			if (str == "SYSTEM_ERASE_FUNCTION_INTEL_41")
+			{
+				text = text + "isRemoveAdsAvailableKey$" + ((!this.GetBool(str)) ? "no" : "yes") + "@&@";
+			}
+		}
+		string str2 = "{";
+		foreach (string str3 in list)
+		{
+			str2 = str2 + "\"" + str3 + "\" : \"" + this.data["prih_" + str3] + "#" + this.data["rash_" + str3] + "\",";
+		}
+		if (str2[str2.Length - 1] == ',')
+		{
+			str2 = str2.Remove(str2.Length - 1);
+		}
+		str2 += "}";
+		text = text + "dictWithOPENUDIDKey$" + str2 + "@&@";
+		JKPlayerPrefs.ProceedWorldForOldCloud("knights", 1, ref text);
+		JKPlayerPrefs.ProceedWorldForOldCloud("pirates", 2, ref text);
+		JKPlayerPrefs.ProceedWorldForOldCloud("wildwest", 3, ref text);
+		JKPlayerPrefs.ProceedWorldForOldCloud("gangsters", 4, ref text);
+		JKPlayerPrefs.ProceedWorldForOldCloud("space", 5, ref text);
+		return text;
+	}
+
+	private static void ProceedWorldForOldCloud(string oldNameWorld, int numNewRoom, ref string icloudString)
+	{
+		if (JKUtils.GetRoomState(numNewRoom) == RoomState.CLOSED)
+		{
+			icloudString = icloudString + "stateOfWorld_" + oldNameWorld + "$closed@&@";
+		}
+		else if (JKUtils.GetRoomState(numNewRoom) == RoomState.COMPLETE_WITHOUT_HELMET || JKUtils.GetRoomState(numNewRoom) == RoomState.COMPLETE_WITH_HELMET)
+		{
+			icloudString = icloudString + "stateOfWorld_" + oldNameWorld + "$passed@&@";
+		}
+		else if (JKUtils.GetRoomState(numNewRoom) == RoomState.OPENED_WITH_HELMET || JKUtils.GetRoomState(numNewRoom) == RoomState.OPENED_WITHOUT_HELMET)
+		{
+			icloudString = icloudString + "stateOfWorld_" + oldNameWorld + "$opened@&@";
+		}
+	}
+
+	public static string GetStringForSaveFromDict(Dictionary<string, string> _data)
+	{
+		string text = string.Empty;
+		foreach (string str in _data.Keys)
+		{
+			string str2 = str+ "$" + _data[str];
+			text = text + str2 + "@";
+		}
+		if (text.Length > 0)
+		{
+			text = text.Remove(text.Length - 1, 1);
+		}
+		return text;
+	}
+
+	public string GetStringForSave()
+	{
+		return JKPlayerPrefs.GetStringForSaveFromDict(this.data);
+	}
+
+	public Dictionary<string, string> ParseDataString(string txt)
+	{
+		Dictionary<string, string> dictionary = new Dictionary<string, string>();
+		if (txt.Length == 0)
+		{
+			return dictionary;
+		}
+		string[] dictLines = txt.Split(new char[]
+		{
+			'@'
+		});
+		string[] array = dictLines;
+		foreach (string str in array)
+		{
+			string[] values = str.Split(new char[]
+			{
+				'$'
+			});
+			if (values.Length > 1)
+			{
+				dictionary[values[0]] = values[1];
+			}
+		}
+		return dictionary;
+	}
+
+	public void SetInt(string pKey, int pValue)
+	{
+		this.data[pKey] = pValue.ToString();
+	}
+
+	public void SetBool(string pKey, bool pValue)
+	{
+		int pValue2 = (!pValue) ? 0 : 1;
+		this.SetInt(pKey, pValue2);
+	}
+
+	public void SetString(string pKey, string pValue)
+	{
+		this.data[pKey] = pValue;
+	}
+
+	public int GetInt(string pKey)
+	{
+		if (!this.data.ContainsKey(pKey))
+		{
+			return 0;
+		}
+		return Convert.ToInt32(this.data[pKey]);
+	}
+
+	public bool GetBool(string pKey)
+	{
+		return this.data.ContainsKey(pKey) && Convert.ToInt32(this.data[pKey]) != 0;
+	}
+
+	public string GetString(string pKey)
+	{
+		if (!this.data.ContainsKey(pKey))
+		{
+			return string.Empty;
+		}
+		return this.data[pKey];
+	}
+
+	public bool HasKey(string pKey)
+	{
+		return this.data.ContainsKey(pKey);
+	}
+
+	public void IncreaseValue(string pKey, int adding = 1)
+	{
+		this.SetInt(pKey, this.GetInt(pKey) + adding);
+	}
+
+	public void DecreaseValue(string pKey, int decreasing = 1)
+	{
+		this.IncreaseValue(pKey, -decreasing);
+	}
+}

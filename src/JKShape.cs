@@ -1,0 +1,8 @@
+using UnityEngine;
+using System.Runtime.CompilerServices;
+
+public enum JKShape
+{
+    CIRCLE,
+    POLYGON
+}

@@ -1,0 +1,397 @@
+using System;
+using UnityEngine;
+
+using System.Collections;
+using System.Collections.Generic;
+using UnityEngine.Analytics;
+
+public class JKUtils : MonoBehaviour
+{
+    public static void SendAnalytic(string name)
+    {
+        Analytics.CustomEvent (name);
+    }
+
+    public static void SendAnalytic(string name, Dictionary<string, object> parameters)
+    {
+        Analytics.CustomEvent(name, parameters);
+    }
+
+
+    public static void ShuffleArray(ArrayList arr)
+    {
+	    int arrLength = arr.Count;
+	    for (int i = arrLength - 1; i > 0; i--) {
+		    int random = UnityEngine.Random.Range(0, i);
+		    object tmp = arr[i];
+		    arr[i] = arr[random];
+		    arr[random] = tmp;
+	    }
+    }
+
+    public static bool CheckIfBodyToichingAnotherBody(BaseActor pBody)
+    {
+	    Collider2D[] array = Physics2D.OverlapCircleAll(pBody.transform.position, pBody.widthMovieClip);
+	    Collider2D component = pBody.GetComponent<Collider2D>();
+	    foreach (Collider2D collider2D in array)
+	    {
+		    if (collider2D != component && !collider2D.isTrigger && Physics2D.IsTouching(collider2D, component))
+		    {
+			    return true;
+		    }
+	    }
+	    return false;
+    }
+
+    public static PolygonCollider2D GetPolygonColliderForSprite(GameObject[] array, string pName)
+    {
+	    foreach (GameObject gameObject in array)
+	    {
+		    if (gameObject.name == pName)
+		    {
+			    return gameObject.GetComponent<PolygonCollider2D>();
+		    }
+	    }
+	    return null;
+    }
+
+
+    public static Vector2 Clamp(Vector2 value, Vector2 Min, Vector2 Max)
+    {
+	    value.x = Mathf.Clamp(value.x, Min.x, Max.x);
+	    value.y = Mathf.Clamp(value.y, Min.y, Max.y);
+	    return value;
+    }
+
+    public static LevelParseNum GetLevelParseNum(string pString)
+    {
+	    LevelParseNum result = default(LevelParseNum);
+	    if (pString.Contains(MainFile.Instance.prefixLevel))
+	    {
+		    result.roomLevel = pString.Split(new char[]
+		    {
+			    '_'
+		    })[1];
+		    string[] array = result.roomLevel.Split(new char[]
+		    {
+			    '-'
+		    });
+		    result.numRoom = Convert.ToInt32(array[0]);
+		    result.numLevel = Convert.ToInt32(array[1]);
+	    }
+	    return result;
+    }
+
+    public static LevelFromSave GetLevelFromPrefs(string pLevelKey)
+    {
+	    if (JKPlayerPrefs.Instance.HasKey(pLevelKey))
+	    {
+		    return LevelFromSave.CreateStruct(JKPlayerPrefs.Instance.GetString(pLevelKey));
+	    }
+	    return default(LevelFromSave);
+    }
+
+    public static string GetNextByCountLevelNameInRoom(string pCurrentLevel)
+    {
+	    LevelParseNum levelParseNum = JKUtils.GetLevelParseNum(pCurrentLevel);
+	    string text = MainFile.Instance.prefixLevel + levelParseNum.numRoom + "-" + (levelParseNum.numLevel + 1);
+	    if (JKPlayerPrefs.Instance.HasKey(text))
+	    {
+		    return text;
+	    }
+	    return null;
+    }
+
+    public static int GetTotalScores()
+    {
+	    int num = 0;
+	    foreach (string text in JKPlayerPrefs.Instance.GetData().Keys)
+	    {
+		    if (text.StartsWith(MainFile.Instance.prefixLevel))
+		    {
+			    num += LevelFromSave.CreateStruct(JKPlayerPrefs.Instance.GetString(text)).score;
+		    }
+	    }
+	    if (num > MainFile.Instance.maxScores)
+	    {
+		    num = 0;
+	    }
+	    return num;
+    }
+
+    public static int GetPassedLevels()
+    {
+	    int num = 0;
+	    foreach (string text in JKPlayerPrefs.Instance.GetData().Keys)
+	    {
+		    if (text.StartsWith(MainFile.Instance.prefixLevel))
+		    {
+			    if (LevelFromSave.CreateStruct(JKPlayerPrefs.Instance.GetString(text)).state > LevelSaveState.OPENED)
+			    {
+				    num++;
+			    }
+		    }
+	    }
+	    return num;
+    }
+
+    public static int GetTotalLevels()
+    {
+	    int num = 0;
+	    foreach (string text in JKPlayerPrefs.Instance.GetData().Keys)
+	    {
+		    if (text.StartsWith(MainFile.Instance.prefixLevel))
+		    {
+			    num++;
+		    }
+	    }
+	    return num;
+    }
+
+    public static string FIndFirstOpenedLevel()
+    {
+	    for (int i = 0; i < MainFile.Instance.openedRooms; i++)
+	    {
+		    int room = i + 1;
+		    int countOfLevelInCurrentRoom = GetLevelCountInRoom(room);
+		    for (int level = 0; level < countOfLevelInCurrentRoom; level++)
+		    {
+			    int levelNumber = level + 1;
+			    string currentLevelKey = MainFile.Instance.prefixLevel + room + "-" + levelNumber;
+			    LevelFromSave levelFromPrefs = JKUtils.GetLevelFromPrefs(currentLevelKey);
+			    if (levelFromPrefs.state == LevelSaveState.OPENED)
+			    {
+					return currentLevelKey;
+			    }
+		    }
+	    }
+	    return MainFile.Instance.firstLevel;
+    }
+
+    public static int GetTotalStars()
+    {
+	    return GetTotalLevels() * 3;
+    }
+
+    public static int GetTotalCollectedStars()
+    {
+	    int num = 0;
+	    foreach (string text in JKPlayerPrefs.Instance.GetData().Keys)
+	    {
+		    if (text.StartsWith(MainFile.Instance.prefixLevel))
+		    {
+			    LevelFromSave levelFromSave = LevelFromSave.CreateStruct(JKPlayerPrefs.Instance.GetString(text));
+			    if (levelFromSave.state == LevelSaveState.STAR_1)
+			    {
+				    num++;
+			    }
+			    else if (levelFromSave.state == LevelSaveState.STAR_2)
+			    {
+				    num += 2;
+			    }
+			    else if (levelFromSave.state == LevelSaveState.STAR_3)
+			    {
+				    num += 3;
+			    }
+		    }
+	    }
+	    return num;
+    }
+
+    public static int GetLevelCountInRoom(int pRoom)
+    {
+        int num = 0;
+        foreach (string text in JKPlayerPrefs.Instance.GetData().Keys)
+        {
+            if (text.Contains(MainFile.Instance.prefixLevel + pRoom + "-"))
+            {
+                num++;
+            }
+        }
+        return num;
+    }
+
+    public static int GetTotalStarsForRoom(int pRoom)
+    {
+        return GetLevelCountInRoom(pRoom) * 3;
+    }
+
+    public static int FindOpenedLevelInRoom(int pRoom)
+    {
+        int num = 1;
+        for (;;)
+        {
+            string pLevelKey = MainFile.Instance.prefixLevel + pRoom + "-" + num;
+            if (JKUtils.GetLevelFromPrefs(pLevelKey).state == LevelSaveState.OPENED)
+            {
+                return num;
+            }
+            if (!JKPlayerPrefs.Instance.HasKey(pLevelKey))
+            {
+                break;
+            }
+            num++;
+        }
+        return 0;
+    }
+
+    public static void KeepSomeLevelsOpened(int room)
+    {
+        int num = 5;
+        int num2 = 0;
+        int levelCountInRoom = JKUtils.GetLevelCountInRoom(room);
+        for (int i = 1; i < levelCountInRoom + 1; i++)
+        {
+            string text = MainFile.Instance.prefixLevel + room + "-" + i;
+            LevelFromSave levelFromPrefs = JKUtils.GetLevelFromPrefs(text);
+            if (levelFromPrefs.state == LevelSaveState.OPENED)
+            {
+                num2++;
+            }
+            else if (levelFromPrefs.state == LevelSaveState.CLOSED && num2 < num)
+            {
+                JKPlayerPrefs.Instance.SetString(text, 0 + "#" + 1);
+                num2++;
+            }
+        }
+    }
+
+    public static void CheckAllRoomsAndOpenNextsIfPreviousCompleted()
+    {
+        int i = 1;
+        while (JKPlayerPrefs.Instance.GetData().ContainsKey(MainFile.Instance.prefixLevel + i + "-1"))
+        {
+            if (JKUtils.GetRoomState(i) > RoomState.OPENED_WITH_HELMET && JKPlayerPrefs.Instance.GetData().ContainsKey(MainFile.Instance.prefixLevel + (i + 1) + "-1"))
+            {
+                JKUtils.KeepSomeLevelsOpened(i + 1);
+            }
+            i++;
+        }
+    }
+
+    public static int GetTotalCollectedStarsForRoom(int pRoom)
+    {
+        int num = 0;
+        foreach (string text in JKPlayerPrefs.Instance.GetData().Keys)
+        {
+            if (text.StartsWith(MainFile.Instance.prefixLevel + pRoom + "-"))
+            {
+                LevelFromSave levelFromPrefs = JKUtils.GetLevelFromPrefs(text);
+                if (levelFromPrefs.state == LevelSaveState.STAR_1)
+                {
+                    num++;
+                }
+                else if (levelFromPrefs.state == LevelSaveState.STAR_2)
+                {
+                    num += 2;
+                }
+                else if (levelFromPrefs.state == LevelSaveState.STAR_3)
+                {
+                    num += 3;
+                }
+            }
+        }
+        return num;
+    }
+
+    public static bool IsLevelsOrWorldWithState(int pRoom, LevelSaveState pState)
+    {
+        foreach (string text in JKPlayerPrefs.Instance.GetData().Keys)
+        {
+            if (text.StartsWith(MainFile.Instance.prefixLevel + pRoom + "-"))
+            {
+                if (JKUtils.GetLevelFromPrefs(text).state != pState)
+                {
+                    return false;
+                }
+            }
+        }
+        return true;
+    }
+
+    public static RoomState GetRoomState(int pNumRoom)
+    {
+        bool flag = false;
+        bool flag2 = true;
+        bool flag3 = true;
+        foreach (string text in JKPlayerPrefs.Instance.GetData().Keys)
+        {
+            if (text.Contains(MainFile.Instance.prefixLevel + pNumRoom + "-"))
+            {
+                LevelFromSave levelFromPrefs = JKUtils.GetLevelFromPrefs(text);
+                if (levelFromPrefs.state > LevelSaveState.CLOSED)
+                {
+                    flag3 = false;
+                }
+                if (levelFromPrefs.state == LevelSaveState.HELMET)
+                {
+                    flag = true;
+                }
+                if (levelFromPrefs.state <= LevelSaveState.OPENED)
+                {
+                    flag2 = false;
+                }
+            }
+        }
+        if (flag3)
+        {
+            return RoomState.CLOSED;
+        }
+        if (flag2)
+        {
+            if (flag)
+            {
+                return RoomState.COMPLETE_WITH_HELMET;
+            }
+            return RoomState.COMPLETE_WITHOUT_HELMET;
+        }
+        else
+        {
+            if (flag)
+            {
+                return RoomState.OPENED_WITH_HELMET;
+            }
+            return RoomState.OPENED_WITHOUT_HELMET;
+        }
+    }
+
+    public static bool IsAllRoomsOpened()
+    {
+        return JKUtils.GetRoomState(JKUtils.GetLastRoomNumber()) > RoomState.CLOSED;
+    }
+
+    public static int GetLastRoomNumber()
+    {
+        int num = 1;
+        for (;;)
+        {
+            if (JKPlayerPrefs.Instance.GetData().ContainsKey(MainFile.Instance.prefixLevel + num + "-1"))
+            {
+                num++;
+            }
+            else
+            {
+                num--;
+                break;
+            }
+        }
+        return num;
+    }
+
+    public static string ProcessString(string pString)
+    {
+        string text = pString.Replace("jopajopa", "\n");
+        return text;
+    }
+
+
+    public static string DeviceID()
+    {
+        if (!JKPlayerPrefs.Instance.HasKey("DEVICE_ID_KEY"))
+        {
+            string text = Guid.NewGuid().ToString();
+            JKPlayerPrefs.Instance.SetString("DEVICE_ID_KEY", text);
+        }
+        return JKPlayerPrefs.Instance.GetString("DEVICE_ID_KEY");
+    }
+}

@@ -1,0 +1,10 @@
+using UnityEngine;
+
+public class PlatformGamePadHider : MonoBehaviour
+{
+    public GameObject gamepad;	
+
+	void Start()
+	{
+	}
+}

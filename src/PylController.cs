@@ -1,0 +1,29 @@
+using UnityEngine;
+
+public class PylController : MovieClipBase
+{
+	public void InitPyl()
+	{
+		InitMovieClipBase(0);
+		gameObject.SetActive(false);
+
+
+		foreach(Transform go in _animation.transform)
+		{
+			go.GetComponent<HDSpriteHolder>().SetSprite();
+		}
+	}
+
+	public void StartPyl(Vector2 _position)
+	{
+		gameObject.transform.position = _position;
+		gameObject.SetActive(true);
+
+		_animation.PlayAnimation("singleAnimation", DestroyPyl);
+	}
+
+	void DestroyPyl()
+	{
+		Destroy(gameObject);
+	}
+}
