@@ -28,7 +28,7 @@ public class BaseBoxPanel : MonoBehaviour {
 	private bool shiftUpByClose = false;
 	private bool onlyOneButton;
 
-	public void InitBox(LocalizationItem pLi, LocalizationItem pLiTitle, Action pActionYes, Action pActionNo, Action pActionByPressYes, bool pDestroyAfterClose = true, bool pShiftUpByClose = true, bool onlyOneYesButton = false, Action pActionWhenBoxShowed = null, bool hideBlackPanel = false, bool fast = false, Action pActionByPressNo = null)
+	public void InitBox(LocalizationItem pLi, LocalizationItem pLiTitle, Action pActionYes, Action pActionNo = null, Action pActionByPressYes = null, bool pDestroyAfterClose = true, bool pShiftUpByClose = true, bool onlyOneYesButton = false, Action pActionWhenBoxShowed = null, bool hideBlackPanel = false, bool fast = false, Action pActionByPressNo = null)
 	{
 		canvas.worldCamera = Camera.main;
 		if(text != null)

@@ -283,8 +283,8 @@ public void UnlockAllWorldsBought(){
 			string key = MainFile.Instance.prefixLevel + i + "-1";
 			if (!JKPlayerPrefs.Instance.HasKey (key))
 				break;
-			if (JKUtils.GetLevelFromPrefs(key).state == LevelState.UNLOCKED) {
-				JKPlayerPrefs.Instance.SetString (key, (int)LevelState.UNLOCKED + "#" + 1);
+			if (JKUtils.GetLevelFromPrefs(key).state == LevelSaveState.CLOSED) {
+				JKPlayerPrefs.Instance.SetString (key, (int)LevelSaveState.CLOSED + "#" + 1);
 			}
 		i++;
 		}

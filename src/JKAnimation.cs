@@ -71,7 +71,7 @@ public class JKAnimation : MovieClipBase {
 	}
 	
 	
-	public void StartNonIdleAnimation (string pGroupName, string pName, System.Action pActionAfter, bool pShouldBackToFirstFrame = true, bool pIgnoreTimeScale = false) {
+	public void StartNonIdleAnimation (string pGroupName, string pName, System.Action pActionAfter = null, bool pShouldBackToFirstFrame = true, bool pIgnoreTimeScale = false) {
 		idleAnimating = false;
 		actionAfterAnimationOrStop = pActionAfter;
 		shouldBackTofirstFrame = pShouldBackToFirstFrame;
@@ -84,7 +84,7 @@ public class JKAnimation : MovieClipBase {
 	}
 
 
-	public void StopFinalAnimation (bool immidiatly, System.Action pActionAfterCurrentAnimationStopped)  {
+	public void StopFinalAnimation (bool immidiatly = false, System.Action pActionAfterCurrentAnimationStopped = null)  {
 		idleAnimating = false;
 		actionAfterAnimationOrStop = pActionAfterCurrentAnimationStopped;
 		_animation.StopAnimation (immidiatly);

@@ -73,7 +73,7 @@ public class JNIController
         AndroidJavaClass pluginClass = new AndroidJavaClass("com.TalbeVel.CoverOrange.gp.jkextension.JKExtension");
         if (pluginClass != null)
         {
-            pluginClass.CallStatic("ShowNotifyAboutCloud", pTitle, pText, okText, noText, pMethodOk, pMethodNo , "classo");
+            pluginClass.CallStatic("ShowNotifyAboutCloud", pTitle, pText, okText, noText, pMethodOk, pMethodNo , "GameManager");
         }
     }
 

@@ -44,7 +44,7 @@ public class LevelButtonController : MonoBehaviour
             numLevel.text = name;
         }
 
-        if (levelState.state > LevelSaveState.NONE) //ЛИБО ОТКРЫТ ИЛИ ВЫПОЛНЕН
+        if (levelState.state > LevelSaveState.CLOSED) //ЛИБО ОТКРЫТ ИЛИ ВЫПОЛНЕН
         {
             locked = false;
             button.enabled = true;

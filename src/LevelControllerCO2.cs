@@ -347,9 +347,7 @@ public class LevelControllerCO2 : BasePanel
                     default(LocalizationItem),
                     null,
                     null,
-                    CloseHelp1,
-                    linkedWithCollider: true,
-                    linkedWithText: false);
+                    CloseHelp1);
             }
             else
             {
@@ -1039,7 +1037,7 @@ public class LevelControllerCO2 : BasePanel
             ruler2.Pause(false);
             Vector2 bodyPosition = currentBigDropController.transform.position;
             float yShift = bodyPosition.y - currentBigDropController.heightPhysics / 2;
-            if (currentBigDropController.shape == BigDropShape.PolygonForBigOrange)
+            if (currentBigDropController.shape == JKShape.POLYGON)
             {
                 yShift = bodyPosition.y;
             }

@@ -84,7 +84,7 @@ public class LevelUIController : MonoBehaviour {
 			AjustStar();
 
 		LevelFromSave lev = JKUtils.GetLevelFromPrefs(SceneManager.GetActiveScene().name);
-		if (lev.state > ELevelState.NEW_LEVEL) {
+		if (lev.state > LevelSaveState.OPENED) {
 			DisableHelmetButton();
 			highScoreText.text = LocalizationController.Instance.GetLocalizedString("_loc_highscore").text + " " + lev.score;
 		}

@@ -7,7 +7,7 @@ public struct LocalizationItem {
 	public float lineSpacing;
 	public bool arial;
 
-	public LocalizationItem(string _text, float _lineSpace, bool _arial = false) {
+	public LocalizationItem(string _text, float _lineSpace = 0f, bool _arial = false) {
 		text = _text;
 		lineSpacing = _lineSpace;
 		arial = _arial;
@@ -35,7 +35,7 @@ public class LocalizationController {
 
 		gameLanguage = Application.systemLanguage.ToString();
 		if (Constants.DEBUG) {
-			if (_debugLanguage != LanguagesList.No)
+			if (_debugLanguage != LanguagesList.System)
 				gameLanguage = _debugLanguage.ToString();
 		}
 

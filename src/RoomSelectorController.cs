@@ -3,8 +3,6 @@ using System.Collections.Generic;
 using System.Text;
 using UnityEngine;
 using UnityEngine.SceneManagement;
-using Common;
-using Common.Levels.Concrete.Mir.Fifth;
 using UnityEngine.UI;
 
 public class RoomSelectorController : BasePanel

@@ -221,7 +221,7 @@ public class SoundManager : MonoBehaviour
 		}
 	}
 
-	public void StopMusic(Action actionAfter, bool withFade = true) {
+	public void StopMusic(Action actionAfter = null, bool withFade = true) {
 		musicHolder.StopMusic(withFade, actionAfter);
 	}
 
@@ -241,7 +241,7 @@ public class SoundManager : MonoBehaviour
 		return tempACD;
 	}
 
-	public void StopSound(AudioClipData ACD, bool withFade, Action actionAfter, bool killClipAfterStop) {
+	public void StopSound(AudioClipData ACD, bool withFade = true, Action actionAfter = null, bool killClipAfterStop = true) {
 		if (ACD == null) { return; }
 		soundHolder.StopSound(ACD, withFade, actionAfter, killClipAfterStop);
 	}
