@@ -150,7 +150,7 @@ public class JKCloud : JKAnimation
                 ii = 0;
             }
             ii++;
-            kakaArray.Remove(null);
+            kakaArray.RemoveAll(k => k == null);
             if (!coinLimitReached && _pos.x > xWhenCoinMustBeShow && MainFile.Instance.part == 2)
             {
                 coinLimitReached = true;
@@ -194,7 +194,7 @@ public class JKCloud : JKAnimation
     {
         while (kakaArray.Count > 0)
         {
-            kakaArray.Remove(null);
+            kakaArray.RemoveAll(k => k == null);
             yield return new WaitForEndOfFrame();
         }
         LevelControllerCO2.Instance.CloudStoppedAndNoMoreKaka();

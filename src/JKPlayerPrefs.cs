@@ -99,7 +99,7 @@ public class JKPlayerPrefs
 				}
 				else if (levelFromPrefs.state == LevelSaveState.OPENED)
 				{
-					text = text + "stateOfLevel_" + levelParseNum.numRoom + "_" + levelParseNum.numLevel + "$open@&@";
+					text = text + "stateOfLevel_" + levelParseNum.numRoom + "_" + levelParseNum.numLevel + "$opened@&@";
 				}
 				else if (levelFromPrefs.state == LevelSaveState.HELMET)
 				{
@@ -259,9 +259,9 @@ public class JKPlayerPrefs
 		string str2 = "{";
 		foreach (string str3 in list)
 		{
-			str2 = str2 + "\"" + str3 + "\" : \"" + this.data["prih_" + str3] + "#" + this.data["rash_" + str3] + "\",";
+			str2 = str2 + "\"" + str3 + "\" = \"" + this.data["prih_" + str3] + "#" + this.data["rash_" + str3] + "\";";
 		}
-		if (str2[str2.Length - 1] == ',')
+		if (str2[str2.Length - 1] == ';')
 		{
 			str2 = str2.Remove(str2.Length - 1);
 		}

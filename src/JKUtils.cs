@@ -261,7 +261,7 @@ public class JKUtils : MonoBehaviour
         int i = 1;
         while (JKPlayerPrefs.Instance.GetData().ContainsKey(MainFile.Instance.prefixLevel + i + "-1"))
         {
-            if (JKUtils.GetRoomState(i) > RoomState.OPENED_WITH_HELMET && JKPlayerPrefs.Instance.GetData().ContainsKey(MainFile.Instance.prefixLevel + (i + 1) + "-1"))
+            if (JKUtils.GetRoomState(i) >= RoomState.COMPLETE_WITH_HELMET && JKPlayerPrefs.Instance.GetData().ContainsKey(MainFile.Instance.prefixLevel + (i + 1) + "-1"))
             {
                 JKUtils.KeepSomeLevelsOpened(i + 1);
             }

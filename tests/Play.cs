@@ -40,7 +40,7 @@ public static class Play
 		{
 			try { System.Runtime.CompilerServices.RuntimeHelpers.RunClassConstructor(t.TypeHandle); } catch (TypeInitializationException) { }
 			foreach (FieldInfo f in t.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-				if (!f.IsLiteral && !typeof(Delegate).IsAssignableFrom(f.FieldType))
+				if (!f.IsLiteral)
 					yield return f;
 		}
 	}

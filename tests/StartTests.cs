@@ -9,16 +9,31 @@ public class StartTests
 	public void FirstRunCreatesSavesAndLaterRunCountsTheStart()
 	{
 		string data = Play.Fresh();
-		Play.Start();
+		GameObject gm = Play.Start();
 		Assert.Equal("mainMenu", SceneManager.GetActiveScene().name);
+		Assert.False(GameManager.highDevice);
+		Assert.NotEqual("_loc_cloudQuestionOk", LocalizationController.Instance.GetLocalizedString("_loc_cloudQuestionOk").text);
 		Assert.Equal(1, JKPlayerPrefs.Instance.GetInt("TIMES_GAME_STARTED_KEY"));
 		Assert.True(JKPlayerPrefs.Instance.HasKey(MainFile.Instance.firstLevel));
+		Assert.True(JKPlayerPrefs.Instance.GetBool(Constants.OLD_SAVES_IMPORTED_KEY));
+		Assert.Equal(MainFile.Instance.initialHelmets, JKPlayerPrefs.Instance.GetInt(Constants.HELMETS_KEY));
+		Assert.True(gm.GetComponent<SoundManager>().musicHolder.musicFader.audioSource.isPlaying);
+		Assert.True(Social.SignedIn);
+		Assert.True(JKPlayerPrefs.Instance.GetBool(Constants.WAS_SYNCED_ONCE_KEY));
 		Assert.Empty(Host.Exceptions);
 
+		// A later run on a large screen: a high device, the saves kept and the start counted.
+		JKPlayerPrefs.Instance.SetString(MainFile.Instance.firstLevel, "700#5");
+		JKPlayerPrefs.Instance.Save();
 		Play.Fresh();
 		Host.Reset(data);
+		Screen.width = 2048;
+		Screen.height = 1536;
 		Play.Start();
+		Assert.True(GameManager.highDevice);
 		Assert.Equal(2, JKPlayerPrefs.Instance.GetInt("TIMES_GAME_STARTED_KEY"));
 		Assert.True(JKPlayerPrefs.Instance.GetBool("GAME_WAS_STARTED_SECOND_TIME_KEY"));
+		Assert.Equal("700#5", JKPlayerPrefs.Instance.GetString(MainFile.Instance.firstLevel));
+		Assert.Empty(Host.Exceptions);
 	}
 }

@@ -1,0 +1,207 @@
+// The main menu scene with its boxes (message, shop, options, credits) and the wardrobe scene with
+// its orange, laid out as their scene data holds them, with blank placeholder art.
+using System.Linq;
+using System.Xml.Linq;
+using UnityEngine;
+using UnityEngine.Events;
+using UnityEngine.UI;
+
+public static class MenuScene
+{
+	static T Add<T>(string name, Transform parent) where T : Component
+	{
+		GameObject go = new GameObject(name);
+		if (parent != null) go.transform.SetParent(parent, false);
+		go.AddComponent<RectTransform>();
+		return go.GetComponent<T>() ?? go.AddComponent<T>();
+	}
+
+	static Button Btn(string name, Transform parent, UnityAction onClick)
+	{
+		Button b = Add<Button>(name, parent);
+		b.gameObject.AddComponent<Image>();
+		b.onClick.AddListener(onClick);
+		return b;
+	}
+
+	// The toggles' value-changed events call the box's handlers; bound to the box so its clone gets them.
+	static void Music(this OptionsBox box, bool on) => box.SwitchMusic();
+	static void Sound(this OptionsBox box, bool on) => box.SwitchSound();
+	static void Cloud(this OptionsBox box, bool on) => box.iCloudSwitch();
+
+	static Toggle Tgl(string name, Transform parent, UnityAction<bool> changed)
+	{
+		Toggle t = Add<Toggle>(name, parent);
+		t.onValueChanged.AddListener(changed);
+		return t;
+	}
+
+	static GameObject DarkPanel()
+	{
+		GameObject root = Host.NewPrefab("darkPanel");
+		DarkPanelController d = root.AddComponent<DarkPanelController>();
+		d.canvas = root.AddComponent<Canvas>();
+		d.panel = Add<RectTransform>("panel", root.transform);
+		d.image = Add<Image>("image", d.panel);
+		d.loadingLabel = Add<Text>("loading", d.panel);
+		return root;
+	}
+
+	static BaseBoxPanel Box(string name)
+	{
+		GameObject root = Host.NewPrefab(name);
+		root.AddComponent<RectTransform>();
+		BaseBoxPanel box = root.AddComponent<BaseBoxPanel>();
+		box.canvas = root.AddComponent<Canvas>();
+		box.panel = Add<RectTransform>("panel", root.transform);
+		box.panelBackImage = Add<Image>("black", root.transform);
+		box.titleText = Add<Text>("title", box.panel);
+		box.text = Add<Text>("text", box.panel);
+		box.middleButtonPosition = Add<RectTransform>("middle", box.panel);
+		box.YesButton = Btn("yes", box.panel, box.YesHandler);
+		box.CloseButton = Btn("close", box.panel, box.NoBoxHandler);
+		return box;
+	}
+
+	static ShopButtonController ShopButton(string name, Transform parent, UnityAction onClick)
+	{
+		Button b = Btn(name, parent, onClick);
+		ShopButtonController s = b.gameObject.AddComponent<ShopButtonController>();
+		s.button = b;
+		s.imageButton = b.GetComponent<Image>();
+		s.waiter = Add<Image>("waiter", b.transform).gameObject;
+		s.price = Add<Text>("price", b.transform);
+		s.soldOut = Add<Text>("soldOut", b.transform);
+		return s;
+	}
+
+	static GameObject ShopBox()
+	{
+		BaseBoxPanel box = Box("shopBox");
+		ShopController shop = box.gameObject.AddComponent<ShopController>();
+		Transform p = box.panel;
+		shop.currentHelmets = Add<Text>("helmets", p);
+		shop.smallPackButton = ShopButton("smallPack", p, shop.SmallPackBuyHandler);
+		shop.bigPackButton = ShopButton("bigPack", p, shop.BigPackBuyHandler);
+		shop.unlimitedHelmetsButton = ShopButton("unlimited", p, shop.UnlimitedHelmetsBuyHandler);
+		shop.unlockAllWorldsButton = ShopButton("unlockAllWorlds", p, shop.UnlockAllWotrldsBuyHandler);
+		shop.unlockAllWorldsRect = shop.unlockAllWorldsButton.GetComponent<RectTransform>();
+		shop.restorePurchasesRect = Btn("restore", p, shop.RestorePurchasesHandler).GetComponent<RectTransform>();
+		shop.androidUnlockButtonPosition = Add<RectTransform>("androidUnlockPosition", p);
+		shop.androidUnlockButtonPosition.anchoredPosition = new Vector2(0f, -120f);
+		return box.gameObject;
+	}
+
+	static Text TextPrefab(string name)
+	{
+		GameObject root = Host.NewPrefab(name);
+		root.AddComponent<RectTransform>();
+		return root.AddComponent<Text>();
+	}
+
+	static GameObject OptionsBox()
+	{
+		BaseBoxPanel box = Box("optionsBox");
+		OptionsBox options = box.gameObject.AddComponent<OptionsBox>();
+		options.baseBoxPanel = box;
+		options.musicToggle = Tgl("music", box.panel, options.Music);
+		options.soundToggle = Tgl("sound", box.panel, options.Sound);
+		options.cloudToggle = Tgl("cloud", box.panel, options.Cloud);
+		options.musicImage = Add<Image>("musicImage", box.panel);
+		options.soundImage = Add<Image>("soundImage", box.panel);
+		Btn("credits", box.panel, options.OpenCreditsHandler);
+		Btn("privacy", box.panel, options.PrivatePrivacyHandler);
+
+		BaseBoxPanel creditsBox = Box("creditsBox");
+		CreditsController credits = creditsBox.gameObject.AddComponent<CreditsController>();
+		credits.titleBigPrefab = TextPrefab("titleBig");
+		credits.titlePrefab = TextPrefab("title");
+		credits.subTitlePrefab = TextPrefab("subTitle");
+		credits.textPrefab = TextPrefab("text");
+		credits.linkPrefab = TextPrefab("link");
+		credits.parentForText = Add<RectTransform>("texts", creditsBox.panel);
+		options.creditsPanelPrefab = creditsBox.gameObject;
+		return box.gameObject;
+	}
+
+	/// <summary>The main menu scene; call it once the game has loaded that scene.</summary>
+	public static MainMenuController Menu()
+	{
+		GameObject root = new GameObject("MainMenu");
+		root.SetActive(false);
+		MainMenuController m = root.AddComponent<MainMenuController>();
+		m.darkPanelPrefab = DarkPanel();
+		m.middleMessageBoxPrefab = Box("middleMessageBox").gameObject;
+		m.smallMessageBoxPrefab = Box("smallMessageBox").gameObject;
+		m.shopPrefab = ShopBox();
+		m.optionsPrefab = OptionsBox();
+		m.subTitle = Add<Image>("subTitle", root.transform);
+		m.backgroundSR = Add<SpriteRenderer>("background", root.transform);
+		m.debugConsole = Add<Text>("debugConsole", root.transform);
+		m.removeAdsButton = Btn("removeAds", root.transform, m.RemoveAdsHandler).gameObject;
+		m.otherVersionButton = Btn("otherVersion", root.transform, m.PressOtherPartButtonHandler).gameObject;
+		RewardedVideoButton r = m.rewardedVideoButtonController = Add<RewardedVideoButton>("rewardedVideo", root.transform);
+		r.rewardedVideoButton = Btn("button", r.transform, m.RewardedVideoHandler);
+		r.rewardedVideoButtonImage = r.rewardedVideoButton.GetComponent<Image>();
+		r.rewardedVideoButtonCounter = Add<Text>("counter", r.transform);
+		r.loadingIndicator = Add<Image>("loading", r.transform).gameObject;
+		root.SetActive(true);
+		return m;
+	}
+
+	/// <summary>The box the menu opened last (message, shop or options), by its prefab's name.</summary>
+	public static BaseBoxPanel OpenBox(string prefab) => GameObject.Find(prefab + "(Clone)")?.GetComponent<BaseBoxPanel>();
+
+	public static readonly string[] Backgrounds = { "bg1", "bg2", "bg3" }, Frames = { "frame1", "frame2" };
+
+	/// <summary>The wardrobe scene: the controller, its toggles and images, and the orange whose parts are dressed.</summary>
+	public static GarderobController Wardrobe()
+	{
+		TextAsset order = FirstScene.AssetFile("garderobItemsOrder.xml");
+		GameObject holder = Host.NewPrefab("spritesHolderGarderob_SD");
+		holder.AddComponent<HDTextureAndSpritesHolder>().sprites = XDocument.Parse(order.text).Descendants("item")
+			.Select(i => new Sprite { name = (string)i.Attribute("name") }).ToArray();
+		Resources.Register("spritesHolderGarderob_SD", holder);
+
+		GameObject root = new GameObject("Garderob");
+		root.SetActive(false);
+		GarderobController g = root.AddComponent<GarderobController>();
+		g.darkPanelPrefab = DarkPanel();
+		g.itemsOrderTA = order;
+		g.hatToggle = Tgl("hat", root.transform, on => g.UseHatHandler());
+		g.glassesToggle = Tgl("glasses", root.transform, on => g.UseGlassesHandler());
+		g.itemToggle = Tgl("body", root.transform, on => g.UseItemHandler());
+		g.subjectToggle = Tgl("subject", root.transform, on => g.UseSubjectHandler());
+		g.useInLevelToggle = Tgl("useInLevels", root.transform, on => g.UseInLevelsHandler());
+		g.backgroundImg = Add<Image>("background", root.transform);
+		g.frameImg = Add<Image>("frame", root.transform);
+		g.backgroundSprites = Backgrounds.Select(n => new Sprite { name = n }).ToArray();
+		g.frameSprites = Frames.Select(n => new Sprite { name = n }).ToArray();
+		g.capHolder = Add<HDSpriteHolder>("capIcon", root.transform);
+		g.bodyHolder = Add<HDSpriteHolder>("bodyIcon", root.transform);
+		g.glassesHolder = Add<HDSpriteHolder>("glassesIcon", root.transform);
+		g.subjectHolder = Add<HDSpriteHolder>("subjectIcon", root.transform);
+		foreach (HDSpriteHolder h in new[] { g.capHolder, g.bodyHolder, g.glassesHolder, g.subjectHolder })
+			h.img = h.gameObject.AddComponent<Image>();
+
+		JKAnimation orange = g.orange = Add<JKAnimation>("orange", root.transform);
+		orange.groupsFinalAnimations = new[] {
+			new GroupsAnimations("regular", 55, new[] { new AnimationFinal("idle", 1, 0, new[] { new SysAnimation("first", 1) }) }),
+			new GroupsAnimations("regular_subject", 55, new[] { new AnimationFinal("idle", 1, 0, new[] { new SysAnimation("first_subject", 1) }) }) };
+		Transform clip = Add<AnimationMovieClipController>("orange", orange.transform).transform;
+		foreach (string part in new[] { "1000", "2000", "3000", "4000" })
+		{
+			SpriteRenderer sr = Add<SpriteRenderer>(part, clip);
+			sr.gameObject.AddComponent<HDSpriteHolder>().sr = sr;
+		}
+		root.SetActive(true);
+		return g;
+	}
+
+	/// <summary>The sprite the orange wears on a part (1000 cap, 2000 body, 3000 glasses, 4000 subject), null when hidden.</summary>
+	public static string Worn(GarderobController g, string part)
+	{
+		Transform p = g.orange.transform.GetChild(0).Cast<Transform>().First(t => t.name == part);
+		return p.gameObject.activeSelf ? p.GetComponent<SpriteRenderer>().sprite?.name : null;
+	}
+}

@@ -1,0 +1,238 @@
+// Lays out the room selector, level selector, ad scene and comix scenes as their scene data holds them,
+// with blank placeholder art, each when the game loads it.
+using System;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+
+public static class SelectorScenes
+{
+	public const int Rooms = 5;
+	public const int ComixFrames = 3;
+	public static LevelSelectorController LevelSelectorNow;
+	public static ComixController ComixNow;
+
+	/// <summary>A fresh engine and game that lays out these scenes when they load, until disposed.</summary>
+	public static IDisposable Fresh()
+	{
+		Play.Fresh();
+		Host.SceneLoaded += OnSceneLoaded;
+		return new Off();
+	}
+
+	sealed class Off : IDisposable
+	{
+		public void Dispose() => Host.SceneLoaded -= OnSceneLoaded;
+	}
+
+	/// <summary>The game started, then the room selector loaded as the main menu's Play loads it.</summary>
+	public static RoomSelectorController StartAtRooms(Action<JKPlayerPrefs> saves = null)
+	{
+		Play.Start();
+		saves?.Invoke(JKPlayerPrefs.Instance);
+		SceneManager.LoadScene(MainFile.Instance.roomSelectorScene);
+		Play.Until(() => RoomSelectorController.Instance != null && !RoomSelectorController.Instance.isFading);
+		return RoomSelectorController.Instance;
+	}
+
+	/// <summary>Presses a room button and waits for the level selector to have faded in.</summary>
+	public static LevelSelectorController OpenRoom(int room)
+	{
+		RoomButtonOf(room).RoomPressed();
+		Play.Until(() => SceneManager.GetActiveScene().name == MainFile.Instance.levelSelectorScene);
+		Play.Until(() => !LevelSelectorNow.isFading);
+		return LevelSelectorNow;
+	}
+
+	public static RoomButton RoomButtonOf(int room) => Array.Find(RoomSelectorController.Instance.buttons, b => b.name == room.ToString());
+
+	public static LevelButtonController LevelButton(LevelSelectorController c, int level)
+	{
+		foreach (Transform page in c.pages.transform)
+			foreach (Transform t in page)
+				if (t.name == level.ToString()) return t.GetComponent<LevelButtonController>();
+		return null;
+	}
+
+	static void OnSceneLoaded(string scene)
+	{
+		if (scene == MainFile.Instance.roomSelectorScene) RoomSelector();
+		else if (scene == MainFile.Instance.levelSelectorScene) LevelSelector();
+		else if (scene == "adScene") UI("InterstitialAdScene", null).AddComponent<InterstitialAdScene>();
+		else if (scene.StartsWith("comix_")) Comix();
+	}
+
+	static GameObject UI(string name, Transform parent, bool active = true)
+	{
+		GameObject go = new GameObject(name);
+		if (!active) go.SetActive(false);
+		if (parent != null) go.transform.SetParent(parent, false);
+		go.AddComponent<RectTransform>();
+		return go;
+	}
+
+	static T Add<T>(string name, Transform parent) where T : Component => UI(name, parent).AddComponent<T>();
+
+	static Image Art(string name, Transform parent)
+	{
+		Image image = Add<Image>(name, parent);
+		image.sprite = new Sprite { name = name };
+		return image;
+	}
+
+	static void Panel(BasePanel panel)
+	{
+		GameObject dark = Host.NewPrefab("darkPanel");
+		dark.AddComponent<RectTransform>();
+		DarkPanelController d = dark.AddComponent<DarkPanelController>();
+		d.image = Add<Image>("image", dark.transform);
+		d.image.color = Color.black;
+		d.loadingLabel = Add<Text>("loadingLabel", dark.transform);
+		d.panel = d.image.rectTransform;
+		d.canvas = dark.AddComponent<Canvas>();
+		panel.darkPanelPrefab = dark;
+		panel.middleMessageBoxPrefab = Box("middleMessageBox").gameObject;
+	}
+
+	static BaseBoxPanel Box(string name)
+	{
+		GameObject go = Host.NewPrefab(name);
+		go.AddComponent<RectTransform>();
+		BaseBoxPanel box = go.AddComponent<BaseBoxPanel>();
+		box.canvas = go.AddComponent<Canvas>();
+		box.panelBackImage = Add<Image>("back", go.transform);
+		box.panel = UI("panel", go.transform).GetComponent<RectTransform>();
+		box.titleText = Add<Text>("title", box.panel);
+		box.text = Add<Text>("text", box.panel);
+		box.YesButton = Add<Button>("yesButton", box.panel);
+		box.CloseButton = Add<Button>("closeButton", box.panel);
+		box.middleButtonPosition = UI("middleButtonPosition", box.panel).GetComponent<RectTransform>();
+		return box;
+	}
+
+	static GameObject Shop()
+	{
+		BaseBoxPanel box = Box("shop");
+		ShopController shop = box.gameObject.AddComponent<ShopController>();
+		shop.unlockAllWorldsRect = UI("unlockAllWorlds", box.panel).GetComponent<RectTransform>();
+		shop.restorePurchasesRect = UI("restorePurchases", box.panel).GetComponent<RectTransform>();
+		shop.androidUnlockButtonPosition = UI("androidUnlockPosition", box.panel).GetComponent<RectTransform>();
+		shop.currentHelmets = Add<Text>("currentHelmets", box.panel);
+		ShopButtonController[] b = new ShopButtonController[4];
+		for (int i = 0; i < 4; i++)
+		{
+			GameObject go = UI("shopButton" + i, i == 3 ? shop.unlockAllWorldsRect : box.panel);
+			b[i] = go.AddComponent<ShopButtonController>();
+			b[i].waiter = UI("waiter", go.transform);
+			b[i].price = Add<Text>("price", go.transform);
+			b[i].imageButton = go.AddComponent<Image>();
+			b[i].button = go.AddComponent<Button>();
+			b[i].soldOut = Add<Text>("soldOut", go.transform);
+		}
+		shop.smallPackButton = b[0]; shop.bigPackButton = b[1]; shop.unlimitedHelmetsButton = b[2]; shop.unlockAllWorldsButton = b[3];
+		return box.gameObject;
+	}
+
+	// The snapper beside its ScrollRect, its pages and the page points under it.
+	static ScrollSnapRect Snapper(GameObject root, out GameObject pages, out PagePointsCreator points)
+	{
+		GameObject scroll = UI("scroll", root.transform);
+		scroll.AddComponent<ScrollRect>();
+		ScrollSnapRect snapper = scroll.AddComponent<ScrollSnapRect>();
+		pages = UI("pages", scroll.transform);
+		points = Add<PagePointsCreator>("pagePoints", root.transform);
+		points.scrollSnapRef = snapper;
+		points.pointSample = UI("point", points.transform).GetComponent<RectTransform>();
+		points.pointSample.sizeDelta = new Vector2(20f, 20f);
+		points.pointWhite = UI("pointWhite", points.transform).GetComponent<RectTransform>();
+		return snapper;
+	}
+
+	static void RoomSelector()
+	{
+		GameObject root = UI("RoomSelector", null, false);
+		RoomSelectorController c = root.AddComponent<RoomSelectorController>();
+		Panel(c);
+		c.shopPrefab = Shop();
+		c.ethalonTransform = UI("ethalon", root.transform).GetComponent<RectTransform>();
+		c.snapper = Snapper(root, out c.pages, out c.pagePointsCreator);
+		c.buttons = new RoomButton[Rooms];
+		c.roomsForCOAndroid = new Sprite[Rooms];
+		for (int r = 1; r <= Rooms; r++)
+		{
+			GameObject page = UI(r.ToString(), c.pages.transform);
+			RoomButton b = c.buttons[r - 1] = page.AddComponent<RoomButton>();
+			b.button = Add<Button>("button", page.transform);
+			b.button.gameObject.AddComponent<Image>();
+			b.helmet = Art("helmet", page.transform);
+			b.completeSign = Art("completeSign", page.transform);
+			b.shadow = Art("shadow", page.transform);
+			b.orange = Art("orange", page.transform);
+			b.star = Art("star", page.transform);
+			b.zamok = Art("zamok", page.transform);
+			b.stars = Add<Text>("stars", page.transform);
+			b.roomClosed = Add<SpriteRenderer>("roomClosed", page.transform);
+			b.roomOpened = Add<SpriteRenderer>("roomOpened", page.transform);
+			c.roomsForCOAndroid[r - 1] = new Sprite { name = "room" + r };
+		}
+		UI("comingSoon", c.pages.transform);
+		c.totalScores = Add<Text>("totalScores", root.transform);
+		c.totalScores.text = "Score: ";
+		c.totalStars = Add<Text>("totalStars", root.transform);
+		root.SetActive(true);
+	}
+
+	// One page sample holding each room's level button template and the comix button with each room's picture.
+	static void LevelSelector()
+	{
+		GameObject root = UI("LevelSelector", null, false);
+		LevelSelectorController c = LevelSelectorNow = root.AddComponent<LevelSelectorController>();
+		Panel(c);
+		c.backgroundSR = Add<Image>("background", root.transform);
+		c.ethalonTransform = UI("ethalon", root.transform).GetComponent<RectTransform>();
+		c.snapper = Snapper(root, out c.pages, out c.pagePointsCreator);
+		c.pageSample = UI("1", c.pages.transform);
+		c.backgrounds = new string[Rooms];
+		c.backgroundSprites = new Sprite[Rooms];
+		c.buttonsPrefabs = new GameObject[Rooms];
+		for (int r = 1; r <= Rooms; r++)
+		{
+			c.backgrounds[r - 1] = "background" + r;
+			c.backgroundSprites[r - 1] = new Sprite { name = "background" + r };
+			GameObject go = UI("levelButton" + r, c.pageSample.transform, false);
+			LevelButtonController b = go.AddComponent<LevelButtonController>();
+			c.buttonsPrefabs[r - 1] = go;
+			b.levelSelectorControllerRef = c;
+			go.AddComponent<Image>();
+			b.button = go.AddComponent<Button>();
+			b.noHelmetUI = UI("noHelmet", go.transform);
+			b.helmet = Art("helmet", go.transform);
+			b.numLevel = Add<Text>("numLevel", go.transform);
+			b.scoreLevel = Add<Text>("scoreLevel", b.noHelmetUI.transform);
+			b.star1 = Art("star1", b.noHelmetUI.transform);
+			b.star2 = Art("star2", b.noHelmetUI.transform);
+			b.star3 = Art("star3", b.noHelmetUI.transform);
+			b.lockObj = Art("lock", go.transform);
+			b.completeSign = Art("completeSign", go.transform);
+		}
+		c.comixButton = UI("comixButton", c.pageSample.transform);
+		c.comixButton.AddComponent<Image>();
+		c.comixButton.AddComponent<Button>();
+		for (int r = 1; r <= Rooms; r++)
+			Art("comixPicture" + r, c.comixButton.transform).name = r.ToString();
+		root.SetActive(true);
+	}
+
+	static void Comix()
+	{
+		GameObject root = UI("Comix", null, false);
+		ComixController c = ComixNow = root.AddComponent<ComixController>();
+		Panel(c);
+		c.delayBeforeCloseButton = 1f;
+		c.comixData = new ComixFrameData[ComixFrames];
+		for (int i = 0; i < ComixFrames; i++)
+			c.comixData[i] = new ComixFrameData { delayBeforeShow = 0.5f, showingSpeed = 0.05f, frame = Art("frame" + (i + 1), root.transform) };
+		c.closeComixButton = Add<Button>("closeComixButton", root.transform).gameObject;
+		root.SetActive(true);
+	}
+}
