@@ -64,5 +64,6 @@ public static class FirstScene
 		for (int frame = 0; frame < 600 && SceneManager.GetActiveScene().name != MainFile.Instance.mainMenuScene; frame++)
 			Host.Step(1f / 60f);
 		Console.WriteLine("Active scene: " + SceneManager.GetActiveScene().name);
+		Console.WriteLine("Times the game started: " + JKPlayerPrefs.Instance.GetInt("TIMES_GAME_STARTED_KEY"));
 	}
 }

@@ -135,12 +135,7 @@ public static class LevelScene
 		level.smallDrops = small.ToArray(); level.bigDrops = big; level.dynamicBodies = bodies.ToArray();
 		level.polygonObjects = new GameObject[0]; level.orangeCount = 1; level.ambientLevelName = "ambient";
 		level.levelWithTutorial = levelName == MainFile.Instance.firstLevel;
-		level.darkPanelPrefab = Prefab("darkPanel", p =>
-		{
-			var d = p.AddComponent<DarkPanelController>(); d.canvas = p.AddComponent<Canvas>();
-			d.panel = Rect("panel", p.transform, 0, 0, 1280, 720); d.image = d.panel.gameObject.AddComponent<Image>();
-			d.image.color = Color.black; d.loadingLabel = Txt("loading", d.panel);
-		});
+		level.darkPanelPrefab = DarkPanel();
 		level.middleMessageBoxPrefab = Box("middleMessageBox"); level.smallMessageBoxPrefab = Box("smallMessageBox");
 		level.messageBoxAboutZeroHelmetsPrefab = Box("messageZeroHelmets");
 		level.help1Prefab = Box("help1", (p, b) => b.gameObjects = new[] { Rect("page1", p.transform, 0, 0, 10, 10).gameObject });
@@ -186,16 +181,26 @@ public static class LevelScene
 
 	public static GameObject Prefab(string name, Action<GameObject> fill) { var p = Host.NewPrefab(name); fill(p); return p; }
 
+	// a child with a RectTransform under a parent (none: a root), inactive if asked
+	public static GameObject UI(string name, Transform parent, bool active = true)
+	{
+		var go = new GameObject(name); go.SetActive(active);
+		if (parent != null) go.transform.SetParent(parent, false);
+		go.AddComponent<RectTransform>();
+		return go;
+	}
+
+	public static T Add<T>(string name, Transform parent) where T : Component => UI(name, parent).AddComponent<T>();
+
 	public static RectTransform Rect(string name, Transform parent, float x, float y, float w, float h)
 	{
-		var go = new GameObject(name); go.transform.SetParent(parent, false);
-		var rt = go.AddComponent<RectTransform>(); rt.anchoredPosition = new Vector2(x, y); rt.sizeDelta = new Vector2(w, h);
+		var rt = Add<RectTransform>(name, parent); rt.anchoredPosition = new Vector2(x, y); rt.sizeDelta = new Vector2(w, h);
 		return rt;
 	}
 
-	static Text Txt(string name, Transform parent) => Rect(name, parent, 0, 0, 100, 30).gameObject.AddComponent<Text>();
+	public static Text Txt(string name, Transform parent) => Rect(name, parent, 0, 0, 100, 30).gameObject.AddComponent<Text>();
 
-	static Button Btn(string name, Transform parent, UnityAction click)
+	public static Button Btn(string name, Transform parent, UnityAction click)
 	{
 		var go = Rect(name, parent, 0, 0, 80, 80).gameObject; go.AddComponent<Image>().sprite = new Sprite();
 		var b = go.AddComponent<Button>(); b.onClick.AddListener(click); return b;
@@ -228,7 +233,7 @@ public static class LevelScene
 	// a message box: canvas, sliding panel, texts, yes and close buttons wired to its handlers
 	public static GameObject Box(string name, Action<GameObject, BaseBoxPanel> fill = null) => Prefab(name, p =>
 	{
-		var b = p.AddComponent<BaseBoxPanel>(); b.canvas = p.AddComponent<Canvas>();
+		p.AddComponent<RectTransform>(); var b = p.AddComponent<BaseBoxPanel>(); b.canvas = p.AddComponent<Canvas>();
 		b.panel = Rect("panel", p.transform, 0, 610, 800, 500); b.panelBackImage = p.AddComponent<Image>();
 		b.titleText = Txt("title", b.panel); b.text = Txt("text", b.panel);
 		b.YesButton = Btn("yes", b.panel, b.YesHandler); b.CloseButton = Btn("close", b.panel, b.NoBoxHandler);
@@ -245,20 +250,32 @@ public static class LevelScene
 		pc.soundButton = Rect("sound", b.panel, 0, 0, 80, 80).gameObject.AddComponent<Toggle>();
 		Btn("help", b.panel, pc.HelpHandler); Btn("shop", b.panel, pc.ShopHandler); Btn("reset", b.panel, pc.ResetHandler); Btn("back", b.panel, pc.BackToLevelControllerHandler);
 		pc.helpbigPrefab = Box("helpBig");
-		pc.shopPrefab = Box("shop", (sp, sb) =>
+		pc.shopPrefab = Shop("shop");
+	});
+
+	// the shop box: helmet packs and unlock-all buttons wired to its handlers, restore button, android position
+	public static GameObject Shop(string name) => Box(name, (p, b) =>
+	{
+		var sc = p.AddComponent<ShopController>();
+		ShopButtonController SB(string n, UnityAction click)
 		{
-			var sc = sp.AddComponent<ShopController>();
-			sc.unlockAllWorldsRect = Rect("unlockAll", sb.panel, 0, 0, 10, 10); sc.restorePurchasesRect = Rect("restore", sb.panel, 0, 0, 10, 10);
-			sc.androidUnlockButtonPosition = Rect("androidUnlock", sb.panel, 0, -100, 10, 10); sc.currentHelmets = Txt("current", sb.panel);
-			ShopButtonController SB(string n)
-			{
-				var s = Rect(n, sb.panel, 0, 0, 80, 80).gameObject.AddComponent<ShopButtonController>();
-				s.waiter = Rect("waiter", s.transform, 0, 0, 10, 10).gameObject; s.price = Txt("price", s.transform);
-				s.button = s.gameObject.AddComponent<Button>(); s.imageButton = s.gameObject.AddComponent<Image>(); s.soldOut = Txt("soldOut", s.transform);
-				return s;
-			}
-			sc.smallPackButton = SB("small"); sc.bigPackButton = SB("big"); sc.unlimitedHelmetsButton = SB("unlimited"); sc.unlockAllWorldsButton = SB("unlockAllButton");
-		});
+			var s = Btn(n, b.panel, click).gameObject.AddComponent<ShopButtonController>();
+			s.button = s.GetComponent<Button>(); s.imageButton = s.GetComponent<Image>();
+			s.waiter = Rect("waiter", s.transform, 0, 0, 10, 10).gameObject; s.price = Txt("price", s.transform); s.soldOut = Txt("soldOut", s.transform);
+			return s;
+		}
+		sc.smallPackButton = SB("small", sc.SmallPackBuyHandler); sc.bigPackButton = SB("big", sc.BigPackBuyHandler);
+		sc.unlimitedHelmetsButton = SB("unlimited", sc.UnlimitedHelmetsBuyHandler); sc.unlockAllWorldsButton = SB("unlockAll", sc.UnlockAllWotrldsBuyHandler);
+		sc.unlockAllWorldsRect = (RectTransform)sc.unlockAllWorldsButton.transform;
+		sc.restorePurchasesRect = (RectTransform)Btn("restore", b.panel, sc.RestorePurchasesHandler).transform;
+		sc.androidUnlockButtonPosition = Rect("androidUnlock", b.panel, 0, -120, 10, 10); sc.currentHelmets = Txt("current", b.panel);
+	});
+
+	public static GameObject DarkPanel() => Prefab("darkPanel", p =>
+	{
+		var d = p.AddComponent<DarkPanelController>(); d.canvas = p.AddComponent<Canvas>();
+		d.panel = Rect("panel", p.transform, 0, 0, 1280, 720); d.image = d.panel.gameObject.AddComponent<Image>();
+		d.image.color = Color.black; d.loadingLabel = Txt("loading", d.panel);
 	});
 
 	static GameObject WinScreen() => Box("winScreen", (p, b) =>

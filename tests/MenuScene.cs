@@ -5,25 +5,10 @@ using System.Xml.Linq;
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.UI;
+using static LevelScene;
 
 public static class MenuScene
 {
-	static T Add<T>(string name, Transform parent) where T : Component
-	{
-		GameObject go = new GameObject(name);
-		if (parent != null) go.transform.SetParent(parent, false);
-		go.AddComponent<RectTransform>();
-		return go.GetComponent<T>() ?? go.AddComponent<T>();
-	}
-
-	static Button Btn(string name, Transform parent, UnityAction onClick)
-	{
-		Button b = Add<Button>(name, parent);
-		b.gameObject.AddComponent<Image>();
-		b.onClick.AddListener(onClick);
-		return b;
-	}
-
 	// The toggles' value-changed events call the box's handlers; bound to the box so its clone gets them.
 	static void Music(this OptionsBox box, bool on) => box.SwitchMusic();
 	static void Sound(this OptionsBox box, bool on) => box.SwitchSound();
@@ -36,73 +21,11 @@ public static class MenuScene
 		return t;
 	}
 
-	static GameObject DarkPanel()
-	{
-		GameObject root = Host.NewPrefab("darkPanel");
-		DarkPanelController d = root.AddComponent<DarkPanelController>();
-		d.canvas = root.AddComponent<Canvas>();
-		d.panel = Add<RectTransform>("panel", root.transform);
-		d.image = Add<Image>("image", d.panel);
-		d.loadingLabel = Add<Text>("loading", d.panel);
-		return root;
-	}
+	static Text TextPrefab(string name) => Prefab(name, p => p.AddComponent<RectTransform>()).AddComponent<Text>();
 
-	static BaseBoxPanel Box(string name)
+	static GameObject OptionsBox() => Box("optionsBox", (root, box) =>
 	{
-		GameObject root = Host.NewPrefab(name);
-		root.AddComponent<RectTransform>();
-		BaseBoxPanel box = root.AddComponent<BaseBoxPanel>();
-		box.canvas = root.AddComponent<Canvas>();
-		box.panel = Add<RectTransform>("panel", root.transform);
-		box.panelBackImage = Add<Image>("black", root.transform);
-		box.titleText = Add<Text>("title", box.panel);
-		box.text = Add<Text>("text", box.panel);
-		box.middleButtonPosition = Add<RectTransform>("middle", box.panel);
-		box.YesButton = Btn("yes", box.panel, box.YesHandler);
-		box.CloseButton = Btn("close", box.panel, box.NoBoxHandler);
-		return box;
-	}
-
-	static ShopButtonController ShopButton(string name, Transform parent, UnityAction onClick)
-	{
-		Button b = Btn(name, parent, onClick);
-		ShopButtonController s = b.gameObject.AddComponent<ShopButtonController>();
-		s.button = b;
-		s.imageButton = b.GetComponent<Image>();
-		s.waiter = Add<Image>("waiter", b.transform).gameObject;
-		s.price = Add<Text>("price", b.transform);
-		s.soldOut = Add<Text>("soldOut", b.transform);
-		return s;
-	}
-
-	static GameObject ShopBox()
-	{
-		BaseBoxPanel box = Box("shopBox");
-		ShopController shop = box.gameObject.AddComponent<ShopController>();
-		Transform p = box.panel;
-		shop.currentHelmets = Add<Text>("helmets", p);
-		shop.smallPackButton = ShopButton("smallPack", p, shop.SmallPackBuyHandler);
-		shop.bigPackButton = ShopButton("bigPack", p, shop.BigPackBuyHandler);
-		shop.unlimitedHelmetsButton = ShopButton("unlimited", p, shop.UnlimitedHelmetsBuyHandler);
-		shop.unlockAllWorldsButton = ShopButton("unlockAllWorlds", p, shop.UnlockAllWotrldsBuyHandler);
-		shop.unlockAllWorldsRect = shop.unlockAllWorldsButton.GetComponent<RectTransform>();
-		shop.restorePurchasesRect = Btn("restore", p, shop.RestorePurchasesHandler).GetComponent<RectTransform>();
-		shop.androidUnlockButtonPosition = Add<RectTransform>("androidUnlockPosition", p);
-		shop.androidUnlockButtonPosition.anchoredPosition = new Vector2(0f, -120f);
-		return box.gameObject;
-	}
-
-	static Text TextPrefab(string name)
-	{
-		GameObject root = Host.NewPrefab(name);
-		root.AddComponent<RectTransform>();
-		return root.AddComponent<Text>();
-	}
-
-	static GameObject OptionsBox()
-	{
-		BaseBoxPanel box = Box("optionsBox");
-		OptionsBox options = box.gameObject.AddComponent<OptionsBox>();
+		OptionsBox options = root.AddComponent<OptionsBox>();
 		options.baseBoxPanel = box;
 		options.musicToggle = Tgl("music", box.panel, options.Music);
 		options.soundToggle = Tgl("sound", box.panel, options.Sound);
@@ -111,18 +34,17 @@ public static class MenuScene
 		options.soundImage = Add<Image>("soundImage", box.panel);
 		Btn("credits", box.panel, options.OpenCreditsHandler);
 		Btn("privacy", box.panel, options.PrivatePrivacyHandler);
-
-		BaseBoxPanel creditsBox = Box("creditsBox");
-		CreditsController credits = creditsBox.gameObject.AddComponent<CreditsController>();
-		credits.titleBigPrefab = TextPrefab("titleBig");
-		credits.titlePrefab = TextPrefab("title");
-		credits.subTitlePrefab = TextPrefab("subTitle");
-		credits.textPrefab = TextPrefab("text");
-		credits.linkPrefab = TextPrefab("link");
-		credits.parentForText = Add<RectTransform>("texts", creditsBox.panel);
-		options.creditsPanelPrefab = creditsBox.gameObject;
-		return box.gameObject;
-	}
+		options.creditsPanelPrefab = Box("creditsBox", (c, creditsBox) =>
+		{
+			CreditsController credits = c.AddComponent<CreditsController>();
+			credits.titleBigPrefab = TextPrefab("titleBig");
+			credits.titlePrefab = TextPrefab("title");
+			credits.subTitlePrefab = TextPrefab("subTitle");
+			credits.textPrefab = TextPrefab("text");
+			credits.linkPrefab = TextPrefab("link");
+			credits.parentForText = Add<RectTransform>("texts", creditsBox.panel);
+		});
+	});
 
 	/// <summary>The main menu scene; call it once the game has loaded that scene.</summary>
 	public static MainMenuController Menu()
@@ -131,9 +53,9 @@ public static class MenuScene
 		root.SetActive(false);
 		MainMenuController m = root.AddComponent<MainMenuController>();
 		m.darkPanelPrefab = DarkPanel();
-		m.middleMessageBoxPrefab = Box("middleMessageBox").gameObject;
-		m.smallMessageBoxPrefab = Box("smallMessageBox").gameObject;
-		m.shopPrefab = ShopBox();
+		m.middleMessageBoxPrefab = Box("middleMessageBox");
+		m.smallMessageBoxPrefab = Box("smallMessageBox");
+		m.shopPrefab = Shop("shopBox");
 		m.optionsPrefab = OptionsBox();
 		m.subTitle = Add<Image>("subTitle", root.transform);
 		m.backgroundSR = Add<SpriteRenderer>("background", root.transform);

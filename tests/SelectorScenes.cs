@@ -4,6 +4,7 @@ using System;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
+using static LevelScene;
 
 public static class SelectorScenes
 {
@@ -62,17 +63,6 @@ public static class SelectorScenes
 		else if (scene.StartsWith("comix_")) Comix();
 	}
 
-	static GameObject UI(string name, Transform parent, bool active = true)
-	{
-		GameObject go = new GameObject(name);
-		if (!active) go.SetActive(false);
-		if (parent != null) go.transform.SetParent(parent, false);
-		go.AddComponent<RectTransform>();
-		return go;
-	}
-
-	static T Add<T>(string name, Transform parent) where T : Component => UI(name, parent).AddComponent<T>();
-
 	static Image Art(string name, Transform parent)
 	{
 		Image image = Add<Image>(name, parent);
@@ -82,55 +72,8 @@ public static class SelectorScenes
 
 	static void Panel(BasePanel panel)
 	{
-		GameObject dark = Host.NewPrefab("darkPanel");
-		dark.AddComponent<RectTransform>();
-		DarkPanelController d = dark.AddComponent<DarkPanelController>();
-		d.image = Add<Image>("image", dark.transform);
-		d.image.color = Color.black;
-		d.loadingLabel = Add<Text>("loadingLabel", dark.transform);
-		d.panel = d.image.rectTransform;
-		d.canvas = dark.AddComponent<Canvas>();
-		panel.darkPanelPrefab = dark;
-		panel.middleMessageBoxPrefab = Box("middleMessageBox").gameObject;
-	}
-
-	static BaseBoxPanel Box(string name)
-	{
-		GameObject go = Host.NewPrefab(name);
-		go.AddComponent<RectTransform>();
-		BaseBoxPanel box = go.AddComponent<BaseBoxPanel>();
-		box.canvas = go.AddComponent<Canvas>();
-		box.panelBackImage = Add<Image>("back", go.transform);
-		box.panel = UI("panel", go.transform).GetComponent<RectTransform>();
-		box.titleText = Add<Text>("title", box.panel);
-		box.text = Add<Text>("text", box.panel);
-		box.YesButton = Add<Button>("yesButton", box.panel);
-		box.CloseButton = Add<Button>("closeButton", box.panel);
-		box.middleButtonPosition = UI("middleButtonPosition", box.panel).GetComponent<RectTransform>();
-		return box;
-	}
-
-	static GameObject Shop()
-	{
-		BaseBoxPanel box = Box("shop");
-		ShopController shop = box.gameObject.AddComponent<ShopController>();
-		shop.unlockAllWorldsRect = UI("unlockAllWorlds", box.panel).GetComponent<RectTransform>();
-		shop.restorePurchasesRect = UI("restorePurchases", box.panel).GetComponent<RectTransform>();
-		shop.androidUnlockButtonPosition = UI("androidUnlockPosition", box.panel).GetComponent<RectTransform>();
-		shop.currentHelmets = Add<Text>("currentHelmets", box.panel);
-		ShopButtonController[] b = new ShopButtonController[4];
-		for (int i = 0; i < 4; i++)
-		{
-			GameObject go = UI("shopButton" + i, i == 3 ? shop.unlockAllWorldsRect : box.panel);
-			b[i] = go.AddComponent<ShopButtonController>();
-			b[i].waiter = UI("waiter", go.transform);
-			b[i].price = Add<Text>("price", go.transform);
-			b[i].imageButton = go.AddComponent<Image>();
-			b[i].button = go.AddComponent<Button>();
-			b[i].soldOut = Add<Text>("soldOut", go.transform);
-		}
-		shop.smallPackButton = b[0]; shop.bigPackButton = b[1]; shop.unlimitedHelmetsButton = b[2]; shop.unlockAllWorldsButton = b[3];
-		return box.gameObject;
+		panel.darkPanelPrefab = DarkPanel();
+		panel.middleMessageBoxPrefab = Box("middleMessageBox");
 	}
 
 	// The snapper beside its ScrollRect, its pages and the page points under it.
@@ -142,9 +85,9 @@ public static class SelectorScenes
 		pages = UI("pages", scroll.transform);
 		points = Add<PagePointsCreator>("pagePoints", root.transform);
 		points.scrollSnapRef = snapper;
-		points.pointSample = UI("point", points.transform).GetComponent<RectTransform>();
+		points.pointSample = Add<RectTransform>("point", points.transform);
 		points.pointSample.sizeDelta = new Vector2(20f, 20f);
-		points.pointWhite = UI("pointWhite", points.transform).GetComponent<RectTransform>();
+		points.pointWhite = Add<RectTransform>("pointWhite", points.transform);
 		return snapper;
 	}
 
@@ -153,8 +96,8 @@ public static class SelectorScenes
 		GameObject root = UI("RoomSelector", null, false);
 		RoomSelectorController c = root.AddComponent<RoomSelectorController>();
 		Panel(c);
-		c.shopPrefab = Shop();
-		c.ethalonTransform = UI("ethalon", root.transform).GetComponent<RectTransform>();
+		c.shopPrefab = Shop("shop");
+		c.ethalonTransform = Add<RectTransform>("ethalon", root.transform);
 		c.snapper = Snapper(root, out c.pages, out c.pagePointsCreator);
 		c.buttons = new RoomButton[Rooms];
 		c.roomsForCOAndroid = new Sprite[Rooms];
@@ -189,7 +132,7 @@ public static class SelectorScenes
 		LevelSelectorController c = LevelSelectorNow = root.AddComponent<LevelSelectorController>();
 		Panel(c);
 		c.backgroundSR = Add<Image>("background", root.transform);
-		c.ethalonTransform = UI("ethalon", root.transform).GetComponent<RectTransform>();
+		c.ethalonTransform = Add<RectTransform>("ethalon", root.transform);
 		c.snapper = Snapper(root, out c.pages, out c.pagePointsCreator);
 		c.pageSample = UI("1", c.pages.transform);
 		c.backgrounds = new string[Rooms];
