@@ -104,8 +104,10 @@ public class AdsController
 	}
 
 	// A paid rewarded ad in the menu ends in the helmet message (its box resumes the menu); otherwise actionAfter runs.
+	// The next ad of the closed one's type is asked for at once.
 	private void HandleAdClosed(object sender, EventArgs args)
 	{
+		LoadAd(sender == videoAd ? AdType.VIDEO : sender == interstitialAd ? AdType.INTERSTICIAL : AdType.REWARDED);
 		Action actionAfter = actionAfterAd;
 		bool paid = rewardPaid;
 		actionAfterAd = null;

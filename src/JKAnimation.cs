@@ -72,13 +72,14 @@ public class JKAnimation : MovieClipBase {
 	
 	
 	public void StartNonIdleAnimation (string pGroupName, string pName, System.Action pActionAfter = null, bool pShouldBackToFirstFrame = true, bool pIgnoreTimeScale = false) {
+		AnimationFinal animation = GetAnimationByGroupAndName (pGroupName, pName);
+		if (animation.name == null) {
+			return;
+		}
 		idleAnimating = false;
 		actionAfterAnimationOrStop = pActionAfter;
 		shouldBackTofirstFrame = pShouldBackToFirstFrame;
-		currentAnimation = GetAnimationByGroupAndName (pGroupName, pName);
-		if (currentAnimation.name == null) {
-			return;
-		}
+		currentAnimation = animation;
 		pointForSystemAnimations = 0;
 		PlayFinalAnimation(pIgnoreTimeScale);
 	}

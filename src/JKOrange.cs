@@ -696,7 +696,10 @@ public class JKOrange : JKAnimation
 		InvokeRepeating("ChooseAndPlayIdleAnimation",0f,1f);
 		StopFinalAnimation();
 		idleAnimating = true;
-		orangeState = OrangeState.IDLE;
+		if (orangeState != OrangeState.HELMET)
+		{
+			orangeState = OrangeState.IDLE;
+		}
 	}
 
 	protected override void OnDestroy()

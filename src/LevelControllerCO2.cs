@@ -806,7 +806,7 @@ public class LevelControllerCO2 : BasePanel
         LevelFromSave prevProgress = JKUtils.GetLevelFromPrefs(currentLevelName);
         LevelSaveState prevState = prevProgress.state;
 
-        int newScore = scorelevel;
+        int newScore = prevProgress.score;
         if (prevProgress.score < scorelevel)
         {
             hasHighScore = true;

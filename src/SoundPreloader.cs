@@ -6,10 +6,18 @@ public class SoundPreloader : MonoBehaviour
 
     public void LoadSounds()
     {
+        foreach (var clip in clips)
+        {
+            clip.LoadAudioData();
+        }
     }
 
     public void UnloadSounds()
     {
+        foreach (var clip in clips)
+        {
+            clip.UnloadAudioData();
+        }
     }
 
 

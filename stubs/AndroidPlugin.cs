@@ -23,8 +23,9 @@ public static class JKExtension
 				break;
 			case "GetSavesString":
 				string path = Path.Combine(Application.persistentDataPath, (string)args[2]);
-				if (File.Exists(path))
-					GameObject.Find((string)args[1]).SendMessage((string)args[0], File.ReadAllText(path));
+				string saves = File.Exists(path) ? File.ReadAllText(path) : "";
+				if (saves != "")
+					GameObject.Find((string)args[1]).SendMessage((string)args[0], saves);
 				else
 					GameObject.Find((string)args[1]).SendMessage((string)args[3], "");
 				break;

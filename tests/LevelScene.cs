@@ -42,7 +42,7 @@ public static class LevelScene
 		Host.SceneLoaded += OnScene;
 		if (hookedFor != Application.persistentDataPath) BeforeAwake = null;
 		hookedFor = Application.persistentDataPath;
-		Resources.Register("sounds/CO2/_soundsPreloader_0", Prefab("_soundsPreloader_0", p => p.AddComponent<SoundPreloader>().clips = new AudioClip[0]));
+		Resources.Register("sounds/CO2/_soundsPreloader_0", Prefab("_soundsPreloader_0", p => p.AddComponent<SoundPreloader>().clips = new[] { new AudioClip() }));
 		foreach (string s in new[] { "spritesHolderCommonLevels_SD", "spritesHolderCommonLevels_HD" })
 			Resources.Register(s, Prefab(s, p => p.AddComponent<HDTextureAndSpritesHolder>().sprites = new[] { new Sprite { name = "blank" } }));
 	}

@@ -152,6 +152,10 @@ public class LevelTests
 		Assert.Equal(RigidbodyType2D.Static, LevelScene.Orange.GetComponent<Rigidbody2D>().bodyType);
 		Assert.Equal("2", level.levelUIController.helmetsText.text);
 		Play.Until(() => level.levelUIController.panelForDrops == null, 3);
+		Play.Until(() => level.cloud.kakaArray.Count > 0, 4);
+		JKOrange orange = LevelScene.Orange;
+		orange.SendMessage("OnCollisionEnter2D", new Collision2D { collider = level.cloud.kakaArray[0].colliderKaka, relativeVelocity = new Vector2(0, -5) });
+		Assert.Equal((OrangeState.HELMET, false), (orange.orangeState, level.orangeIsDead));
 
 		Play.Until(() => level.levelWinning, 8);
 		LevelScene.Tap(Top);
@@ -189,6 +193,8 @@ public class LevelTests
 	public void PauseBoxOpensByButtonOrBackKeyAndItsButtonsWork()
 	{
 		LevelControllerCO2 level = Start("level_1-4");
+		AudioClip preloaded = Resources.Load<GameObject>("sounds/CO2/_soundsPreloader_0").GetComponent<SoundPreloader>().clips[0];
+		Assert.Equal(AudioDataLoadState.Loaded, preloaded.loadState);
 		LevelScene.Click(level.levelUIController.pauseButton);
 		Play.Frames(2);
 		Assert.Equal(GameState.LEVEL_PAUSE, GameManager.gameState);
@@ -216,6 +222,7 @@ public class LevelTests
 		Assert.Equal(GameState.LEVEL_PAUSE, GameManager.gameState);
 		level.pauseBoxController.GetComponent<PauseController>().BackToLevelControllerHandler();
 		Play.Until(() => SceneManager.GetActiveScene().name == "levelSelector", 3);
+		Assert.Equal(AudioDataLoadState.Unloaded, preloaded.loadState);
 		Assert.Empty(Host.Exceptions);
 	}
 
@@ -265,11 +272,15 @@ public class LevelTests
 
 		LevelScene.Click(win.resetButton);
 		level = UntilReloaded(level, "level_1-20");
-		Assert.EndsWith("#" + (int)LevelSaveState.STAR_2, Prefs.GetString("level_1-20"));
+		string record = Prefs.GetString("level_1-20");
+		Assert.EndsWith("#" + (int)LevelSaveState.STAR_2, record);
 		LevelScene.UntilDrops();
+		Play.Seconds(3); // a slower replay scores less
 		DropBoth(level);
 		Play.Until(() => level.levelWinning, 8);
 		LevelScene.Tap(Top);
+		Assert.True(level.scorelevel < JKUtils.GetLevelFromPrefs("level_1-20").score);
+		Assert.Equal(record, Prefs.GetString("level_1-20"));
 		LevelScene.Click(level.winScreenController.GetComponent<WinScreenController>().comixButton);
 		Play.Until(() => SceneManager.GetActiveScene().name == "comix_2", 3);
 		Assert.True(ComixController.openCurrentLevelAfterClose);

@@ -172,6 +172,9 @@ public class MenuTests : IDisposable
 		Play.Frames(20);
 		Assert.Equal((GameState.MAIN_MENU, 1f), (GameManager.gameState, Time.timeScale));
 		Assert.True(button.rewardedVideoButtonCounter.enabled);
+		Prefs.SetString("LAST_TIME_REWARDED_VIDEO_KEY", DateTime.Now.AddHours(-6).ToBinary().ToString());
+		Play.Seconds(1.1f); // six hours on, the next ad is there
+		Assert.True(button.rewardedVideoButton.enabled && !button.loadingIndicator.activeSelf);
 		Assert.Empty(Host.Exceptions);
 	}
 

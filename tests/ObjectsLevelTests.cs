@@ -215,7 +215,7 @@ public class ObjectsLevelTests
 		Assert.Equal(puffs - 1, level.pylControllers.Count);
 
 		float start = birdie.transform.position.x;
-		Play.Until(() => birdie.transform.position.x != start, 60f);
+		Play.Until(() => birdie.transform.position.x != start, 300f); // a one in four chance every nine seconds
 		Play.Seconds(1f);
 		float flown = birdie.transform.position.x;
 		Assert.Equal(-System.Math.Sign(start), System.Math.Sign(flown - start)); // across the sky

@@ -90,6 +90,11 @@ public class ObjectsSoundAnimTests
 		Assert.True(parts.GetChild(0).GetComponent<SpriteRenderer>().enabled);
 		Assert.False(parts.GetChild(2).GetComponent<SpriteRenderer>().enabled); // not in the frames
 		Assert.Equal(1, parts.GetChild(1).GetComponent<SpriteRenderer>().sortingOrder);
+
+		actor.StartNonIdleAnimation("regular", "noSuchAnimation"); // unknown: the idle chain goes on
+		xs.Clear();
+		for (int i = 0; i < 90; i++) { Play.Frames(1); xs.Add(X(actor)); }
+		Assert.Contains(xs, x => x != xs[0]);
 		Assert.Empty(Host.Exceptions);
 	}
 

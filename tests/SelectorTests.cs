@@ -203,7 +203,6 @@ public class SelectorTests
 		Play.Frames(2);
 		Assert.True(AdsController.Instance.IsPossibleToShowAd(Ads.VIDEO));
 		LevelSelectorController levels = SelectorScenes.OpenRoom(2);
-		Assert.False(AdsController.Instance.IsPossibleToShowAd(Ads.VIDEO));
 		Assert.False(JKPlayerPrefs.Instance.GetBool(Constants.SHOULD_SHOW_VIDEO_IN_LEVELSELECTOR_KEY));
 		Assert.Equal(1f, Time.timeScale);
 		Assert.Equal(GameState.LEVEL_SELECTOR, GameManager.gameState);
@@ -233,7 +232,7 @@ public class SelectorTests
 		SelectorScenes.LevelButton(levels, 4).ButtonPressed();
 		string log = Logged(() => Play.Until(() => Scene == "level_1-4"));
 		Assert.Contains("Start level sfter ads", log);
-		Assert.False(AdsController.Instance.IsPossibleToShowAd(Ads.INTERSTICIAL));
+		Assert.True(AdsController.Instance.IsPossibleToShowAd(Ads.INTERSTICIAL)); // the next one was asked for when it closed
 		Assert.Empty(Host.Exceptions);
 	}
 

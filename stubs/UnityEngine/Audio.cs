@@ -6,8 +6,12 @@ namespace UnityEngine
     public class AudioClip : Object
     {
         public float length;
-        public bool LoadAudioData() => true;
+        public AudioDataLoadState loadState { get; private set; }
+        public bool LoadAudioData() { loadState = AudioDataLoadState.Loaded; return true; }
+        public bool UnloadAudioData() { loadState = AudioDataLoadState.Unloaded; return true; }
     }
+
+    public enum AudioDataLoadState { Unloaded, Loading, Loaded, Failed }
 
     public class AudioSource : Behaviour
     {

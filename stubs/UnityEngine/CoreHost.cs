@@ -22,8 +22,11 @@ namespace UnityEngine
 			Time.Advance(dt);
 			Input.NextFrame();
 			MonoBehaviour.RunStarts();
-			MonoBehaviour.Broadcast("FixedUpdate");
-			MonoBehaviour.RunCoroutines(1);
+			if (Time.timeScale > 0f)
+			{
+				MonoBehaviour.Broadcast("FixedUpdate");
+				MonoBehaviour.RunCoroutines(1);
+			}
 			MonoBehaviour.Broadcast("Update");
 			MonoBehaviour.RunCoroutines(0);
 			MonoBehaviour.RunInvokes();
