@@ -42,7 +42,7 @@ public class BaseBoxPanel : MonoBehaviour {
 				text.text = string.Empty;
 			}
 		}
-		if(pLiTitle.text != null && pLiTitle.text.Length > 0)
+		if(titleText != null && pLiTitle.text != null && pLiTitle.text.Length > 0)
 		{
 			titleText.text = pLiTitle.text;
 		}
@@ -147,6 +147,7 @@ public class BaseBoxPanel : MonoBehaviour {
 
 	public void CloseBox()
 	{
+		canBackButton = false;
 		StartCoroutine("ClosingPanel");
 	}
 

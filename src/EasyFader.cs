@@ -388,14 +388,15 @@ public class EasyFader : MonoBehaviour
 
         if (ignoreTimeDelta) {
             var realtime = Time.realtimeSinceStartup;
-            instance.TimeDelta = Mathf.Clamp01(realtime - instance.RealTime);
+            instance.TimeDelta = 0f;
             instance.RealTime = realtime;
         }
         if (texture != null) {
             instance.uitexture = texture;
         }
         else {
-        	instance.uitexture = CreateTexture();
+        	if (instance.texture == null) instance.texture = CreateTexture();
+        	instance.uitexture = instance.texture;
         }
         instance.Started = true;
         if(startOver){
@@ -426,6 +427,7 @@ public class EasyFader : MonoBehaviour
                     if (FunctionObj != null) 
                     {
                         FunctionObj(instance.objCallback);
+                        FunctionObj = null;
                     }
         	}
         }

@@ -182,8 +182,8 @@ public class JKLaser : JKAnimation {
                 break;
             }
 
-            // если луч бьет строго навстречу нормали - то кончаем с рассчетами лучей, рисуем только до этой точки
-            if (Vector2.Angle(oldDirection, laserHitData.normal) == 180) {
+            // если луч бьет строго навстречу нормали или лучи кончились - то кончаем с рассчетами лучей, рисуем только до этой точки
+            if (Vector2.Angle(oldDirection, laserHitData.normal) == 180 || pointOfHits.Count == beams.Count - 1) {
                 pointOfHits.Add(laserHitData.point);
                 needSparkSound = true;
                 break;
@@ -216,7 +216,7 @@ public class JKLaser : JKAnimation {
     
     protected override void OnDestroy() {
         base.OnDestroy();
-        whoSounding = null;
-        if (addedNotifyForSound) NotificationCenter.getI.removeCallback("STOP_LOOPED_SOUND_NOTIFY", StopLoopedSound);
+        if (addedNotifyForSound) whoSounding = null;
+        NotificationCenter.getI.removeCallback("STOP_LOOPED_SOUND_NOTIFY", StopLoopedSound);
     }
 }

@@ -194,7 +194,7 @@ public class JKOrange : JKAnimation
 	
 	public void CheckDeadYAndLaser()
 	{
-		if (orangeState == OrangeState.DEAD || dyingFromLaser  || orangeState == OrangeState.DROPORANGE || orangeState == OrangeState.HELMET || LevelControllerCO2.Instance.levelWinning || 
+		if (orangeState == OrangeState.DEAD || dyingFromLaser  || orangeState == OrangeState.HELMET || LevelControllerCO2.Instance.levelWinning || 
 			LevelControllerCO2.Instance.levelWon || LevelControllerCO2.Instance.orangeIsDead ||LevelControllerCO2.Instance.levelLost)
 			return;
 		
@@ -546,7 +546,7 @@ public class JKOrange : JKAnimation
 	
 	void StopScareBombAnimationHandler ()
 	{
-		if (orangeState == OrangeState.SCARE_BOMB)
+		if (orangeState != OrangeState.SCARE_BOMB)
 		{
 			return;
 		}

@@ -22,7 +22,7 @@ public class JKUtils : MonoBehaviour
     {
 	    int arrLength = arr.Count;
 	    for (int i = arrLength - 1; i > 0; i--) {
-		    int random = UnityEngine.Random.Range(0, i);
+		    int random = UnityEngine.Random.Range(0, i + 1);
 		    object tmp = arr[i];
 		    arr[i] = arr[random];
 		    arr[random] = tmp;

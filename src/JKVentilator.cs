@@ -183,9 +183,9 @@ private void FixedUpdate()
 protected override void OnDestroy()
 {
 	base.OnDestroy();
-	JKVentilator.whoSounding = null;
 	if (this.addedNotifyForSound)
 	{
+		JKVentilator.whoSounding = null;
 		NotificationCenter.getI.removeCallback("STOP_LOOPED_SOUND_NOTIFY", new NotificationCenter.callback(this.StopLoopedSound));
 	}
 }

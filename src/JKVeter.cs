@@ -38,7 +38,7 @@ public class JKVeter : MonoBehaviour
         float rate = 1.0f/time;
         while (i < 1.0f)
         {
-            if (i > time * 0.7f && !disappearing)
+            if (i > 0.7f && !disappearing)
             {
                 disappearing = true;
                 StartCoroutine(DisappearVeter());

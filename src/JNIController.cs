@@ -45,7 +45,7 @@ public class JNIController
 
     public static void SetShceduledNotify(string pTitle, string pText, int pSeconds, int id)
     {
-        AndroidJavaClass pluginClass = new AndroidJavaClass("com.TalbeVel.CoverOrange.gp.jkextension.JKExtension");
+        using AndroidJavaClass pluginClass = new AndroidJavaClass("com.TalbeVel.CoverOrange.gp.jkextension.JKExtension");
         if (pluginClass != null)
         {
             pluginClass.CallStatic("SetNotification", pTitle, pText, (long)pSeconds, id);
@@ -55,7 +55,7 @@ public class JNIController
 
     public static void CancelAllLocalNotify()
     {
-        AndroidJavaClass pluginClass = new AndroidJavaClass("com.TalbeVel.CoverOrange.gp.jkextension.JKExtension");
+        using AndroidJavaClass pluginClass = new AndroidJavaClass("com.TalbeVel.CoverOrange.gp.jkextension.JKExtension");
         if (pluginClass != null)
         {
             pluginClass.CallStatic("ClearNotifys");
@@ -68,9 +68,9 @@ public class JNIController
 
     public static void ShowMessageAboutDataInCloud(string pTitle, string pText, string okText, string noText, string pMethodOk, string pMethodNo)
     {
-        AndroidJavaClass unityPlayer = new AndroidJavaClass("com.unity3d.player.UnityPlayer");
-        AndroidJavaObject currentActivity = unityPlayer.GetStatic<AndroidJavaObject>("currentActivity");
-        AndroidJavaClass pluginClass = new AndroidJavaClass("com.TalbeVel.CoverOrange.gp.jkextension.JKExtension");
+        using AndroidJavaClass unityPlayer = new AndroidJavaClass("com.unity3d.player.UnityPlayer");
+        using AndroidJavaObject currentActivity = unityPlayer.GetStatic<AndroidJavaObject>("currentActivity");
+        using AndroidJavaClass pluginClass = new AndroidJavaClass("com.TalbeVel.CoverOrange.gp.jkextension.JKExtension");
         if (pluginClass != null)
         {
             pluginClass.CallStatic("ShowNotifyAboutCloud", pTitle, pText, okText, noText, pMethodOk, pMethodNo , "GameManager");
@@ -93,9 +93,9 @@ public class JNIController
 
     public static void GetSavesStringAndroid(string methodReciever,string classReciever, string nameFIle, string methodNoSaves)
     {
-        AndroidJavaClass unityPlayer = new AndroidJavaClass("com.unity3d.player.UnityPlayer");
-        AndroidJavaObject currentActivity = unityPlayer.GetStatic<AndroidJavaObject>("currentActivity");
-        AndroidJavaClass pluginClass = new AndroidJavaClass("com.TalbeVel.CoverOrange.gp.jkextension.JKExtension");
+        using AndroidJavaClass unityPlayer = new AndroidJavaClass("com.unity3d.player.UnityPlayer");
+        using AndroidJavaObject currentActivity = unityPlayer.GetStatic<AndroidJavaObject>("currentActivity");
+        using AndroidJavaClass pluginClass = new AndroidJavaClass("com.TalbeVel.CoverOrange.gp.jkextension.JKExtension");
         if (pluginClass != null)
         {
             pluginClass.CallStatic("GetSavesString", methodReciever, classReciever, nameFIle , methodNoSaves);

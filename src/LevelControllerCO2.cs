@@ -159,10 +159,10 @@ public class LevelControllerCO2 : BasePanel
             }
 
             // levels
+            worldNumFive = numRoom > 5 ? numRoom - 5 : numRoom;
             if (GameManager.highDevice && MainFile.Instance.part == 2)
             {
-                numRoom = numRoom > 5 ? numRoom - 5 : numRoom;
-                worldNumFive = numRoom;
+                numRoom = worldNumFive;
                 
                 if (!AnimationsStorage.IsSpritesPrefabAlreadyLoaded("spritesHolderW" + numRoom + "_HD"))
                 {

@@ -153,7 +153,7 @@ public class LevelUIController : MonoBehaviour {
 
 		if (MainFile.Instance.part == 2) {
 			if (fast) {
-				gamePanelRect.anchoredPosition = new Vector2(gamePanelRect.position.x, yForOutGamePanel);
+				gamePanelRect.anchoredPosition = new Vector2(gamePanelRect.anchoredPosition.x, yForOutGamePanel);
 			}
 			else {
 				StopAllCoroutines();

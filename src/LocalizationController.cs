@@ -67,7 +67,7 @@ public class LocalizationController {
 
 		XmlNodeList subnodeList = xml.GetElementsByTagName("loc");
 		foreach (XmlNode node in subnodeList) {
-			localizationDict.Add(node.Attributes["name"].Value, new LocalizationItem(JKUtils.ProcessString(node.Attributes["text"].Value), node.Attributes["lineSpace"] != null? (float)System.Convert.ToDouble(node.Attributes["lineSpace"].Value) : 0f,  node.Attributes["arial"] != null ));
+			localizationDict.Add(node.Attributes["name"].Value, new LocalizationItem(JKUtils.ProcessString(node.Attributes["text"].Value), node.Attributes["lineSpace"] != null? (float)System.Convert.ToDouble(node.Attributes["lineSpace"].Value, System.Globalization.CultureInfo.InvariantCulture) : 0f,  node.Attributes["arial"] != null ));
 		}
 	}
 

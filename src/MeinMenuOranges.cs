@@ -83,8 +83,8 @@ public class MeinMenuOranges : MonoBehaviour
 		while (true)
 		{
 
-			Vector2 pos = transform.position;
-			pos += directionVector;
+			Vector3 pos = transform.position;
+			pos += (Vector3)directionVector;
 			transform.position = pos;
 			// Only the limit that matches the current direction is tested, so an UP orange stops
 			// once its y passes upLimit's y.

@@ -23,6 +23,7 @@ public class MovieClipBase : BaseActor {
 	{
 		if (this._isBaseInited)
 			return;
+		this._isBaseInited = true;
 		
 		this.InitMainChildAndBaseNotify();
 		

@@ -28,8 +28,8 @@ public class SavesManager
 	/// </summary>
 	private static Dictionary<string, IOSData> iosSavesDataLevelArray = new Dictionary<string, IOSData> ();
 	/// <summary>
-	/// Level records for the old iOS cloud dump, used only by ConvertOldIOSCloudDataToNew and kept
-	/// between its calls in the same way.
+	/// Level records for the old iOS cloud dump, used only by ConvertOldIOSCloudDataToNew, which
+	/// clears them at each call.
 	/// </summary>
 	private static Dictionary<string, IOSData> iosCloudDataLevelArray = new Dictionary<string, IOSData> ();
 
@@ -170,6 +170,7 @@ public class SavesManager
 		pTxt = pTxt.Trim ();
 		string[] delimiters = { "@&@" };
 		string[] pairs = pTxt.Split (delimiters, StringSplitOptions.None);
+		iosCloudDataLevelArray.Clear ();
 
 		// Nothing is written to prefs; every converted value goes into this dictionary, which is
 		// serialised and returned at the end.

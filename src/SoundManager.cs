@@ -188,9 +188,9 @@ public class SoundManager : MonoBehaviour
 
 	public void SetMusicActivity() {
 		float volume = 0f;
-		musicHolder.musicFader.audioSource.Stop();
 		if ( !JKPlayerPrefs.Instance.GetBool("MUSIC_OPTION_KEY") ) {
 			volume = -80f;
+			musicHolder.musicFader.audioSource.Stop();
 		}else {
 			if (!musicHolder.musicFader.audioSource.isPlaying) {
 				musicHolder.musicFader.audioSource.Play();

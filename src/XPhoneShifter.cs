@@ -27,7 +27,7 @@ public class XPhoneShifter : MonoBehaviour {
         rectForXShift.anchoredPosition = pos;
 
 
-        Vector2 scaler = rectForXShift.localScale;
+        Vector3 scaler = rectForXShift.localScale;
         scaler *= scale;
         rectForXShift.localScale = scaler;
     }

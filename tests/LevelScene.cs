@@ -42,7 +42,8 @@ public static class LevelScene
 		Host.SceneLoaded += OnScene;
 		if (hookedFor != Application.persistentDataPath) BeforeAwake = null;
 		hookedFor = Application.persistentDataPath;
-		Resources.Register("sounds/CO2/_soundsPreloader_0", Prefab("_soundsPreloader_0", p => p.AddComponent<SoundPreloader>().clips = new[] { new AudioClip() }));
+		for (int w = 0; w <= 5; w++) // the common sounds, then each world's
+			Resources.Register("sounds/CO2/_soundsPreloader_" + w, Prefab("_soundsPreloader_" + w, p => p.AddComponent<SoundPreloader>().clips = new[] { new AudioClip() }));
 		foreach (string s in new[] { "spritesHolderCommonLevels_SD", "spritesHolderCommonLevels_HD" })
 			Resources.Register(s, Prefab(s, p => p.AddComponent<HDTextureAndSpritesHolder>().sprites = new[] { new Sprite { name = "blank" } }));
 	}
@@ -71,7 +72,7 @@ public static class LevelScene
 		lu.pointForSmallDrop = Rect("pointForSmallDrop", ui.transform, 0, 230, 10, 10);
 		lu.leftSafeZone = Rect("leftSafeZone", ui.transform, -540, 300, 300, 120);
 		lu.rightSafeZone = Rect("rightSafeZone", ui.transform, 540, 300, 300, 120);
-		lu.gamePanelRect = Rect("gamePanel", ui.transform, 0, 300, 1280, 120);
+		lu.gamePanelRect = Rect("gamePanel", ui.transform, 20, 300, 1280, 120);
 		lu.scorePanel = Rect("scorePanel", lu.gamePanelRect, 200, 0, 200, 60);
 		lu.cloudPosition = Rect("cloudPosition", ui.transform, -576, 200, 10, 10);
 		lu.birdiePosition = Rect("birdiePosition", ui.transform, 576, 200, 10, 10);
@@ -206,10 +207,10 @@ public static class LevelScene
 		var b = go.AddComponent<Button>(); b.onClick.AddListener(click); return b;
 	}
 
-	static GroupsAnimations G(string name, short delay, params string[] names) =>
+	public static GroupsAnimations G(string name, short delay, params string[] names) =>
 		new GroupsAnimations(name, delay, names.Select(n => new AnimationFinal(n, 1, 0, new[] { new SysAnimation(n, 1) })).ToArray());
 
-	static T Actor<T>(string name, Vector3 pos, string[] parts, params GroupsAnimations[] groups) where T : JKAnimation
+	public static T Actor<T>(string name, Vector3 pos, string[] parts, params GroupsAnimations[] groups) where T : JKAnimation
 	{
 		var go = Root(name); go.transform.position = pos;
 		var main = new GameObject(name); main.transform.SetParent(go.transform, false);

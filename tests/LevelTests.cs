@@ -40,13 +40,20 @@ public class LevelTests
 	{
 		LevelControllerCO2 level = Start("level_1-4", false);
 		Play.Frames(2);
+		Assert.Equal(20f, level.levelUIController.gamePanelRect.anchoredPosition.x); // shifted out upwards only
 		Assert.True(level.smallDrops[0].rectTransform.anchoredPosition.y > 0);
 		Assert.Equal(LevelState.PAUSE_BEFORE_START, level.levelState);
 		LevelScene.UntilDrops();
 		Assert.Equal(0f, level.smallDrops[0].rectTransform.anchoredPosition.y);
 
 		BaseActor first = level.bigDrops[1], second = level.bigDrops[0];
+		JKOrange orangeDrop = LevelScene.Actor<JKOrangeBigDrop>("orangeDrop", new Vector3(6, 0, 0), new[] { "1000", "2000", "3000", "4000" }, LevelScene.G("regular", 55, "blink"));
+		orangeDrop.gameObject.AddComponent<CircleCollider2D>().radius = 0.5f;
+		orangeDrop.gameObject.AddComponent<Rigidbody2D>();
+		ObjectsKit.Body<BoxCollider2D>("beam", "laserBeam", new Vector2(6, 0), "laserBeam");
+		orangeDrop.gameObject.SetActive(true);
 		Play.Seconds(1.5f);
+		Assert.True(orangeDrop.getsLaserBeam); // an orange drop in a laser beam may not be dropped
 		Assert.Equal(BigDropState.DROP_READY_AND_WAITING, level.bigDropState);
 		Assert.Equal(level.levelUIController.pointForSmallDrop.position.y, first.transform.position.y, 2);
 		SpriteRenderer line = level.lineLimitController.GetComponent<SpriteRenderer>();
@@ -214,7 +221,12 @@ public class LevelTests
 		LevelScene.Click(pause.shopBoxController.CloseButton); Play.Frames(12);
 		Assert.Equal(GameState.LEVEL_PAUSE, GameManager.gameState);
 
-		Input.PressKey(KeyCode.Escape); Play.Frames(12);
+		Input.PressKey(KeyCode.Escape); Play.Frames(2);
+		RectTransform panel = level.pauseBoxController.panel;
+		float y = panel.anchoredPosition.y;
+		Input.PressKey(KeyCode.Escape); Play.Frames(2); // a second press while the box slides away
+		Assert.Equal(y + 2 * 73.7f, panel.anchoredPosition.y, 2); // no second closing
+		Play.Frames(12);
 		Assert.Equal(GameState.LEVEL, GameManager.gameState);
 		Assert.Equal(1f, Time.timeScale);
 		Assert.Null(level.pauseBoxController);

@@ -42,6 +42,8 @@ public class ObjectsLevelTests
 		Assert.True(bomb.isFitiled);
 		Assert.Equal("fitil", bomb.currentAnimation.name);
 		Assert.Contains(SoundManager.Instance.soundHolder.audioSourceFaders, f => f.audioSource.clip?.name == "bombsFitil");
+		Assert.Equal(OrangeState.SCARE_BOMB, LevelScene.Orange.orangeState); // in reach: frightened until its fear animation ends
+		Play.Until(() => LevelScene.Orange.orangeState == OrangeState.IDLE, 0.4f);
 
 		Play.Until(() => bomb.isBlowed, 1f);
 		Assert.Equal("boom", bomb.currentAnimation.name);
@@ -71,22 +73,7 @@ public class ObjectsLevelTests
 		JKLaser laser = null;
 		Level(l =>
 		{
-			Sequences("laser", "static:2", "first:1");
-			laser = Actor<JKLaser>("laser", new[] { "static" });
-			laser.start = new Vector2(-6, 0); laser.end = new Vector2(1, 0);
-			laser.beamPrefab = Prefab("beam", p =>
-			{
-				p.layer = LayerMask.NameToLayer("laserBeam"); p.tag = "laserBeam";
-				JKBeam beam = p.AddComponent<JKBeam>();
-				beam.sr = p.AddComponent<SpriteRenderer>(); beam.beam1SpriteName = "beam1"; beam.beam2SpriteName = "beam2";
-				p.AddComponent<BoxCollider2D>();
-			});
-			laser.laserSparklePrefab = Prefab("sparkle", p =>
-			{
-				Child(Child(p, "sparkle"), "1").AddComponent<HDSpriteHolder>();
-				p.transform.GetChild(0).gameObject.AddComponent<AnimationMovieClipController>();
-				p.AddComponent<JKLaserSpark>().groupsFinalAnimations = new[] { new GroupsAnimations("unic", 0, new[] { Final("static", 1, "static") }) };
-			});
+			laser = Laser(new Vector2(-6, 0), new Vector2(1, 0));
 			JKGlass glass = Actor<JKGlass>("glass", new string[0]); // a mirror turned by 45 degrees above the orange
 			glass.tag = "glass"; glass.gameObject.layer = LayerMask.NameToLayer("static");
 			glass.transform.position = new Vector3(3, 0.3f, 0); glass.transform.eulerAngles = new Vector3(0, 0, 45);
@@ -117,7 +104,38 @@ public class ObjectsLevelTests
 		Assert.Equal(RigidbodyType2D.Kinematic, kaka.kakaRigidBody.bodyType);
 		Play.Frames(3);
 		Assert.True(kaka == null);
+
+		// between two mirrors the beam bounces on until its twenty beams are used
+		foreach (float y in new[] { 1.5f, 3.5f })
+		{
+			BoxCollider2D mirror = Body<BoxCollider2D>("mirror", "static", new Vector2(-6, y), "glass");
+			mirror.size = new Vector2(4, 0.2f); mirror.GetComponent<Rigidbody2D>().bodyType = RigidbodyType2D.Static;
+		}
+		Laser(new Vector2(-7.5f, 2.5f), new Vector2(0.05f, 1)).gameObject.SetActive(true);
+		Play.Frames(2);
+		Assert.Equal(beams.Length + 20, GameObject.FindGameObjectsWithTag("laserBeam").Length);
 		Assert.Empty(Host.Exceptions);
+	}
+
+	static JKLaser Laser(Vector2 start, Vector2 direction)
+	{
+		Sequences("laser", "static:2", "first:1");
+		JKLaser laser = Actor<JKLaser>("laser", new[] { "static" });
+		laser.start = start; laser.end = direction;
+		laser.beamPrefab = Prefab("beam", p =>
+		{
+			p.layer = LayerMask.NameToLayer("laserBeam"); p.tag = "laserBeam";
+			JKBeam beam = p.AddComponent<JKBeam>();
+			beam.sr = p.AddComponent<SpriteRenderer>(); beam.beam1SpriteName = "beam1"; beam.beam2SpriteName = "beam2";
+			p.AddComponent<BoxCollider2D>();
+		});
+		laser.laserSparklePrefab = Prefab("sparkle", p =>
+		{
+			Child(Child(p, "sparkle"), "1").AddComponent<HDSpriteHolder>();
+			p.transform.GetChild(0).gameObject.AddComponent<AnimationMovieClipController>();
+			p.AddComponent<JKLaserSpark>().groupsFinalAnimations = new[] { new GroupsAnimations("unic", 0, new[] { Final("static", 1, "static") }) };
+		});
+		return laser;
 	}
 
 	static float Mixer(string name) { SoundManager.Instance.mainMixer.GetFloat(name, out float v); return v; }
@@ -172,6 +190,12 @@ public class ObjectsLevelTests
 		Assert.False(vent.GetAnimationOfMovieClip().isPaused);
 		Assert.NotEqual(v, box.velocity.x);
 		Assert.Contains(SoundManager.Instance.soundHolder.audioSourceFaders, f => f.audioSource.clip?.name == "windMakersCycle" && f.audioSource.isPlaying);
+
+		// at ten frames a second every puff still fades out and goes back to the pool
+		Play.Frames(120, 0.1f);
+		vent.gameObject.SetActive(false);
+		Play.Frames(30, 0.1f);
+		Assert.Equal(60, vent.soplyasArray.Count);
 		Assert.Empty(Host.Exceptions);
 	}
 

@@ -91,6 +91,17 @@ public class ObjectsSoundAnimTests
 		Assert.False(parts.GetChild(2).GetComponent<SpriteRenderer>().enabled); // not in the frames
 		Assert.Equal(1, parts.GetChild(1).GetComponent<SpriteRenderer>().sortingOrder);
 
+		// each idler shuffles its own round, in which the rarer animation may also come last
+		var idlers = Enumerable.Range(0, 30).Select(i => Idler(Final("blink", 2, "blink"), Final("look", 1, "look"))).ToList();
+		var rounds = idlers.Select(a => new List<float>()).ToList();
+		for (int i = 0; i < 90; i++)
+		{
+			Play.Frames(1);
+			for (int k = 0; k < idlers.Count; k++)
+				if (rounds[k].Count == 0 || rounds[k][^1] != X(idlers[k])) rounds[k].Add(X(idlers[k]));
+		}
+		Assert.Contains(rounds, r => r.Where(x => x == 10 || x == 20).ElementAtOrDefault(2) == 20);
+
 		actor.StartNonIdleAnimation("regular", "noSuchAnimation"); // unknown: the idle chain goes on
 		xs.Clear();
 		for (int i = 0; i < 90; i++) { Play.Frames(1); xs.Add(X(actor)); }

@@ -96,4 +96,18 @@ public class ObjectsTests
 		Assert.True(box != null);
 		Assert.Empty(Host.Exceptions);
 	}
+
+	[Fact]
+	public void ScreenFaderCallsTheCallbackOfItsOwnFadeOnce()
+	{
+		Play.Fresh();
+		int calls = 0;
+		EasyFader.FadeOut(Color.black, 0.1f, (EasyFader.CallbackObj)(o => calls++));
+		Play.Seconds(0.5f);
+		Assert.Equal(1, calls);
+		EasyFader.FadeIn(Color.black, 0.1f); // a later fade with no callback
+		Play.Seconds(0.5f);
+		Assert.Equal(1, calls);
+		Assert.Empty(Host.Exceptions);
+	}
 }

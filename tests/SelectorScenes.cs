@@ -73,7 +73,7 @@ public static class SelectorScenes
 	static void Panel(BasePanel panel)
 	{
 		panel.darkPanelPrefab = DarkPanel();
-		panel.middleMessageBoxPrefab = Box("middleMessageBox");
+		panel.middleMessageBoxPrefab = Box("middleMessageBox", (p, b) => b.titleText = null); // a box with no title label
 	}
 
 	// The snapper beside its ScrollRect, its pages and the page points under it.

@@ -1,3 +1,4 @@
+using System.Globalization;
 using System.IO;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -22,14 +23,20 @@ public class StartTests
 		Assert.True(JKPlayerPrefs.Instance.GetBool(Constants.WAS_SYNCED_ONCE_KEY));
 		Assert.Empty(Host.Exceptions);
 
-		// A later run on a large screen: a high device, the saves kept and the start counted.
+		// A later run on a large screen whose culture writes decimals with a comma: a high device, the
+		// texts' line spacing read as the file writes it, the saves kept and the start counted.
 		JKPlayerPrefs.Instance.SetString(MainFile.Instance.firstLevel, "700#5");
 		JKPlayerPrefs.Instance.Save();
 		Play.Fresh();
 		Host.Reset(data);
 		Screen.width = 2048;
 		Screen.height = 1536;
+		CultureInfo culture = CultureInfo.CurrentCulture;
+		CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+		Resources.Register("localization/English", new TextAsset("<texts><loc name=\"_loc_title\" text=\"Title\" lineSpace=\"1.5\"/></texts>"));
 		Play.Start();
+		CultureInfo.CurrentCulture = culture;
+		Assert.Equal(1.5f, LocalizationController.Instance.GetLocalizedString("_loc_title").lineSpacing);
 		Assert.True(GameManager.highDevice);
 		Assert.Equal(2, JKPlayerPrefs.Instance.GetInt("TIMES_GAME_STARTED_KEY"));
 		Assert.True(JKPlayerPrefs.Instance.GetBool("GAME_WAS_STARTED_SECOND_TIME_KEY"));

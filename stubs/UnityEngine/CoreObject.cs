@@ -74,11 +74,12 @@ namespace UnityEngine
 
 		static readonly HashSet<string> noCopy = new HashSet<string> { "_parent", "children", "components", "building", "keep", "asset", "destroyed", "dying", "<gameObject>k__BackingField", "<transform>k__BackingField" };
 
+		// As Unity serialises them: a script's public fields; the engine's own state in full.
 		static void CopyFields(object from, object to, Dictionary<object, object> map)
 		{
 			for (var t = from.GetType(); t != null && t != typeof(object); t = t.BaseType)
 				foreach (var f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-					if (!f.IsDefined(typeof(NonSerializedAttribute)) && !noCopy.Contains(f.Name))
+					if (!f.IsDefined(typeof(NonSerializedAttribute)) && !noCopy.Contains(f.Name) && (f.IsPublic || t.Assembly == typeof(Object).Assembly))
 						f.SetValue(to, CloneValue(f.GetValue(from), map));
 		}
 
