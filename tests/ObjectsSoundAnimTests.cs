@@ -77,20 +77,6 @@ public class ObjectsSoundAnimTests
 		Play.Fresh();
 		Play.Start();
 		Sequences("idler", "blink:3", "look:2", "first:1");
-		JKGlass actor = Idler(Final("blink", 2, "blink"), Final("look", 1, "look"));
-		var xs = new List<float>();
-		for (int i = 0; i < 90; i++) { Play.Frames(1); if (xs.Count == 0 || xs[^1] != X(actor)) xs.Add(X(actor)); }
-
-		var starts = xs.Select((x, i) => (x, i)).Where(p => p.x == 10 || p.x == 20).Take(3).ToList();
-		Assert.Equal(2, starts.Count(p => p.x == 10)); // one shuffled round: blink twice, look once
-		Assert.Equal(1, starts.Count(p => p.x == 20));
-		foreach (var s in starts)
-			Assert.Equal(s.x == 10 ? new[] { 10f, 11f, 12f } : new[] { 20f, 21f }, xs.Skip(s.i).Take(s.x == 10 ? 3 : 2));
-		Transform parts = actor.transform.GetChild(0);
-		Assert.True(parts.GetChild(0).GetComponent<SpriteRenderer>().enabled);
-		Assert.False(parts.GetChild(2).GetComponent<SpriteRenderer>().enabled); // not in the frames
-		Assert.Equal(1, parts.GetChild(1).GetComponent<SpriteRenderer>().sortingOrder);
-
 		// each idler shuffles its own round, in which the rarer animation may also come last
 		var idlers = Enumerable.Range(0, 30).Select(i => Idler(Final("blink", 2, "blink"), Final("look", 1, "look"))).ToList();
 		var rounds = idlers.Select(a => new List<float>()).ToList();
@@ -101,6 +87,18 @@ public class ObjectsSoundAnimTests
 				if (rounds[k].Count == 0 || rounds[k][^1] != X(idlers[k])) rounds[k].Add(X(idlers[k]));
 		}
 		Assert.Contains(rounds, r => r.Where(x => x == 10 || x == 20).ElementAtOrDefault(2) == 20);
+		JKGlass actor = idlers[0];
+		List<float> xs = rounds[0];
+
+		var starts = xs.Select((x, i) => (x, i)).Where(p => p.x == 10 || p.x == 20).Take(3).ToList();
+		Assert.Equal(2, starts.Count(p => p.x == 10)); // one shuffled round: blink twice, look once
+		Assert.Equal(1, starts.Count(p => p.x == 20));
+		foreach (var s in starts)
+			Assert.Equal(s.x == 10 ? new[] { 10f, 11f, 12f } : new[] { 20f, 21f }, xs.Skip(s.i).Take(s.x == 10 ? 3 : 2));
+		Transform parts = actor.transform.GetChild(0);
+		Assert.True(parts.GetChild(0).GetComponent<SpriteRenderer>().enabled);
+		Assert.False(parts.GetChild(2).GetComponent<SpriteRenderer>().enabled); // not in the frames
+		Assert.Equal(1, parts.GetChild(1).GetComponent<SpriteRenderer>().sortingOrder);
 
 		actor.StartNonIdleAnimation("regular", "noSuchAnimation"); // unknown: the idle chain goes on
 		xs.Clear();
