@@ -1,4 +1,4 @@
-// Jobs 20, 21, 22 and 24: playing a level, winning and losing, helmets, pause box, tutorials, the animal's star, rating.
+// Playing a level, winning and losing, helmets, pause box, tutorials, the animal's star, rating.
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;

@@ -1,4 +1,4 @@
-// Jobs 8 to 15: the main menu and what it opens (options, credits, shop, remove ads, rewarded
+// The main menu and what it opens (options, credits, shop, remove ads, rewarded
 // video, wardrobe, game services, links), each run from the menu as the player reaches it.
 using System;
 using System.Collections.Generic;
@@ -257,7 +257,7 @@ public class MenuTests : IDisposable
 		Assert.Single(Social.Progress, p => p.Key == RPMGP.achievement_test_achievement_1);
 		Assert.Empty(Host.Exceptions);
 	}
-	// Rules and branches the jobs rest on.
+	// Rules and branches the menu rests on.
 
 	[Fact]
 	public void ResetProgressRecreatesTheInitialSaves_BackKeyAsksToQuit()

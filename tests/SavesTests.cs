@@ -1,4 +1,4 @@
-// Jobs 1-7 (issue 10): old saves, progress strings, helmets, cloud sync, notifications.
+// Old saves, progress strings, helmets, cloud sync, notifications.
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;

@@ -1,4 +1,4 @@
-// Jobs 16 to 19: the room selector, the level selector, the interstitial ad scene and the comix.
+// The room selector, the level selector, the interstitial ad scene and the comix.
 using System;
 using System.IO;
 using UnityEngine;
