@@ -524,10 +524,10 @@ public class LevelControllerCO2 : BasePanel
             {
                 if (dynamicBodies[i].transform.position.y < -5.03f)
                 {
-                    BaseActor ba = dynamicBodies[i].GetComponent<BaseActor>();
-                    if (ba != null)
+                    BaseActor actor = dynamicBodies[i].GetComponent<BaseActor>();
+                    if (actor != null)
                     {
-                        ba.LowerDeadlyY();
+                        actor.LowerDeadlyY();
                     }
                     else
                     {
@@ -556,26 +556,26 @@ public class LevelControllerCO2 : BasePanel
             bigDropState = BigDropState.NEXT_SMALL_DROP_JUMPING;
 
             // select a small drop
-            JKSmallDrop sd = smallDrops[nextDropPoint];
+            JKSmallDrop smallDrop = smallDrops[nextDropPoint];
 
             // select coresponded big drop
-            foreach (BaseActor o in bigDrops)
+            foreach (BaseActor bigDrop in bigDrops)
             {
-                if (o != null &&
-                    o.numDrop == sd.num)
+                if (bigDrop != null &&
+                    bigDrop.numDrop == smallDrop.num)
                 {
-                    currentBigDropController = o;
+                    currentBigDropController = bigDrop;
                     bigDropAdditionalProps = currentBigDropController.GetComponent<BigDropAdditionalProps>();
                     break;
                 }
             }
             // big drop is ready to jump (and comes off story line)
             oldBigDropSize = currentBigDropController.transform.localScale;
-            currentBigDropController.transform.localScale = sd.rectTransform.localScale * 0.002f;
-            currentBigDropController.transform.position = sd.transform.position;
+            currentBigDropController.transform.localScale = smallDrop.rectTransform.localScale * 0.002f;
+            currentBigDropController.transform.position = smallDrop.transform.position;
 
             //small drop go wait for the destruction
-            Destroy(sd.gameObject);
+            Destroy(smallDrop.gameObject);
 
             // big drop jumps to the top center
             iTween.MoveTo(currentBigDropController.gameObject,
@@ -779,26 +779,26 @@ public class LevelControllerCO2 : BasePanel
         }
 
 
-        int setLevel = 1;
+        int starsCount = 1;
 
         if (starCollected)
         {
-            setLevel += 1;
+            starsCount += 1;
             JKPlayerPrefs.Instance.IncreaseValue("TOTAL_ANIMAL_STARS_KEY", 1);
         }
 
         if (timeStarCollected)
         {
-            setLevel += 1;
+            starsCount += 1;
             JKPlayerPrefs.Instance.IncreaseValue("TOTAL_TIME_STARS_KEY", 1);
         }
 
         LevelSaveState newState = LevelSaveState.STAR_1;
-        if (setLevel == 2)
+        if (starsCount == 2)
         {
             newState = LevelSaveState.STAR_2;
         }
-        else if (setLevel == 3)
+        else if (starsCount == 3)
         {
             newState = LevelSaveState.STAR_3;
         }
@@ -932,8 +932,8 @@ public class LevelControllerCO2 : BasePanel
                 null,
                 true,
                 true);
-            WinScreenController win = winScreenController.GetComponent<WinScreenController>();
-            win.Init(nextComixExists, shiftToNextPageOfRoomSelector, nextLevelExists, shiftToVeryLastPageOfRoomSelector);
+            WinScreenController winScreen = winScreenController.GetComponent<WinScreenController>();
+            winScreen.Init(nextComixExists, shiftToNextPageOfRoomSelector, nextLevelExists, shiftToVeryLastPageOfRoomSelector);
             winScreenController.noBackButton = true;
 
             GameManager.gameState = GameState.LEVEL_WINSCREEN;
@@ -1052,9 +1052,9 @@ public class LevelControllerCO2 : BasePanel
             RaycastHit2D rightCol = Physics2D.Raycast(posRight, Vector2.down, 6.5789475f, rayCastGuidersLayer);
             if (leftCol.collider != null)
             {
-                Vector2 sc = newRuleScale;
-                sc.x = newRuleScale.x * Vector2.Distance(leftCol.point, posLeft) / 6.5789475f;
-                ruler1.transform.localScale = sc;
+                Vector2 rulerScale = newRuleScale;
+                rulerScale.x = newRuleScale.x * Vector2.Distance(leftCol.point, posLeft) / 6.5789475f;
+                ruler1.transform.localScale = rulerScale;
                 ruler1.transform.position = Vector2.Lerp(posLeft, leftCol.point, 0.5f);
             }
             else
@@ -1065,9 +1065,9 @@ public class LevelControllerCO2 : BasePanel
 
             if (rightCol.collider != null)
             {
-                Vector2 sc = newRuleScale;
-                sc.x = newRuleScale.x * Vector2.Distance(rightCol.point, posRight) / 6.5789475f;
-                ruler2.transform.localScale = sc;
+                Vector2 rulerScale = newRuleScale;
+                rulerScale.x = newRuleScale.x * Vector2.Distance(rightCol.point, posRight) / 6.5789475f;
+                ruler2.transform.localScale = rulerScale;
                 ruler2.transform.position = Vector2.Lerp(posRight, rightCol.point, 0.5f);
             }
             else
@@ -1168,15 +1168,15 @@ public class LevelControllerCO2 : BasePanel
                 dragDelta = Vector2.zero;
             }
 
-            Vector2 pos = Camera.main.WorldToScreenPoint(currentBigDropController.transform.position);
+            Vector2 dropScreenPosition = Camera.main.WorldToScreenPoint(currentBigDropController.transform.position);
 
-            Vector3 curP = TuneCurrentDropPositionWithLineLimitAndScreen(pos + dragDelta);
+            Vector3 newDropPosition = TuneCurrentDropPositionWithLineLimitAndScreen(dropScreenPosition + dragDelta);
 
             if (dragDelta.magnitude == 0)
             {
                 if (!firstMoveDone)
                 {
-                    curP = Vector3.Lerp(currentBigDropController.transform.position, TuneCurrentDropPositionWithLineLimitAndScreen(Input.mousePosition), positionBetweenMouseAndCurrentDrop);
+                    newDropPosition = Vector3.Lerp(currentBigDropController.transform.position, TuneCurrentDropPositionWithLineLimitAndScreen(Input.mousePosition), positionBetweenMouseAndCurrentDrop);
                 }
             }
             else
@@ -1186,11 +1186,11 @@ public class LevelControllerCO2 : BasePanel
                     firstMoveDone = true;
                     currentBigDropController.transform.position = TuneCurrentDropPositionWithLineLimitAndScreen(Input.mousePosition);
                 }
-                pos = Camera.main.WorldToScreenPoint(currentBigDropController.transform.position);
-                curP = TuneCurrentDropPositionWithLineLimitAndScreen(pos + dragDelta);
+                dropScreenPosition = Camera.main.WorldToScreenPoint(currentBigDropController.transform.position);
+                newDropPosition = TuneCurrentDropPositionWithLineLimitAndScreen(dropScreenPosition + dragDelta);
             }
            
-            currentBigDropController.transform.position = curP;
+            currentBigDropController.transform.position = newDropPosition;
 
             blinkerController.MakeDropLook(dropTriggerController.canBeDropped);
 
