@@ -11,7 +11,7 @@ public class JKSmallDrop : MonoBehaviour
 	{
 		this.oldPosition = this.rectTransform.anchoredPosition;
 		Vector2 anchoredPosition = this.rectTransform.anchoredPosition;
-		anchoredPosition.y = LevelControllerCO2.Instance.levelUIController.dropupPosition.anchoredPosition.y + (float)((LevelControllerCO2.Instance.smallDrops.Length - this.num - 1) * 15);
+		anchoredPosition.y = LevelControllerCO2.Instance.levelUIController.dropupPosition.anchoredPosition.y + (LevelControllerCO2.Instance.smallDrops.Length - this.num - 1) * 15;
 		this.rectTransform.anchoredPosition = anchoredPosition;
 		base.Invoke("StartShiftDown", 0.3f);
 	}

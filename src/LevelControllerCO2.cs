@@ -142,7 +142,7 @@ public class LevelControllerCO2 : BasePanel
 
         if (Constants.DEBUG)
         {
-            GameObject go = (GameObject)Instantiate(fpsCounterPrefab);
+            Instantiate(fpsCounterPrefab);
         }
 
         rayCastGuidersLayer = 1 << LayerMask.NameToLayer("dynamic") | 1 << LayerMask.NameToLayer("static") | 1 << LayerMask.NameToLayer("bombStatic");
@@ -228,7 +228,7 @@ public class LevelControllerCO2 : BasePanel
             for (int i = 0; i < 23; ++i)
             {
                 PylController pylcontroller;
-                pylcontroller = ((GameObject)Instantiate(pylPrefab)).GetComponent<PylController>();
+                pylcontroller = Instantiate(pylPrefab).GetComponent<PylController>();
                 pylcontroller.InitPyl();
                 pylControllers.Add(pylcontroller);
             }
@@ -240,7 +240,7 @@ public class LevelControllerCO2 : BasePanel
     void BackgroundXFix()
     {
         if ((float)Screen.width / 
-            (float)Screen.height > 2f &&
+            Screen.height > 2f &&
             MainFile.Instance.part == 1)
         {
             Vector2 newScale = backgroundObj.transform.localScale;
@@ -1283,7 +1283,6 @@ public class LevelControllerCO2 : BasePanel
     public void ShowMessageAboutWherePlayerCangetMoreHelmets()
     {
         PauseAll();
-        string about_help = LocalizationController.Instance.GetLocalizedString("_loc_wantHelmets").text;
 
         messageBoxAboutZeroHelmetsController = Instantiate(messageBoxAboutZeroHelmetsPrefab).GetComponent<BaseBoxPanel>();
         messageBoxAboutZeroHelmetsController.InitBox(LocalizationController.Instance.GetLocalizedString("_loc_wantHelmets"), default(LocalizationItem), CloseMessageAboutMoreHelmets, null, null, true, true, true);
@@ -1478,7 +1477,7 @@ public class LevelControllerCO2 : BasePanel
     void RatingPopUp()
     {
         Destroy(messageBoxController.gameObject);
-        BaseBoxPanel ratingPopupController = (Instantiate(GameManager.Instance.ratingPopupPrefab) as GameObject).GetComponent<BaseBoxPanel>();
+        BaseBoxPanel ratingPopupController = Instantiate(GameManager.Instance.ratingPopupPrefab).GetComponent<BaseBoxPanel>();
         ratingPanelController = ratingPopupController.GetComponent<RatingPanelController>();
         ratingPopupController.InitBox(default(LocalizationItem), default(LocalizationItem), ThanksForRating, _NextlevelActual, null, true, true, false, null, MainFile.Instance.part == 2);
         GameManager.gameState = GameState.LEVEL_RATEME_BOX;
@@ -1488,7 +1487,7 @@ public class LevelControllerCO2 : BasePanel
     {
         returnInGameToShowThanksForRating = false;
         Destroy(ratingPanelController.gameObject);
-        messageBoxController = (Instantiate(smallMessageBoxPrefab) as GameObject).GetComponent<BaseBoxPanel>();
+        messageBoxController = Instantiate(smallMessageBoxPrefab).GetComponent<BaseBoxPanel>();
         messageBoxController.InitBox(LocalizationController.Instance.GetLocalizedString("_loc_thanksForRating"),
             default(LocalizationItem),
             _NextlevelActual,
