@@ -164,11 +164,11 @@ public class LevelControllerCO2 : BasePanel
             {
                 numRoom = worldNumFive;
                 
-                if (!AnimationsStorage.IsSpritesPrefabAlreadyLoaded("spritesHolderW" + numRoom + "_HD"))
+                if (!AnimationsStorage.IsSpritesPrefabAlreadyLoaded(Constants.WORLDS_PREFABS_PREFIX + numRoom + "_HD"))
                 {
                     // for all other worlds, load full sprites
-                    AnimationsStorage.ClearPrefabsWithPrefixes(new string[] { "spritesHolderW" });
-                    AnimationsStorage.LoadSprites("spritesHolderW" + numRoom + "_HD", false);
+                    AnimationsStorage.ClearPrefabsWithPrefixes(new string[] { Constants.WORLDS_PREFABS_PREFIX });
+                    AnimationsStorage.LoadSprites(Constants.WORLDS_PREFABS_PREFIX + numRoom + "_HD", false);
                 }
             }
 
@@ -177,8 +177,8 @@ public class LevelControllerCO2 : BasePanel
 
         // Sprites loading... end
         // Player Prefs
-        JKPlayerPrefs.Instance.SetString("Cov_Oran_CURRENT_LEVEL_KEY", currentLevel);
-        JKPlayerPrefs.Instance.SetBool("IS_CURRENT_LEVEL_WAS_SET_KEY", true);
+        JKPlayerPrefs.Instance.SetString(Constants.CURRENT_LEVEL_KEY, currentLevel);
+        JKPlayerPrefs.Instance.SetBool(Constants.IS_CURRENT_LEVEL_WAS_SET_KEY, true);
         JKPlayerPrefs.Instance.Save();
         // end
 
@@ -202,7 +202,7 @@ public class LevelControllerCO2 : BasePanel
 
         InvokeRepeating("CheckBodyForDeadY", 1f, 1f);
         InvokeRepeating("CheckAndPlayNewAmbientSound", 7f, 4.6f);
-        if (MainFile.Instance.part == 2 && JKPlayerPrefs.Instance.GetBool("USE_GARDEROB_ORANGE_IN_LEVELS_KEY") && customizedOrange != null)
+        if (MainFile.Instance.part == 2 && JKPlayerPrefs.Instance.GetBool(Constants.USE_GARDEROB_ORANGE_IN_LEVELS_KEY) && customizedOrange != null)
         {
             PrepareCustomizedOrange();
         }
@@ -360,10 +360,10 @@ public class LevelControllerCO2 : BasePanel
             GameManager.gameState = GameState.LEVEL_TUTORIAL_1;
 
         }
-        else if (!JKPlayerPrefs.Instance.HasKey("TUTOR_ABOUT_HELMETS_WAS_SHOWED_KEY5") && 
+        else if (!JKPlayerPrefs.Instance.HasKey(Constants.TUTOR_ABOUT_HELMETS_WAS_SHOWED_KEY) && 
             levelWasLostTimes > 2)
         {
-            JKPlayerPrefs.Instance.SetBool("TUTOR_ABOUT_HELMETS_WAS_SHOWED_KEY5", true);
+            JKPlayerPrefs.Instance.SetBool(Constants.TUTOR_ABOUT_HELMETS_WAS_SHOWED_KEY, true);
             ShowHelmetsTutorial();
         }
         else
@@ -489,7 +489,7 @@ public class LevelControllerCO2 : BasePanel
     void CloseCoinTutorial()
     {
         ResumeAll();
-        JKPlayerPrefs.Instance.SetBool("WAS_SHOWED_TUTOR_ABOUT_STAR_KEY", true);
+        JKPlayerPrefs.Instance.SetBool(Constants.WAS_SHOWED_TUTOR_ABOUT_STAR_KEY, true);
         Invoke("_ShowCoin", 0.6f);
         GameManager.gameState = GameState.LEVEL;
     }
@@ -501,7 +501,7 @@ public class LevelControllerCO2 : BasePanel
             return;
         }
 
-        if (levelWithTutorial && ((wasLevelReset && !JKPlayerPrefs.Instance.GetBool("WAS_SHOWED_TUTOR_ABOUT_STAR_KEY")) || !wasLevelReset))
+        if (levelWithTutorial && ((wasLevelReset && !JKPlayerPrefs.Instance.GetBool(Constants.WAS_SHOWED_TUTOR_ABOUT_STAR_KEY)) || !wasLevelReset))
         {
             ShowHelpAboutCoin();
         }
@@ -652,7 +652,7 @@ public class LevelControllerCO2 : BasePanel
         if (levelWasLostTimes > 2 &&
             JKPlayerPrefs.Instance.GetInt("SYSTEM_ERASE_FUNCTION") == 0 &&
             !JKPlayerPrefs.Instance.GetBool("SYSTEM_ERASE_FUNCTION_VERSION_2") &&
-            JKPlayerPrefs.Instance.HasKey("TUTOR_ABOUT_HELMETS_WAS_SHOWED_KEY5"))
+            JKPlayerPrefs.Instance.HasKey(Constants.TUTOR_ABOUT_HELMETS_WAS_SHOWED_KEY))
         {
             // restore level was lost times for each level separately
             if (JKUtils.GetLevelFromPrefs(SceneManager.GetActiveScene().name).state == LevelSaveState.OPENED)
@@ -675,7 +675,7 @@ public class LevelControllerCO2 : BasePanel
         actionAfterFadeOut = _ActualLose;
         FadeOut(true);
         StopAllAmbientSounds();
-        NotificationCenter.getI.postNotification("STOP_LOOPED_SOUND_NOTIFY", this);
+        NotificationCenter.getI.postNotification(Constants.STOP_LOOPED_SOUND_NOTIFY, this);
         SoundManager.Instance.StopSound(ambientAudioClipData);
     }
 
@@ -688,7 +688,7 @@ public class LevelControllerCO2 : BasePanel
         Time.timeScale = 1f;
         InterstitialAdScene.levelToLoadAfterAd = SceneManager.GetActiveScene().name;
         InterstitialAdScene.adToShow = AdsController.AdType.INTERSTICIAL;
-        SceneManager.LoadScene("adScene");
+        SceneManager.LoadScene(Constants.AD_SCENE_NAME);
     }
 
     public bool IsAllObjectsSleeping()
@@ -732,7 +732,7 @@ public class LevelControllerCO2 : BasePanel
         // Automatic winning part - end
 
         StopAllAmbientSounds();
-        NotificationCenter.getI.postNotification("STOP_LOOPED_SOUND_NOTIFY", this);
+        NotificationCenter.getI.postNotification(Constants.STOP_LOOPED_SOUND_NOTIFY, this);
         if (MainFile.Instance.part == 2)
         {
             SoundManager.Instance.StopMusic();
@@ -751,7 +751,7 @@ public class LevelControllerCO2 : BasePanel
 
     public void _CheatNextLevel()
     {
-        NotificationCenter.getI.postNotification("STOP_LOOPED_SOUND_NOTIFY", this);
+        NotificationCenter.getI.postNotification(Constants.STOP_LOOPED_SOUND_NOTIFY, this);
         if (MainFile.Instance.part == 2)
         {
             SoundManager.Instance.StopMusic();
@@ -784,13 +784,13 @@ public class LevelControllerCO2 : BasePanel
         if (starCollected)
         {
             starsCount += 1;
-            JKPlayerPrefs.Instance.IncreaseValue("TOTAL_ANIMAL_STARS_KEY", 1);
+            JKPlayerPrefs.Instance.IncreaseValue(Constants.TOTAL_ANIMAL_STARS_KEY, 1);
         }
 
         if (timeStarCollected)
         {
             starsCount += 1;
-            JKPlayerPrefs.Instance.IncreaseValue("TOTAL_TIME_STARS_KEY", 1);
+            JKPlayerPrefs.Instance.IncreaseValue(Constants.TOTAL_TIME_STARS_KEY, 1);
         }
 
         LevelSaveState newState = LevelSaveState.STAR_1;
@@ -829,7 +829,7 @@ public class LevelControllerCO2 : BasePanel
             }
         }
 
-        JKPlayerPrefs.Instance.IncreaseValue("SAVED_ORANGES_KEY", orangeCount);
+        JKPlayerPrefs.Instance.IncreaseValue(Constants.SAVED_ORANGES_KEY, orangeCount);
 
         JKPlayerPrefs.Instance.SetString(currentLevelName, "" + newScore + "#" + (int)newState);
 
@@ -861,20 +861,20 @@ public class LevelControllerCO2 : BasePanel
                 Debug.Log("Has next level, but room was completed only now - make comixbutton enabled");
                 nextComixExists = true;
 
-                JKPlayerPrefs.Instance.SetBool("SHOULD_SHOW_VIDEO_IN_LEVELSELECTOR_KEY", true);
+                JKPlayerPrefs.Instance.SetBool(Constants.SHOULD_SHOW_VIDEO_IN_LEVELSELECTOR_KEY, true);
             }
             else
             {
                 Debug.Log("Has next level, but room wasn't completed - make next level button enabled");
                 nextLevelExists = true;
-                JKPlayerPrefs.Instance.SetString("Cov_Oran_CURRENT_LEVEL_KEY", nextLevelName);
+                JKPlayerPrefs.Instance.SetString(Constants.CURRENT_LEVEL_KEY, nextLevelName);
             }
         }
         else if (roomCompleted)
         {
             Debug.Log("No next level, but room was completed - make next comix button enabled");
             nextComixExists = true;
-            JKPlayerPrefs.Instance.SetBool("SHOULD_SHOW_VIDEO_IN_LEVELSELECTOR_KEY", true);
+            JKPlayerPrefs.Instance.SetBool(Constants.SHOULD_SHOW_VIDEO_IN_LEVELSELECTOR_KEY, true);
         }
         else
         {
@@ -892,7 +892,7 @@ public class LevelControllerCO2 : BasePanel
 
             if (JKPlayerPrefs.Instance.HasKey(nextLevelNameFromNextRoom))
             {
-                JKPlayerPrefs.Instance.SetString("Cov_Oran_CURRENT_LEVEL_KEY", nextLevelNameFromNextRoom);
+                JKPlayerPrefs.Instance.SetString(Constants.CURRENT_LEVEL_KEY, nextLevelNameFromNextRoom);
                 // if next comix doesn't exist, then shift to next page of room selector and allow player not to go to the next comix?
                 if (!JKPlayerPrefs.Instance.HasKey("comix_" + JKUtils.GetLevelParseNum(nextLevelNameFromNextRoom).numRoom))
                 {
@@ -906,7 +906,7 @@ public class LevelControllerCO2 : BasePanel
             {
                 // completed very last level in the game, just show buttons and make comix button enabled
                 Debug.Log("Completed very last level in the game, make no comix, shift and next level button active");
-                JKPlayerPrefs.Instance.SetString("Cov_Oran_CURRENT_LEVEL_KEY", currentLevelName);
+                JKPlayerPrefs.Instance.SetString(Constants.CURRENT_LEVEL_KEY, currentLevelName);
                 shiftToNextPageOfRoomSelector = true;
                 nextComixExists = false;
                 nextLevelExists = true;
@@ -967,7 +967,7 @@ public class LevelControllerCO2 : BasePanel
     void LoadRoomSelectorAndShift()
     {
         Time.timeScale = 1f;
-        NotificationCenter.getI.postNotification("STOP_LOOPED_SOUND_NOTIFY", this);
+        NotificationCenter.getI.postNotification(Constants.STOP_LOOPED_SOUND_NOTIFY, this);
         if (MainFile.Instance.part == 2)
         {
             SoundManager.Instance.StopMusicAndPlayAfter(0);
@@ -977,10 +977,10 @@ public class LevelControllerCO2 : BasePanel
 
     void PrepareCustomizedOrange()
     {
-        customizedOrange.capFromLevel = JKPlayerPrefs.Instance.GetString("CAP_FOR_ORANGE_KEY").Replace("_garderob", "");
-        customizedOrange.bodyFromLevel = JKPlayerPrefs.Instance.GetString("BODY_FOR_ORANGE_KEY").Replace("_garderob", "");
-        customizedOrange.glassesFromLevel = JKPlayerPrefs.Instance.GetString("GLASSES_FOR_ORANGE_KEY").Replace("_garderob", "");
-        customizedOrange.subjectFromLevel = JKPlayerPrefs.Instance.GetString("SUBJECT_FOR_ORANGE_KEY").Replace("_garderob", "");
+        customizedOrange.capFromLevel = JKPlayerPrefs.Instance.GetString(Constants.CAP_FOR_ORANGE_KEY).Replace("_garderob", "");
+        customizedOrange.bodyFromLevel = JKPlayerPrefs.Instance.GetString(Constants.BODY_FOR_ORANGE_KEY).Replace("_garderob", "");
+        customizedOrange.glassesFromLevel = JKPlayerPrefs.Instance.GetString(Constants.GLASSES_FOR_ORANGE_KEY).Replace("_garderob", "");
+        customizedOrange.subjectFromLevel = JKPlayerPrefs.Instance.GetString(Constants.SUBJECT_FOR_ORANGE_KEY).Replace("_garderob", "");
         customizedOrange.WearOrange(polygonObjects);
     }
 
@@ -1256,7 +1256,7 @@ public class LevelControllerCO2 : BasePanel
         levelUIController.shiftOutDrops();        
 
         levelUIController.DecreaseHelmets();
-        NotificationCenter.getI.postNotification("USE_HELMET_NOTIFY", this);
+        NotificationCenter.getI.postNotification(Constants.USE_HELMET_NOTIFY, this);
         cloud.GoCloud();
 
         messageBoxController = null;
@@ -1304,7 +1304,7 @@ public class LevelControllerCO2 : BasePanel
         LevelSelectorController.levelToSet = SceneManager.GetActiveScene().name;
         actionAfterFadeOut = _LoadLevelSelector;
         FadeOut(true);
-        NotificationCenter.getI.postNotification("STOP_LOOPED_SOUND_NOTIFY", this);
+        NotificationCenter.getI.postNotification(Constants.STOP_LOOPED_SOUND_NOTIFY, this);
         SoundManager.Instance.StopSound(ambientAudioClipData);
     }
 
@@ -1315,7 +1315,7 @@ public class LevelControllerCO2 : BasePanel
         LevelSelectorController.levelToSet = SceneManager.GetActiveScene().name;
         actionAfterFadeOut = _LoadLevelSelector;
         FadeOut(true);
-        NotificationCenter.getI.postNotification("STOP_LOOPED_SOUND_NOTIFY", this);
+        NotificationCenter.getI.postNotification(Constants.STOP_LOOPED_SOUND_NOTIFY, this);
         SoundManager.Instance.StopSound(ambientAudioClipData);
     }
 
@@ -1347,11 +1347,11 @@ public class LevelControllerCO2 : BasePanel
 
     void ShowComix()
     {
-        LevelParseNum currentLevel = JKUtils.GetLevelParseNum(JKPlayerPrefs.Instance.GetString("Cov_Oran_CURRENT_LEVEL_KEY"));
+        LevelParseNum currentLevel = JKUtils.GetLevelParseNum(JKPlayerPrefs.Instance.GetString(Constants.CURRENT_LEVEL_KEY));
 
         ComixController.openCurrentLevelAfterClose = true;
         Time.timeScale = 1f;
-        NotificationCenter.getI.postNotification("STOP_LOOPED_SOUND_NOTIFY", this);
+        NotificationCenter.getI.postNotification(Constants.STOP_LOOPED_SOUND_NOTIFY, this);
         SoundManager.Instance.StopMusicAndPlayAfter(currentLevel.numRoom);
         SceneManager.LoadScene("comix_" + currentLevel.numRoom);
     }
@@ -1362,7 +1362,7 @@ public class LevelControllerCO2 : BasePanel
         {
             return;
         }
-        NotificationCenter.getI.postNotification("PAUSE_LEVEL_NOTIFY", this);
+        NotificationCenter.getI.postNotification(Constants.PAUSE_LEVEL_NOTIFY, this);
 
         levelUIController.ShiftOutGamePanel(fast);
 
@@ -1394,10 +1394,10 @@ public class LevelControllerCO2 : BasePanel
 
         SoundManager.Instance.StopSound(laughAudioData);
         SoundManager.Instance.StopSound(ambientAudioClipData);
-        NotificationCenter.getI.postNotification("STOP_LOOPED_SOUND_NOTIFY", this);
+        NotificationCenter.getI.postNotification(Constants.STOP_LOOPED_SOUND_NOTIFY, this);
 
         // Handler for reset while pause
-        NotificationCenter.getI.postNotification("RESUME_LEVEL_NOTIFY", this);
+        NotificationCenter.getI.postNotification(Constants.RESUME_LEVEL_NOTIFY, this);
     }
 
     void _ResetLevel()
@@ -1405,7 +1405,7 @@ public class LevelControllerCO2 : BasePanel
         Time.timeScale = 1f;
         InterstitialAdScene.levelToLoadAfterAd = SceneManager.GetActiveScene().name;
         InterstitialAdScene.adToShow = AdsController.AdType.INTERSTICIAL;
-        SceneManager.LoadScene("adScene");
+        SceneManager.LoadScene(Constants.AD_SCENE_NAME);
     }
 
     public void ResumeLevel()
@@ -1433,7 +1433,7 @@ public class LevelControllerCO2 : BasePanel
         }
         else
         {
-            NotificationCenter.getI.postNotification("STOP_LOOPED_SOUND_NOTIFY", this);
+            NotificationCenter.getI.postNotification(Constants.STOP_LOOPED_SOUND_NOTIFY, this);
             SoundManager.Instance.StopSound(ambientAudioClipData);
             actionAfterFadeOut = _NextlevelActual;
             FadeOut(true);
@@ -1504,9 +1504,9 @@ public class LevelControllerCO2 : BasePanel
     void _NextlevelActual()
     {
         Time.timeScale = 1f;
-        InterstitialAdScene.levelToLoadAfterAd = JKPlayerPrefs.Instance.GetString("Cov_Oran_CURRENT_LEVEL_KEY");
+        InterstitialAdScene.levelToLoadAfterAd = JKPlayerPrefs.Instance.GetString(Constants.CURRENT_LEVEL_KEY);
         InterstitialAdScene.adToShow = AdsController.AdType.INTERSTICIAL;
-        SceneManager.LoadScene("adScene");
+        SceneManager.LoadScene(Constants.AD_SCENE_NAME);
     }
 
     void Update()
