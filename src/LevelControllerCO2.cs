@@ -130,7 +130,7 @@ public class LevelControllerCO2 : BasePanel
         InitPanel();
         FadeIn(true);
         radiusOfStar = 0.5f;
-        if (Screen.width < 1334f)
+        if (Screen.width < Constants.LOW_DEVICE_FRONTIER)
         {
             radiusOfStar = 1f;
         }
@@ -522,7 +522,7 @@ public class LevelControllerCO2 : BasePanel
         {
             if (dynamicBodies[i] != null)
             {
-                if (dynamicBodies[i].transform.position.y < -5.03f)
+                if (dynamicBodies[i].transform.position.y < Constants.DEAD_Y)
                 {
                     BaseActor actor = dynamicBodies[i].GetComponent<BaseActor>();
                     if (actor != null)
@@ -848,7 +848,7 @@ public class LevelControllerCO2 : BasePanel
 
         string nextLevelName = JKUtils.GetNextByCountLevelNameInRoom(currentLevelName);
 
-        bool roomCompleted = (int)JKUtils.GetRoomState(levelParse.numRoom) > 2;
+        bool roomCompleted = JKUtils.GetRoomState(levelParse.numRoom) > RoomState.OPENED_WITHOUT_HELMET;
         if (roomCompleted) Debug.Log("Room is completed. State: " + JKUtils.GetRoomState(levelParse.numRoom));
         bool nextComixExists = false;
         bool nextLevelExists = false;
