@@ -28,11 +28,11 @@ public class JKDropBlinker : MonoBehaviour
         }
         else if (gameObject.GetComponent<JKOrangeBigDrop>() != null || gameObject.GetComponent<JKBombDrop>() != null || gameObject.GetComponent<JKGlassDrop>() != null)
         {
-            var childs = transform.GetChild(0);
-            var children = childs.childCount;
-            for (int q = 0; q < children; q++)
+            var spritesHolder = transform.GetChild(0);
+            var childCount = spritesHolder.childCount;
+            for (int q = 0; q < childCount; q++)
             {
-                var spriteRenderer = childs.GetChild(q).GetComponent<SpriteRenderer>();
+                var spriteRenderer = spritesHolder.GetChild(q).GetComponent<SpriteRenderer>();
                 if (spriteRenderer.enabled)
                 {
                     spriteRenderersToChangeColorAndBlink = spriteRenderer;

@@ -4,7 +4,7 @@ public class JKRulerLine : MonoBehaviour
 {
 	public SpriteRenderer sr;
 	public Sprite[] sprites;
-	private int s;
+	private int spriteIndex;
 
 	public void Init()
 	{
@@ -25,11 +25,11 @@ public class JKRulerLine : MonoBehaviour
 
 	private void Change()
 	{
-		this.sr.sprite = this.sprites[this.s];
-		this.s++;
-		if (this.s == this.sprites.Length)
+		this.sr.sprite = this.sprites[this.spriteIndex];
+		this.spriteIndex++;
+		if (this.spriteIndex == this.sprites.Length)
 		{
-			this.s = 0;
+			this.spriteIndex = 0;
 		}
 	}
 }

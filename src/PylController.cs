@@ -8,9 +8,9 @@ public class PylController : MovieClipBase
 		gameObject.SetActive(false);
 
 
-		foreach(Transform go in _animation.transform)
+		foreach(Transform child in _animation.transform)
 		{
-			go.GetComponent<HDSpriteHolder>().SetSprite();
+			child.GetComponent<HDSpriteHolder>().SetSprite();
 		}
 	}
 

@@ -202,9 +202,9 @@ public class WinScreenController : MonoBehaviour
 
     public void HideAllButBlack()
     {
-        foreach (GameObject g in objectsToHide)
+        foreach (GameObject objectToHide in objectsToHide)
         {
-            g.SetActive(false);
+            objectToHide.SetActive(false);
         }
     }
 
