@@ -83,10 +83,10 @@ public class LevelUIController : MonoBehaviour {
 		if (MainFile.Instance.part == 2)
 			AjustStar();
 
-		LevelFromSave lev = JKUtils.GetLevelFromPrefs(SceneManager.GetActiveScene().name);
-		if (lev.state > LevelSaveState.OPENED) {
+		LevelFromSave levelSave = JKUtils.GetLevelFromPrefs(SceneManager.GetActiveScene().name);
+		if (levelSave.state > LevelSaveState.OPENED) {
 			DisableHelmetButton();
-			highScoreText.text = LocalizationController.Instance.GetLocalizedString("_loc_highscore").text + " " + lev.score;
+			highScoreText.text = LocalizationController.Instance.GetLocalizedString("_loc_highscore").text + " " + levelSave.score;
 		}
 		else {
 			highScoreText.text = LocalizationController.Instance.GetLocalizedString("_loc_highscore").text + " -";
@@ -218,13 +218,13 @@ public class LevelUIController : MonoBehaviour {
 	public void DisableHelmetButton() {
 		helmetButton.enabled = false;
 		currentHelmetButtonState = false;
-		Color alpha = Color.white;
-		alpha.a = 0.3f;
-		helmetButton.GetComponent<Image>().color = alpha;
-		alpha = Color.white;
-		alpha.a = 0.15f;
-		helmetsText.color = alpha;
-		unlimitedHelmetsImg.color = alpha;
+		Color color = Color.white;
+		color.a = 0.3f;
+		helmetButton.GetComponent<Image>().color = color;
+		color = Color.white;
+		color.a = 0.15f;
+		helmetsText.color = color;
+		unlimitedHelmetsImg.color = color;
 	}
 
 	public bool PointInSafeZone(Vector2 pPos) {

@@ -8,9 +8,9 @@ public class LineLimitController : MonoBehaviour {
 	
 	private void Start() {
 		lineLimitSpriteRenderer = GetComponent<SpriteRenderer>();
-		Color temp = lineLimitSpriteRenderer.color;
-		temp.a = 0.5f;
-		lineLimitSpriteRenderer.color = temp;
+		Color color = lineLimitSpriteRenderer.color;
+		color.a = 0.5f;
+		lineLimitSpriteRenderer.color = color;
 	}
 	
 	public void MakeIdle() {

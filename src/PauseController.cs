@@ -150,8 +150,8 @@ public class PauseController : MonoBehaviour
 
 		shopBoxController = Instantiate(shopPrefab).GetComponent<BaseBoxPanel>();
         shopBoxController.InitBox(default(LocalizationItem), default(LocalizationItem), null, CloseShop, null, true, true);
-        ShopController _sc = shopBoxController.GetComponent<ShopController>();
-        _sc.Init();
+        ShopController shopController = shopBoxController.GetComponent<ShopController>();
+        shopController.Init();
 
         GameManager.gameState = GameState.LEVEL_PAUSE_SHOP;
 	}
