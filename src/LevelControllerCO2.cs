@@ -1004,21 +1004,21 @@ public class LevelControllerCO2 : BasePanel
 
         // don't let drop to be out of screen
         // get max available screen for orange
-        Vector2 maxAvailavble = Camera.main.ScreenToWorldPoint(new Vector2(Screen.width, Screen.height));
-        maxAvailavble.y -= halfOrangeHeight;
-        maxAvailavble.x += -halfOrangeWidth;
-        maxAvailavble = Camera.main.WorldToScreenPoint(maxAvailavble);
+        Vector2 maxAvailable = Camera.main.ScreenToWorldPoint(new Vector2(Screen.width, Screen.height));
+        maxAvailable.y -= halfOrangeHeight;
+        maxAvailable.x += -halfOrangeWidth;
+        maxAvailable = Camera.main.WorldToScreenPoint(maxAvailable);
 
         // get min available screen for orange
-        Vector2 minAvailavble = lineLimitController.transform.position;
+        Vector2 minAvailable = lineLimitController.transform.position;
 
 
-        minAvailavble.y += halfOrangeHeight;
-        minAvailavble.x = -halfOrangeWidth;
-        minAvailavble = Camera.main.WorldToScreenPoint(minAvailavble);
+        minAvailable.y += halfOrangeHeight;
+        minAvailable.x = -halfOrangeWidth;
+        minAvailable = Camera.main.WorldToScreenPoint(minAvailable);
 
 
-        pPos = JKUtils.Clamp(pPos, new Vector2(Screen.width / 2 - minAvailavble.x, minAvailavble.y), maxAvailavble);
+        pPos = JKUtils.Clamp(pPos, new Vector2(Screen.width / 2 - minAvailable.x, minAvailable.y), maxAvailable);
 
         pPos = Camera.main.ScreenToWorldPoint(pPos);
         return pPos;
