@@ -42,8 +42,8 @@ public class JKDropBlinker : MonoBehaviour
         }
         oldSortingLayer = spriteRenderersToChangeColorAndBlink.sortingLayerName;
         spriteRenderersToChangeColorAndBlink.sortingLayerName = "DropLayer";
-        NotificationCenter.getI.addCallback("ANIMATION_PAUSE_NOTIFY", PauseActorHandler);
-        NotificationCenter.getI.addCallback("ANIMATION_RESUME_NOTIFY", ResumeActorHandler);
+        NotificationCenter.getI.addCallback(Constants.ANIMATION_PAUSE_NOTIFY, PauseActorHandler);
+        NotificationCenter.getI.addCallback(Constants.ANIMATION_RESUME_NOTIFY, ResumeActorHandler);
     }
 
     //начинает мигание дроп-бомбы, находящейся в руке.
@@ -127,7 +127,7 @@ public class JKDropBlinker : MonoBehaviour
 
     private void OnDestroy()
     {
-        NotificationCenter.getI.removeCallback("ANIMATION_PAUSE_NOTIFY", PauseActorHandler);
-        NotificationCenter.getI.removeCallback("ANIMATION_RESUME_NOTIFY", ResumeActorHandler);
+        NotificationCenter.getI.removeCallback(Constants.ANIMATION_PAUSE_NOTIFY, PauseActorHandler);
+        NotificationCenter.getI.removeCallback(Constants.ANIMATION_RESUME_NOTIFY, ResumeActorHandler);
     }
 }

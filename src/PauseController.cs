@@ -18,8 +18,8 @@ public class PauseController : MonoBehaviour
 
 	void Start()
 	{
-		musicButton.isOn = JKPlayerPrefs.Instance.GetBool("MUSIC_OPTION_KEY");
-		soundButton.isOn = JKPlayerPrefs.Instance.GetBool("SOUNDS_OPTION_KEY");
+		musicButton.isOn = JKPlayerPrefs.Instance.GetBool(Constants.MUSIC_OPTION_KEY);
+		soundButton.isOn = JKPlayerPrefs.Instance.GetBool(Constants.SOUNDS_OPTION_KEY);
 		canEventToggles = true;
 		SetNumLevel();
 		SoundManager.Instance.SetActiveLowPassForMusic(true);
@@ -30,7 +30,7 @@ public class PauseController : MonoBehaviour
 	public void ShowOrNotAdditionalButtons()
 	{
 		Debug.Log("Show or not additional buttons");
-		if(JKPlayerPrefs.Instance.GetBool("OTHER_VERSION_BUTTON_WAS_PRESSED_KEY"))
+		if(JKPlayerPrefs.Instance.GetBool(Constants.OTHER_VERSION_BUTTON_WAS_PRESSED_KEY))
 		{
 			HideOtherCOButton();
 		}
@@ -47,7 +47,7 @@ public class PauseController : MonoBehaviour
 			));
 		}
 
-		if(JKPlayerPrefs.Instance.GetBool("RPM_VERSION_BUTTON_WAS_PRESSED_KEY"))
+		if(JKPlayerPrefs.Instance.GetBool(Constants.RPM_VERSION_BUTTON_WAS_PRESSED_KEY))
 		{
 			HideRPMButton();
 		}
@@ -77,7 +77,7 @@ public class PauseController : MonoBehaviour
 	{
 		JKUtils.SendAnalytic("Other version button pressed from pause: " + MainFile.Instance.nameGame);
 		SoundManager.Instance.PlaySound("anyButtonsPressure", false, false, true);
-		JKPlayerPrefs.Instance.SetBool("OTHER_VERSION_BUTTON_WAS_PRESSED_KEY", true);
+		JKPlayerPrefs.Instance.SetBool(Constants.OTHER_VERSION_BUTTON_WAS_PRESSED_KEY, true);
 		JKPlayerPrefs.Instance.Save();
 		Application.OpenURL(MainFile.Instance.otherPartLink);
 	}
@@ -86,7 +86,7 @@ public class PauseController : MonoBehaviour
 	{
 		JKUtils.SendAnalytic("RPM button pressed from pause: " + MainFile.Instance.nameGame);
 		SoundManager.Instance.PlaySound("anyButtonsPressure", false, false, true);
-		JKPlayerPrefs.Instance.SetBool("RPM_VERSION_BUTTON_WAS_PRESSED_KEY", true);
+		JKPlayerPrefs.Instance.SetBool(Constants.RPM_VERSION_BUTTON_WAS_PRESSED_KEY, true);
 		JKPlayerPrefs.Instance.Save();
 		Application.OpenURL(MainFile.Instance.RPMLink);
 	}
@@ -112,7 +112,7 @@ public class PauseController : MonoBehaviour
     	if(!canEventToggles)
     		return;
     	SoundManager.Instance.PlaySound("anyButtonsPressure", false, false, true);
-		JKPlayerPrefs.Instance.SetBool("SOUNDS_OPTION_KEY", soundButton.isOn);
+		JKPlayerPrefs.Instance.SetBool(Constants.SOUNDS_OPTION_KEY, soundButton.isOn);
 		SoundManager.Instance.SetSoundsActivity();
 		JKPlayerPrefs.Instance.Save();
     }
@@ -124,9 +124,9 @@ public class PauseController : MonoBehaviour
 
 		SoundManager.Instance.PlaySound("anyButtonsPressure", false, false, true);
 		if (!JNIController.IsIpodMusicPlaying()) {
-			JKPlayerPrefs.Instance.SetBool ("MUSIC_OPTION_KEY", musicButton.isOn);
+			JKPlayerPrefs.Instance.SetBool (Constants.MUSIC_OPTION_KEY, musicButton.isOn);
 		} else {
-			JKPlayerPrefs.Instance.SetBool ("MUSIC_OPTION_KEY", false);
+			JKPlayerPrefs.Instance.SetBool (Constants.MUSIC_OPTION_KEY, false);
 			canEventToggles = false;
 			musicButton.isOn = false;
 			canEventToggles = true;
