@@ -105,12 +105,12 @@ public void InitSoply()
 	this.soplyasArray = new List<JKVeter>();
 	for (int i = 0; i < 60; i++)
 	{
-		JKVeter component = UnityEngine.Object.Instantiate<GameObject>(this.veterPrefab).GetComponent<JKVeter>();
-		component.ventilatorRef = this;
-		component.gameObject.SetActive(false);
-		component.InitSpriteSoplya();
-		component.transform.position = new Vector2(600f, -650f);
-		this.soplyasArray.Add(component);
+		JKVeter veter = UnityEngine.Object.Instantiate<GameObject>(this.veterPrefab).GetComponent<JKVeter>();
+		veter.ventilatorRef = this;
+		veter.gameObject.SetActive(false);
+		veter.InitSpriteSoplya();
+		veter.transform.position = new Vector2(600f, -650f);
+		this.soplyasArray.Add(veter);
 	}
 }
 
@@ -131,36 +131,36 @@ private void StartVent()
 	base.StartNonIdleAnimation("unic", "static", new System.Action(this.StartVent), true, false);
 }
 
-private void SpawnVeter(int num)
+private void SpawnVeter(int rayIndex)
 {
 	if (this.isPaused)
 	{
 		return;
 	}
-	Vector2 end = this.rays[num].end;
+	Vector2 end = this.rays[rayIndex].end;
 	Vector2 vector = new Vector2(this.windForce * this.koeffVeter * Mathf.Sin(this.povorot), this.windForce * this.koeffVeter * Mathf.Cos(this.povorot));
-	float magnitude = (end - this.rays[num].start).magnitude;
-	Vector2 a = end - this.rays[num].start;
-	a.Normalize();
-	RaycastHit2D raycastHit2D = Physics2D.Raycast(this.rays[num].start, a, magnitude, this.veterLayer);
-	if (raycastHit2D.collider != null)
+	float magnitude = (end - this.rays[rayIndex].start).magnitude;
+	Vector2 direction = end - this.rays[rayIndex].start;
+	direction.Normalize();
+	RaycastHit2D hit = Physics2D.Raycast(this.rays[rayIndex].start, direction, magnitude, this.veterLayer);
+	if (hit.collider != null)
 	{
-		end = raycastHit2D.point;
-		if (raycastHit2D.collider.gameObject.layer == this.layerDynamic && raycastHit2D.collider.tag != "heavy")
+		end = hit.point;
+		if (hit.collider.gameObject.layer == this.layerDynamic && hit.collider.tag != "heavy")
 		{
-			raycastHit2D.collider.GetComponent<Rigidbody2D>().AddForce(a * this.koeffVeter * this.windForce, ForceMode2D.Force);
+			hit.collider.GetComponent<Rigidbody2D>().AddForce(direction * this.koeffVeter * this.windForce, ForceMode2D.Force);
 		}
 	}
 	if (UnityEngine.Random.Range(0, 3) != 0)
 	{
 		return;
 	}
-	this.raysArray[num] = end;
+	this.raysArray[rayIndex] = end;
 	if (this.soplyasArray.Count > 0)
 	{
 		JKVeter jkveter = this.soplyasArray[0];
-		jkveter.numVeter = num;
-		jkveter.Init(this.zVeter, this.zSopli + num, this.rays[num].start, end, UnityEngine.Random.Range(0.4f, 1.4f));
+		jkveter.numVeter = rayIndex;
+		jkveter.Init(this.zVeter, this.zSopli + rayIndex, this.rays[rayIndex].start, end, UnityEngine.Random.Range(0.4f, 1.4f));
 		jkveter.transform.rotation = base.transform.rotation;
 		this.soplyasArray.Remove(jkveter);
 	}
