@@ -38,12 +38,10 @@ public class JKGlass : JKAnimation {
             if (add) {
                 JKPiece jkPiece = child.gameObject.AddComponent<JKPiece>();
                 SpriteRenderer spriteRenderer = child.GetComponent<SpriteRenderer>();
-                string nameSprite = spriteRenderer.sprite.name;
-                String sortingLayerName = spriteRenderer.sortingLayerName;
-                int sortingOrder = spriteRenderer.sortingOrder;
+                string spriteName = spriteRenderer.sprite.name;
                 // Collider
                 PolygonCollider2D polygonCollider2D = child.gameObject.AddComponent<PolygonCollider2D>();
-                polygonCollider2D.points = JKUtils.GetPolygonColliderForSprite(polygonArray, spriteRenderer.sprite.name).points;
+                polygonCollider2D.points = JKUtils.GetPolygonColliderForSprite(polygonArray, spriteName).points;
                 polygonCollider2D.enabled = false;
                 //Physical2D
                 Rigidbody2D rigidbody2D =

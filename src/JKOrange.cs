@@ -115,11 +115,6 @@ public class JKOrange : JKAnimation
 	
 	private void HelmetAnimationAfterStop()
 	{
-		string btype = "orangeDead";
-		if (MainFile.Instance.part == 2)
-		{
-			btype = itemSubject.activeSelf?"orangeDead_subject":"orangeDead";	
-		}
 		string atype = "toHelmet";
 		if (MainFile.Instance.part == 2)
 		{
@@ -470,7 +465,7 @@ public class JKOrange : JKAnimation
 	{
 		if (!isPlayedWhew)
 		{
-			AudioClipData pClip = SoundManager.Instance.PlaySound("orange_whew");
+			SoundManager.Instance.PlaySound("orange_whew");
 			isPlayedWhew = true;
 		}
 		

@@ -138,7 +138,6 @@ private void SpawnVeter(int rayIndex)
 		return;
 	}
 	Vector2 end = this.rays[rayIndex].end;
-	Vector2 vector = new Vector2(this.windForce * this.koeffVeter * Mathf.Sin(this.povorot), this.windForce * this.koeffVeter * Mathf.Cos(this.povorot));
 	float magnitude = (end - this.rays[rayIndex].start).magnitude;
 	Vector2 direction = end - this.rays[rayIndex].start;
 	direction.Normalize();
