@@ -60,14 +60,14 @@ public class JKBomb : JKAnimation
         var zOrder = pieceOrder;
         for (int i = 0; i < pieceCount; i++)
         {
-            GameObject pice = Instantiate(bombPiecePrefab);
-            JKPiece jkPiece = pice.GetComponent<JKPiece>();
+            GameObject piece = Instantiate(bombPiecePrefab);
+            JKPiece jkPiece = piece.GetComponent<JKPiece>();
             jkPiece.Init(zkaka, zOrder);
             zOrder++;
-            pice.transform.position = new Vector3(-700f, 800f, 1f);
+            piece.transform.position = new Vector3(-700f, 800f, 1f);
             jkPiece.rb.bodyType = RigidbodyType2D.Kinematic;
             bombPieces.Add(jkPiece);
-            pice.SetActive(false);
+            piece.SetActive(false);
         }
     }
 
@@ -133,7 +133,7 @@ public class JKBomb : JKAnimation
             Collider2D[] colliders = Physics2D.OverlapCircleAll(transform.position, radius * heightPhysics);
             foreach (Collider2D c in colliders)
             {
-                if (c.tag == "orange" && !c.isTrigger && !CheckIfNoThingsBetweenBombAndObject(c))
+                if (c.tag == "orange" && !c.isTrigger && !SomethingBetweenBombAndObject(c))
                 {
                     c.GetComponent<JKOrange>().ScareBombAnimationHandler();
                 }
@@ -204,42 +204,42 @@ public class JKBomb : JKAnimation
             {
                 continue;
             }
-            var bombWasntHitted = false;
+            var shielded = false;
             if (MainFile.Instance.part == 2)
             {
-                bombWasntHitted = CheckIfNoThingsBetweenBombAndObject(c);
+                shielded = SomethingBetweenBombAndObject(c);
             }
-            if (c.tag == "orange" && !bombWasntHitted && !c.isTrigger)
+            if (c.tag == "orange" && !shielded && !c.isTrigger)
             {
                 c.GetComponent<JKOrange>().DeadOrange(false);
             }
-            if (c.tag == "bomb" && !bombWasntHitted && !c.isTrigger)
+            if (c.tag == "bomb" && !shielded && !c.isTrigger)
             {
                 c.GetComponent<JKBomb>().Blow();
             }
             else
             {
                 Rigidbody2D rb = c.GetComponent<Rigidbody2D>();
-                if (rb != null && !bombWasntHitted)
+                if (rb != null && !shielded)
                 {
-                    Vector2 p = c.transform.position - transform.position;  // радиус-вектор.
-                    p.Normalize();
-                    var bombMask = CrossArraysOfColliders(c.GetComponents<Collider2D>(), colliders);
-                    Vector2 force = p * this.force * bombMask;
+                    Vector2 direction = c.transform.position - transform.position;  // радиус-вектор.
+                    direction.Normalize();
+                    var overlapCount = CrossArraysOfColliders(c.GetComponents<Collider2D>(), colliders);
+                    Vector2 impulse = direction * this.force * overlapCount;
 
                     if ((xmlForce / rb.mass) > maksimum)
                     {
-                        force = ((rb.mass * maksimum) + (((xmlForce / rb.mass) - maksimum) / step)) * p / koeffForce * bombMask;
+                        impulse = ((rb.mass * maksimum) + (((xmlForce / rb.mass) - maksimum) / step)) * direction / koeffForce * overlapCount;
                     }
 
                     if (c.tag == "orange")
                     {
-                        force *= 0.1f;
+                        impulse *= 0.1f;
                     }
                     if (!pushedObjects.Contains(rb.gameObject))
                     {
                         pushedObjects.Add(rb.gameObject);
-                        rb.AddForceAtPosition(force, rb.worldCenterOfMass, ForceMode2D.Impulse);
+                        rb.AddForceAtPosition(impulse, rb.worldCenterOfMass, ForceMode2D.Impulse);
                     }
                 }
             }
@@ -247,7 +247,7 @@ public class JKBomb : JKAnimation
 
         foreach (Collider2D c in colliders)
         {
-            if (c.tag == "glass" && !CheckIfNoThingsBetweenBombAndObject(c))
+            if (c.tag == "glass" && !SomethingBetweenBombAndObject(c))
             {
                 c.GetComponent<JKGlass>().FullBreak(true);
             }
@@ -272,7 +272,7 @@ public class JKBomb : JKAnimation
         return result;
     }
 
-    private bool CheckIfNoThingsBetweenBombAndObject(Collider2D pCollider)
+    private bool SomethingBetweenBombAndObject(Collider2D pCollider)
     {
         Vector3 destination = pCollider.transform.position - transform.position;
         RaycastHit2D raycast = Physics2D.Raycast(transform.position, destination, destination.magnitude, bombRayCastLayer);
