@@ -101,11 +101,11 @@ public class JKBomb : JKAnimation
         var frames = _animation.GetFrameCountOfAnimation("vzryvaetsy");
         if (MainFile.Instance.part == 2)
         {
-            delayBetweenFrames = ((float)frames + delay) * (MainFile.Instance.frameDelay * 1.76471f / additionalFixForDelay) / frames;
+            delayBetweenFrames = (frames + delay) * (MainFile.Instance.frameDelay * 1.76471f / additionalFixForDelay) / frames;
         }
         else
         {
-            delayBetweenFrames = ((float)frames + delay) * (MainFile.Instance.frameDelay * 2.833333f) / frames;
+            delayBetweenFrames = (frames + delay) * (MainFile.Instance.frameDelay * 2.833333f) / frames;
         }
         StartNonIdleAnimation("unic", "fitil", Blow);
         StartCoroutine("ThreatOrange");
