@@ -30,9 +30,9 @@ public class JKGlass : JKAnimation {
         for (int i = 0; i < transform.GetChild(0).childCount; i++) {
             Transform child = transform.GetChild(0).GetChild(i);
             bool add = false;
-            double resArray = Convert.ToDouble(child.name);
-            double res = resArray / 5000.0;
-            if (resArray < 6000 && res > 1 && res < 2) {
+            double partNumber = Convert.ToDouble(child.name);
+            double partTag = partNumber / 5000.0;
+            if (partNumber < 6000 && partTag > 1 && partTag < 2) {
                 add = true;
             }
             if (add) {
@@ -64,31 +64,31 @@ public class JKGlass : JKAnimation {
 
         if (collision.collider.tag == "heavy") {
             collisionVelocity = collision.relativeVelocity;
-            String s = onlyOneAnimationForGlass;
+            String crackAnimation = onlyOneAnimationForGlass;
             if (onlyOneAnimationForGlass == null || onlyOneAnimationForGlass.Length == 0) {
-                s = GetNameOfCrack(transform.InverseTransformPoint(collision.contacts[0].point) * transform.localScale.x);
+                crackAnimation = GetNameOfCrack(transform.InverseTransformPoint(collision.contacts[0].point) * transform.localScale.x);
             }
-            Break(s);
+            Break(crackAnimation);
         }
     }
 
     private String GetNameOfCrack(Vector2 localPoint) {
         float widthChunk = widthMovieClip / 5; // надо/5, потому что проще вносить вручную правки в reg_crack
-        float width2Div = widthMovieClip / 2;
-        float height2Div = heightMovieClip / 2;
+        float halfWidth = widthMovieClip / 2;
+        float halfHeight = heightMovieClip / 2;
 
         // справа слева
-        if (localPoint.y <= height2Div && localPoint.y >= -height2Div && localPoint.x <= -width2Div) {
+        if (localPoint.y <= halfHeight && localPoint.y >= -halfHeight && localPoint.x <= -halfWidth) {
             return "crack_6";
         }
 
-        if (localPoint.y <= height2Div && localPoint.y >= -height2Div && localPoint.x >= width2Div) {
+        if (localPoint.y <= halfHeight && localPoint.y >= -halfHeight && localPoint.x >= halfWidth) {
             return "crack_7";
         }
 
         // верх
         if (localPoint.y > 0) {
-            if (localPoint.x >= -width2Div && localPoint.x < -(widthChunk + widthChunk / 2)) {
+            if (localPoint.x >= -halfWidth && localPoint.x < -(widthChunk + widthChunk / 2)) {
                 return "crack_1";
             }
 
@@ -104,13 +104,13 @@ public class JKGlass : JKAnimation {
                 return "crack_4";
             }
 
-            if (localPoint.x >= widthChunk / 2 + widthChunk && localPoint.x < width2Div) {
+            if (localPoint.x >= widthChunk / 2 + widthChunk && localPoint.x < halfWidth) {
                 return "crack_5";
             }
         }
         // низ
         else if (localPoint.y < 0) {
-            if (localPoint.x >= -width2Div && localPoint.x < -(widthChunk + widthChunk / 2)) {
+            if (localPoint.x >= -halfWidth && localPoint.x < -(widthChunk + widthChunk / 2)) {
                 return "crack_8";
             }
 
@@ -126,7 +126,7 @@ public class JKGlass : JKAnimation {
                 return "crack_11";
             }
 
-            if (localPoint.x >= widthChunk / 2 + widthChunk && localPoint.x < width2Div) {
+            if (localPoint.x >= widthChunk / 2 + widthChunk && localPoint.x < halfWidth) {
                 return "crack_12";
             }
         }
@@ -145,7 +145,7 @@ public class JKGlass : JKAnimation {
         FullBreak();
     }
 
-    public void FullBreak(bool pWithForse = true) {
+    public void FullBreak(bool pWithForce = true) {
         if (broken || !canBeBroken) return;
         broken = true;
         StopFinalAnimation();
@@ -154,7 +154,7 @@ public class JKGlass : JKAnimation {
             jkPiece.transform.parent = transform.parent;
             jkPiece.ActivePhysics();
             jkPiece.StartDisappear();
-            if (pWithForse) {
+            if (pWithForce) {
                 jkPiece.rb.AddForce(new Vector2(Random.Range(-5.5f, 5.5f), Random.Range(-5.1f, 5.1f)), ForceMode2D.Impulse);
                 jkPiece.rb.AddTorque(Random.Range(-0.13f, 0.15f), ForceMode2D.Impulse);
             }

@@ -344,9 +344,9 @@ public class JKOrange : JKAnimation
 		for (int i=0;i<length;i++)
 		{
 			Transform pChild = gameObject.transform.GetChild(0).GetChild(i);
-			double tag = System.Convert.ToDouble(pChild.name);			
-			double partTag = tag/1000;
-			if ( tag< 2000 && partTag > 1 && partTag < 2)
+			double partNumber = System.Convert.ToDouble(pChild.name);			
+			double partTag = partNumber/1000;
+			if ( partNumber< 2000 && partTag > 1 && partTag < 2)
 			{
 				PhysicItem(pChild.gameObject,polygonObjects);
 				tailParts.Add(pChild.gameObject);
