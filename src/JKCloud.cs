@@ -28,7 +28,7 @@ public class JKCloud : JKAnimation
     //указатель на текущую кошку
     private int kakaPointer;
     //счётчик фреймов между сбросами кошек (обнуляется)
-    private int ii;
+    private int framesSinceDrop;
 
     public bool cloudGoes;//флажок, сигнализирует, что облако поехало, если ложный, то можно нажимать на него.
     public bool cloudDone;//флажок, сигнализирует, что облако улетело (все кошки упали и остались валяться)
@@ -121,10 +121,10 @@ public class JKCloud : JKAnimation
             var _pos = transform.position;
             _pos.x += speed;
             transform.position = _pos;
-            if (ii == kakaDelay)
+            if (framesSinceDrop == kakaDelay)
             {
-                var s = transform.position;
-                Vector3 _dropPos = s;
+                var cloudPos = transform.position;
+                Vector3 _dropPos = cloudPos;
                 _dropPos.x += x1;
                 _dropPos.y += y1;
                 var kaka = DropKaka(_dropPos);
@@ -132,24 +132,24 @@ public class JKCloud : JKAnimation
                 {
                     kakaArray.Add(kaka);
                 }
-                _dropPos.x = s.x + x2;
-                _dropPos.y = s.y + y2;
+                _dropPos.x = cloudPos.x + x2;
+                _dropPos.y = cloudPos.y + y2;
                 var kaka2 = DropKaka(_dropPos);
                 if (kaka2 != null)
                 {
                     kakaArray.Add(kaka2);
                 }
 
-                _dropPos.x = s.x + x3;
-                _dropPos.y = s.y + y3;
+                _dropPos.x = cloudPos.x + x3;
+                _dropPos.y = cloudPos.y + y3;
                 var kaka3 = DropKaka(_dropPos);
                 if (kaka3 != null)
                 {
                     kakaArray.Add(kaka3);
                 }
-                ii = 0;
+                framesSinceDrop = 0;
             }
-            ii++;
+            framesSinceDrop++;
             kakaArray.RemoveAll(k => k == null);
             if (!coinLimitReached && _pos.x > xWhenCoinMustBeShow && MainFile.Instance.part == 2)
             {

@@ -108,10 +108,10 @@ public class JKLaser : JKAnimation {
             beams[i].StartRay();
             beamGO.transform.eulerAngles = new Vector3(0f, 0f, Mathf.Atan2(pointOfHits[i].y - tempStart.y, pointOfHits[i].x - tempStart.x) * Mathf.Rad2Deg);
 
-            Vector3 beamVector3 = beamGO.transform.localScale;
+            Vector3 beamScale = beamGO.transform.localScale;
 
-            beamVector3.x = 0.001f * Vector2.Distance(tempStart, pointOfHits[i]);
-            beamGO.transform.localScale = beamVector3;
+            beamScale.x = 0.001f * Vector2.Distance(tempStart, pointOfHits[i]);
+            beamGO.transform.localScale = beamScale;
             beamGO.transform.position = (Vector2) Vector3.Lerp(tempStart, pointOfHits[i], 0.5f);
             
             beams[i].order = beamZ + i;

@@ -34,17 +34,17 @@ public class JKVeter : MonoBehaviour
 
     IEnumerator MoveObject(Transform thisTransform, Vector3 startPos, float time)
     {
-        float i = 0.0f;
+        float progress = 0.0f;
         float rate = 1.0f/time;
-        while (i < 1.0f)
+        while (progress < 1.0f)
         {
-            if (i > 0.7f && !disappearing)
+            if (progress > 0.7f && !disappearing)
             {
                 disappearing = true;
                 StartCoroutine(DisappearVeter());
             }
-            i += Time.deltaTime * rate;
-            thisTransform.position = Vector3.Lerp(startPos, ventilatorRef.raysArray[numVeter], i);
+            progress += Time.deltaTime * rate;
+            thisTransform.position = Vector3.Lerp(startPos, ventilatorRef.raysArray[numVeter], progress);
             yield return null;
         }
 
