@@ -26,8 +26,8 @@ public class JKBeam : MonoBehaviour {
 	//comes from BeamController
 	public void Init (int zLayer) {
 		layerForBeam = "z_" + (zLayer + 1);		//set layer with the good zOrders
-		NotificationCenter.getI.addCallback("ANIMATION_PAUSE_NOTIFY", new NotificationCenter.callback(PauseActorHandler));
-		NotificationCenter.getI.addCallback("ANIMATION_RESUME_NOTIFY", new NotificationCenter.callback(ResumeActorHandler));
+		NotificationCenter.getI.addCallback(Constants.ANIMATION_PAUSE_NOTIFY, new NotificationCenter.callback(PauseActorHandler));
+		NotificationCenter.getI.addCallback(Constants.ANIMATION_RESUME_NOTIFY, new NotificationCenter.callback(ResumeActorHandler));
 	}
 	
 	//count calls to initCounterBeam
@@ -78,7 +78,7 @@ public class JKBeam : MonoBehaviour {
 	}
 	
 	private void OnDestroy () {
-		NotificationCenter.getI.removeCallback("ANIMATION_PAUSE_NOTIFY", new NotificationCenter.callback(PauseActorHandler));	
-		NotificationCenter.getI.removeCallback("ANIMATION_RESUME_NOTIFY", new NotificationCenter.callback(ResumeActorHandler));	
+		NotificationCenter.getI.removeCallback(Constants.ANIMATION_PAUSE_NOTIFY, new NotificationCenter.callback(PauseActorHandler));	
+		NotificationCenter.getI.removeCallback(Constants.ANIMATION_RESUME_NOTIFY, new NotificationCenter.callback(ResumeActorHandler));	
 	}
 }

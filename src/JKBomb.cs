@@ -33,7 +33,7 @@ public class JKBomb : JKAnimation
         InitBomb();
         StartIdleAnimations();
         Invoke("CanFitil", 0.5f);
-        NotificationCenter.getI.addCallback("USE_HELMET_NOTIFY", UseHelmetHandler);
+        NotificationCenter.getI.addCallback(Constants.USE_HELMET_NOTIFY, UseHelmetHandler);
     }
 
     protected void InitBomb()
@@ -319,6 +319,6 @@ public class JKBomb : JKAnimation
     protected override void OnDestroy()
     {
         StopAllCoroutines();
-        NotificationCenter.getI.removeCallback("USE_HELMET_NOTIFY", UseHelmetHandler);
+        NotificationCenter.getI.removeCallback(Constants.USE_HELMET_NOTIFY, UseHelmetHandler);
     }
 }

@@ -54,7 +54,7 @@ public class JKLaser : JKAnimation {
             addedNotifyForSound = true;
         }
         
-        NotificationCenter.getI.addCallback("STOP_LOOPED_SOUND_NOTIFY", StopLoopedSound);
+        NotificationCenter.getI.addCallback(Constants.STOP_LOOPED_SOUND_NOTIFY, StopLoopedSound);
     }
 
     private void StopLoopedSound(object sender) {
@@ -217,6 +217,6 @@ public class JKLaser : JKAnimation {
     protected override void OnDestroy() {
         base.OnDestroy();
         if (addedNotifyForSound) whoSounding = null;
-        NotificationCenter.getI.removeCallback("STOP_LOOPED_SOUND_NOTIFY", StopLoopedSound);
+        NotificationCenter.getI.removeCallback(Constants.STOP_LOOPED_SOUND_NOTIFY, StopLoopedSound);
     }
 }

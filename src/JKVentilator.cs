@@ -70,7 +70,7 @@ private void Start()
 		this.addedNotifyForSound = true;
 		JKVentilator.whoSounding = base.gameObject;
 		this.ventilatorSound = SoundManager.Instance.PlaySound("windMakersCycle", true, true, true);
-		NotificationCenter.getI.addCallback("STOP_LOOPED_SOUND_NOTIFY", new NotificationCenter.callback(this.StopLoopedSound));
+		NotificationCenter.getI.addCallback(Constants.STOP_LOOPED_SOUND_NOTIFY, new NotificationCenter.callback(this.StopLoopedSound));
 	}
 }
 
@@ -185,7 +185,7 @@ protected override void OnDestroy()
 	if (this.addedNotifyForSound)
 	{
 		JKVentilator.whoSounding = null;
-		NotificationCenter.getI.removeCallback("STOP_LOOPED_SOUND_NOTIFY", new NotificationCenter.callback(this.StopLoopedSound));
+		NotificationCenter.getI.removeCallback(Constants.STOP_LOOPED_SOUND_NOTIFY, new NotificationCenter.callback(this.StopLoopedSound));
 	}
 }
 }
