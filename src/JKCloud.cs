@@ -40,11 +40,11 @@ public class JKCloud : JKAnimation
     void Start()
     {
         InitJKAinmation();
-        limitFlying = Screen.width * 0.004385965f + width;
+        limitFlying = Screen.width * Constants.SCALE_FOR_OBJECTS + width;
         limitFlying = -LevelControllerCO2.Instance.levelUIController.cloudPosition.position.x;
         transform.position = new Vector3(-limitFlying, yCloud, 0f);
-        speed = speed / 100f / 114f;
-        var min = (-Screen.width + (Screen.width / 2.8f)) * 0.004385965f;
+        speed = speed / 100f / Constants.SCALE_FOR_COORDS;
+        var min = (-Screen.width + (Screen.width / 2.8f)) * Constants.SCALE_FOR_OBJECTS;
         xWhenCoinMustBeShow = Random.Range(min, -min);
 
         if (LevelControllerCO2.Instance.levelWithTutorial)

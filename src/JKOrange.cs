@@ -82,7 +82,7 @@ public class JKOrange : JKAnimation
 		NotificationCenter.getI.addCallback("STOP_SCARE_ANIMATION_NOTIFY",StopScareAnimationHandler);
 		NotificationCenter.getI.addCallback("CRY_ANIMATION_NOTIFY",CryAnimationHandler);
 		NotificationCenter.getI.addCallback("JOY_ANIMATION_NOTIFY",JoyAnimationHandler);	
-		NotificationCenter.getI.addCallback("USE_HELMET_NOTIFY",UseHelmetHandler);	
+		NotificationCenter.getI.addCallback(Constants.USE_HELMET_NOTIFY,UseHelmetHandler);	
 		
 		isPlayedWhew = false;
 		isWasScareSound = false;
@@ -193,7 +193,7 @@ public class JKOrange : JKAnimation
 			LevelControllerCO2.Instance.levelWon || LevelControllerCO2.Instance.orangeIsDead ||LevelControllerCO2.Instance.levelLost)
 			return;
 		
-		if (transform.position.y<-5.03f)
+		if (transform.position.y<Constants.DEAD_Y)
 		{
 			SoundManager.Instance.PlaySound("orange_mama");
 			if (MainFile.Instance.part == 2)
@@ -705,7 +705,7 @@ public class JKOrange : JKAnimation
 		NotificationCenter.getI.removeCallback("STOP_SCARE_ANIMATION_NOTIFY",StopScareAnimationHandler);
 		NotificationCenter.getI.removeCallback("CRY_ANIMATION_NOTIFY",CryAnimationHandler);
 		NotificationCenter.getI.removeCallback("JOY_ANIMATION_NOTIFY",JoyAnimationHandler);
-		NotificationCenter.getI.removeCallback("USE_HELMET_NOTIFY",UseHelmetHandler);	
+		NotificationCenter.getI.removeCallback(Constants.USE_HELMET_NOTIFY,UseHelmetHandler);	
 	}
 }
 
