@@ -115,19 +115,19 @@ public class JKOrange : JKAnimation
 	
 	private void HelmetAnimationAfterStop()
 	{
-		string atype = "toHelmet";
+		string animationName = "toHelmet";
 		if (MainFile.Instance.part == 2)
 		{
-			atype = itemCap.activeSelf?"toHelmetCap":"toHelmet";
+			animationName = itemCap.activeSelf?"toHelmetCap":"toHelmet";
 		}
 		
 		if (MainFile.Instance.part == 2)
 		{
-			StartNonIdleAnimation(itemSubject.activeSelf?"unic_subject":"unic",atype, StartIdleAnimations);	
+			StartNonIdleAnimation(itemSubject.activeSelf?"unic_subject":"unic",animationName, StartIdleAnimations);	
 		}
 		else
 		{
-			StartNonIdleAnimation("unic",atype, StartIdleAnimations);	
+			StartNonIdleAnimation("unic",animationName, StartIdleAnimations);	
 		}
 	}
 	
@@ -433,13 +433,13 @@ public class JKOrange : JKAnimation
 	
 	void CryAnimationAfterStop()
 	{
-		string btype = "orangeDead";
+		string groupName = "orangeDead";
 		if (MainFile.Instance.part == 2)
 		{
-			btype = itemSubject.activeSelf?"orangeDead_subject":"orangeDead";	
+			groupName = itemSubject.activeSelf?"orangeDead_subject":"orangeDead";	
 		}
-		AnimationFinal[] finals =GetAnimationFinalArray(btype);
-		StartNonIdleAnimation(btype,
+		AnimationFinal[] finals =GetAnimationFinalArray(groupName);
+		StartNonIdleAnimation(groupName,
 		                      finals[Random.Range(0,finals.Length)].name
 		                      ,StartIdleAnimations,true);
 	}
@@ -485,13 +485,13 @@ public class JKOrange : JKAnimation
 	
 	void JoyAnimationAfterStop()
 	{
-		string btype = "sunshine";
+		string groupName = "sunshine";
 		if (MainFile.Instance.part == 2)
 		{
-			btype = itemSubject.activeSelf?"sunshine_subject":"sunshine";
+			groupName = itemSubject.activeSelf?"sunshine_subject":"sunshine";
 		}
-		AnimationFinal[] finals =GetAnimationFinalArray(btype);
-		StartNonIdleAnimation(btype,
+		AnimationFinal[] finals =GetAnimationFinalArray(groupName);
+		StartNonIdleAnimation(groupName,
 		                      finals[Random.Range(0,finals.Length)].name
 		                      ,StartIdleAnimations,true);
 		
@@ -579,13 +579,13 @@ public class JKOrange : JKAnimation
 	
 	void ScareAnimationAfterStop()
 	{
-		string btype = "cloudHere";
+		string groupName = "cloudHere";
 		if (MainFile.Instance.part == 2)
 		{
-			btype = itemSubject.activeSelf?"cloudHere_subject":"cloudHere";
+			groupName = itemSubject.activeSelf?"cloudHere_subject":"cloudHere";
 		}
-		AnimationFinal[] finals =GetAnimationFinalArray(btype);
-		StartNonIdleAnimation(btype,
+		AnimationFinal[] finals =GetAnimationFinalArray(groupName);
+		StartNonIdleAnimation(groupName,
 		                      finals[Random.Range(0,finals.Length)].name
 		                      ,ScareAnimationStopped,true);
 	}
