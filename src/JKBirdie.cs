@@ -42,7 +42,7 @@ public class JKBirdie : JKAnimation {
 	}
 	
 	IEnumerator Flying () {
-		while (Check()) {
+		while (IsInsideFlightLimit()) {
 			Vector3 pos = transform.position;
 			pos.x -= sign * speed;
 			transform.position = pos;
@@ -53,7 +53,7 @@ public class JKBirdie : JKAnimation {
 		SetTurn();
 	}
 	
-	private bool Check () {
+	private bool IsInsideFlightLimit () {
 		if (sign == 1) {
 			return (transform.position.x > - xLimit);
 		}
