@@ -45,9 +45,9 @@ public class OptionsBox : MonoBehaviour
         // Cloud saving counts as available when signed in on Android or when running on iPhone.
         // The toggle is on only if the pref is set and this holds, so an Android player who is not
         // signed in sees it off even with the pref true.
-        bool flag = (Social.localUser.authenticated && Application.platform == RuntimePlatform.Android) || Application.platform == RuntimePlatform.IPhonePlayer;
+        bool cloudAvailable = (Social.localUser.authenticated && Application.platform == RuntimePlatform.Android) || Application.platform == RuntimePlatform.IPhonePlayer;
 
-        cloudToggle.isOn = JKPlayerPrefs.Instance.GetBool("CAN_SEND_ICLOUD_KEY") && flag;
+        cloudToggle.isOn = JKPlayerPrefs.Instance.GetBool("CAN_SEND_ICLOUD_KEY") && cloudAvailable;
         musicToggle.isOn = JKPlayerPrefs.Instance.GetBool("MUSIC_OPTION_KEY");
         soundToggle.isOn = JKPlayerPrefs.Instance.GetBool("SOUNDS_OPTION_KEY");
 
