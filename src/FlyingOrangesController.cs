@@ -15,9 +15,9 @@ public class FlyingOrangesController : MonoBehaviour {
 
 	void StartFlying()
 	{
-		foreach(MeinMenuOranges obj in flyingOranges)
+		foreach(MeinMenuOranges orange in flyingOranges)
 		{
-			obj.gameObject.SetActive(false);
+			orange.gameObject.SetActive(false);
 		}
 
 		InvokeRepeating("CheckAndFlySomeone", FlyingOrangesFrequency, FlyingOrangesFrequency);
