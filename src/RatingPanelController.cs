@@ -25,11 +25,11 @@ public class RatingPanelController : MonoBehaviour
 	void SetRateMeNowButton(bool active)
 	{
 		rateMeButton.enabled = active;
-		Color c = rateMeText.color;
+		Color textColor = rateMeText.color;
 		if(active)
 		{
 			reteMeButtonImage.color = Color.white;
-			c.a = 1f;
+			textColor.a = 1f;
 			iTween.ShakeRotation(rateMeButton.gameObject, iTween.Hash("name", "shakePlusTween",
 				"amount", new Vector3(0, 0, 2.0f),
 				"islocal", true,
@@ -41,9 +41,9 @@ public class RatingPanelController : MonoBehaviour
 		else
 		{
 			reteMeButtonImage.color = Color.gray;
-			c.a = 0.298f;
+			textColor.a = 0.298f;
 		}
-		rateMeText.color = c;
+		rateMeText.color = textColor;
 	}
 
 	public void PressStar1()
@@ -79,9 +79,9 @@ public class RatingPanelController : MonoBehaviour
 	void ChangeStars(int stars)
 	{
 		currentStars = stars;
-		foreach(GameObject go in starsArray)
+		foreach(GameObject star in starsArray)
 		{
-			go.SetActive(false);
+			star.SetActive(false);
 		}
 		for(int i = 0; i < stars; i++)
 		{
@@ -98,9 +98,9 @@ public class RatingPanelController : MonoBehaviour
 	public void RateMeNowHandler()
 	{
 		shouldShowThanksForRating = true;
-		foreach(GameObject go in objectsToHide)
+		foreach(GameObject objectToHide in objectsToHide)
 		{
-			go.SetActive(false);
+			objectToHide.SetActive(false);
 		}
 		UnityEngine.Analytics.Analytics.CustomEvent("Rated with " + currentStars + " stars");
 		if(currentStars > 3)
