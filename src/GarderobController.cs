@@ -479,11 +479,11 @@ public class GarderobController : BasePanel
 
 		SoundClickButton();
 
-		bool subjectWasEmpty = JKPlayerPrefs.Instance.GetString("SUBJECT_FOR_ORANGE_KEY").Length > 0;
+		bool hadSubject = JKPlayerPrefs.Instance.GetString("SUBJECT_FOR_ORANGE_KEY").Length > 0;
 
 		JKPlayerPrefs.Instance.SetString("SUBJECT_FOR_ORANGE_KEY", JKPlayerPrefs.Instance.GetString("SUBJECT_FOR_ORANGE_KEY").Length > 0 ? string.Empty : subjectSprites[subjectPoint]);
 
-		WearOrange(!subjectWasEmpty && orange.currentAnimation.name != null);
+		WearOrange(!hadSubject && orange.currentAnimation.name != null);
 
 		wasChanged = true;
 		JKPlayerPrefs.Instance.SetBool("CREATED_ORANGE_KEY", true);
@@ -493,11 +493,11 @@ public class GarderobController : BasePanel
 	{
 		SoundClickButton();
 
-		bool subjectWasEmpty = JKPlayerPrefs.Instance.GetString("SUBJECT_FOR_ORANGE_KEY").Length > 0;
+		bool hadSubject = JKPlayerPrefs.Instance.GetString("SUBJECT_FOR_ORANGE_KEY").Length > 0;
 
 		DownUnit(ref subjectPoint, ref subjectSprites, "SUBJECT_FOR_ORANGE_KEY", false);
 
-		WearOrange(!subjectWasEmpty && orange.currentAnimation.name != null);
+		WearOrange(!hadSubject && orange.currentAnimation.name != null);
 
 		wasChanged = true;
 		JKPlayerPrefs.Instance.SetBool("CREATED_ORANGE_KEY", true);
@@ -507,11 +507,11 @@ public class GarderobController : BasePanel
 	{
 		SoundClickButton();
 
-		bool subjectWasEmpty = JKPlayerPrefs.Instance.GetString("SUBJECT_FOR_ORANGE_KEY").Length > 0;
+		bool hadSubject = JKPlayerPrefs.Instance.GetString("SUBJECT_FOR_ORANGE_KEY").Length > 0;
 
 		UpUnit(ref subjectPoint, ref subjectSprites, "SUBJECT_FOR_ORANGE_KEY", false);
 
-		WearOrange(!subjectWasEmpty && orange.currentAnimation.name != null);
+		WearOrange(!hadSubject && orange.currentAnimation.name != null);
 
 		wasChanged = true;
 		JKPlayerPrefs.Instance.SetBool("CREATED_ORANGE_KEY", true);
