@@ -36,9 +36,9 @@ public class MeinMenuCloudController : MonoBehaviour {
 				break;
 			}
 
-			Vector2 pos1 = transform.position;
-			pos1.x -= speed;
-			gameObject.transform.position = pos1;
+			Vector2 movedPos = transform.position;
+			movedPos.x -= speed;
+			gameObject.transform.position = movedPos;
 			yield return new WaitForSeconds(0.03f);
 		}
 
