@@ -395,7 +395,7 @@ public class MainMenuController : BasePanel
     /// True only while OpenFacebookPage runs; OnApplicationPause reads it to tell whether leaving
     /// the app followed the Facebook link.
     /// </summary>
-    private bool corutineFlag = false;
+    private bool isOpeningFacebookPage = false;
 
     public void RewardedVideoHandler()
     {
@@ -458,7 +458,7 @@ public class MainMenuController : BasePanel
     /// </summary>
     IEnumerator OpenFacebookPage()
     {
-        corutineFlag = true;
+        isOpeningFacebookPage = true;
 
         if (Application.platform == RuntimePlatform.IPhonePlayer)
         {
@@ -478,7 +478,7 @@ public class MainMenuController : BasePanel
 
         // Both flags are reset so the next tap starts clean.
         leftApp = false;
-        corutineFlag = false;
+        isOpeningFacebookPage = false;
 
     }
 
@@ -510,7 +510,7 @@ public class MainMenuController : BasePanel
     /// </summary>
     void OnApplicationPause(bool pauseStatus)
     {
-        if (pauseStatus && corutineFlag)
+        if (pauseStatus && isOpeningFacebookPage)
             leftApp = true;
     }
 
