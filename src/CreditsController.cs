@@ -81,38 +81,38 @@ public class CreditsController : MonoBehaviour {
     void Start () {
         foreach(InfoData infoData in creditsData)
         {
-            Text text = null;
+            Text creditLine = null;
             string currentText = infoData.text;
             string prefab = infoData.prefab;
 
             if (prefab == "titleBig")
             {
-                text = Instantiate(titleBigPrefab);
+                creditLine = Instantiate(titleBigPrefab);
             }
             else if (prefab == "title")
             {
-                text = Instantiate(titlePrefab);
+                creditLine = Instantiate(titlePrefab);
             }
             else if (prefab == "subTitle")
             {
-                text = Instantiate(subTitlePrefab);
+                creditLine = Instantiate(subTitlePrefab);
             }
             else if (prefab == "text")
             {
-                text = Instantiate(textPrefab);
+                creditLine = Instantiate(textPrefab);
             }
             else if (prefab == "link")
             {
-                text = Instantiate(linkPrefab);
+                creditLine = Instantiate(linkPrefab);
             }
 
-            text.text = currentText;
-            text.rectTransform.parent = parentForText;
-            text.rectTransform.localScale = new Vector3(1f, 1f, 1f);
-            text.rectTransform.anchoredPosition = initPosition;
-            initPosition.y -= text.rectTransform.rect.height;
+            creditLine.text = currentText;
+            creditLine.rectTransform.parent = parentForText;
+            creditLine.rectTransform.localScale = new Vector3(1f, 1f, 1f);
+            creditLine.rectTransform.anchoredPosition = initPosition;
+            initPosition.y -= creditLine.rectTransform.rect.height;
 
-            if(infoData.color != Color.black) text.color = infoData.color;
+            if(infoData.color != Color.black) creditLine.color = infoData.color;
         }
         SetActiveTextExcludeTitle(false);
     }
