@@ -82,7 +82,6 @@ public class CreditsController : MonoBehaviour {
         foreach(InfoData infoData in creditsData)
         {
             Text creditLine = null;
-            string currentText = infoData.text;
             string prefab = infoData.prefab;
 
             if (prefab == "titleBig")
@@ -106,7 +105,7 @@ public class CreditsController : MonoBehaviour {
                 creditLine = Instantiate(linkPrefab);
             }
 
-            creditLine.text = currentText;
+            creditLine.text = infoData.text;
             creditLine.rectTransform.parent = parentForText;
             creditLine.rectTransform.localScale = new Vector3(1f, 1f, 1f);
             creditLine.rectTransform.anchoredPosition = initPosition;

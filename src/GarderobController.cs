@@ -116,8 +116,7 @@ public class GarderobController : BasePanel
 	{
 		foreach (XmlNode item in itemList)
 		{
-			string s = item.Attributes["name"].Value;
-			pSpriteArray.Add(s);
+			pSpriteArray.Add(item.Attributes["name"].Value);
 		}
 	}
 
