@@ -78,7 +78,7 @@ public class MainMenuController : BasePanel
         //Clear memory from gameplay sprites
         if (GameManager.highDevice)
         {
-            AnimationsStorage.ClearPrefabsWithPrefixes(new string[] { "spritesHolderCommonLevels", "spritesHolderW" });
+            AnimationsStorage.ClearPrefabsWithPrefixes(new string[] { "spritesHolderCommonLevels", Constants.WORLDS_PREFABS_PREFIX });
             AnimationsStorage.LoadSprites("spritesHolderMenu_HD", true);
         }
         else
@@ -95,9 +95,9 @@ public class MainMenuController : BasePanel
 
         // Shown only if it was never pressed, the rewarded button shows no timer, and the game has
         // started at least three times (a count of 2 is not enough).
-        if (!JKPlayerPrefs.Instance.GetBool("OTHER_VERSION_BUTTON_WAS_PRESSED_KEY") &&
+        if (!JKPlayerPrefs.Instance.GetBool(Constants.OTHER_VERSION_BUTTON_WAS_PRESSED_KEY) &&
             rewardedVideoButtonController.noTimerOnButton &&
-            JKPlayerPrefs.Instance.GetInt("TIMES_GAME_STARTED_KEY") > 2)
+            JKPlayerPrefs.Instance.GetInt(Constants.TIMES_GAME_STARTED_KEY) > 2)
         {
             otherVersionButton.SetActive(true);
             // Loops a small ping-pong shake, named so iTween can address this tween.
@@ -126,7 +126,7 @@ public class MainMenuController : BasePanel
         // Requests a rewarded ad load up front; RewardedVideoHandler later shows it.
         AdsController.Instance.LoadAd(AdsController.AdType.REWARDED);
         // OnDestroy removes this same callback.
-        NotificationCenter.getI.addCallback("UPDATE_GLOBAL_TIME_COUNTER_NOTIFY", UpdateCounterHandler);
+        NotificationCenter.getI.addCallback(Constants.UPDATE_GLOBAL_TIME_COUNTER_NOTIFY, UpdateCounterHandler);
 
         GameManager.gameState = GameState.MAIN_MENU;
     }
@@ -145,12 +145,12 @@ public class MainMenuController : BasePanel
         if (Constants.DEBUG && debugConsole != null)
         {
             debugConsole.text = string.Empty;
-            debugConsole.text = "First play: " + (JKPlayerPrefs.Instance.GetBool("FIRST_PRESS_PLAY_BUTTON") ? "yes" : "no") + "; " +
+            debugConsole.text = "First play: " + (JKPlayerPrefs.Instance.GetBool(Constants.FIRST_PRESS_PLAY_BUTTON) ? "yes" : "no") + "; " +
                                 "Rate me: " + (JKPlayerPrefs.Instance.GetBool("SYS_DEBUG_ER39_KEY_") ? "yes" : "no") + "; " +
-                                "Free helmet: " + (JKPlayerPrefs.Instance.GetBool("GOT_FREE_NOTIFY_HELMET_KEY") ? "yes" : "no") + "; " +
-                                "Time stars: " + JKPlayerPrefs.Instance.GetInt("TOTAL_TIME_STARS_KEY") + "; " +
-                                "Animal stars: " + JKPlayerPrefs.Instance.GetInt("TOTAL_ANIMAL_STARS_KEY") + "; " +
-                                "Saved oranges: " + JKPlayerPrefs.Instance.GetInt("SAVED_ORANGES_KEY") + "; ";
+                                "Free helmet: " + (JKPlayerPrefs.Instance.GetBool(Constants.GOT_FREE_NOTIFY_HELMET) ? "yes" : "no") + "; " +
+                                "Time stars: " + JKPlayerPrefs.Instance.GetInt(Constants.TOTAL_TIME_STARS_KEY) + "; " +
+                                "Animal stars: " + JKPlayerPrefs.Instance.GetInt(Constants.TOTAL_ANIMAL_STARS_KEY) + "; " +
+                                "Saved oranges: " + JKPlayerPrefs.Instance.GetInt(Constants.SAVED_ORANGES_KEY) + "; ";
         }
     }
 
@@ -247,12 +247,12 @@ public class MainMenuController : BasePanel
 
         // Only the first Play press in part 2 goes to the intro comic; the flag is set and saved
         // right away, so later presses go to the room selector.
-        if (!JKPlayerPrefs.Instance.GetBool("FIRST_PRESS_PLAY_BUTTON") && MainFile.Instance.part == 2)
+        if (!JKPlayerPrefs.Instance.GetBool(Constants.FIRST_PRESS_PLAY_BUTTON) && MainFile.Instance.part == 2)
         {
             actionAfterFadeOut = LoadFirstTimeComix;
         }
 
-        JKPlayerPrefs.Instance.SetBool("FIRST_PRESS_PLAY_BUTTON", true);
+        JKPlayerPrefs.Instance.SetBool(Constants.FIRST_PRESS_PLAY_BUTTON, true);
 
         RoomSelectorController.noNeedToSetToCurrentRoom = false;
         RoomSelectorController.needToShiftToNextPage = false;
@@ -286,7 +286,7 @@ public class MainMenuController : BasePanel
         SoundClickButton();
         // Recording the press keeps the other-version button hidden on later menu loads, through
         // the check in Awake.
-        JKPlayerPrefs.Instance.SetBool("OTHER_VERSION_BUTTON_WAS_PRESSED_KEY", true);
+        JKPlayerPrefs.Instance.SetBool(Constants.OTHER_VERSION_BUTTON_WAS_PRESSED_KEY, true);
         JKPlayerPrefs.Instance.Save();
         Application.OpenURL(MainFile.Instance.otherPartLink);
     }
@@ -440,7 +440,7 @@ public class MainMenuController : BasePanel
     {
         JKUtils.SendAnalytic("Facebook");
         SoundClickButton();
-        JKPlayerPrefs.Instance.SetBool("FACEBOOK_PRESSED_KEY", true);
+        JKPlayerPrefs.Instance.SetBool(Constants.FACEBOOK_PRESSED_KEY, true);
         AchievementsController.Instance.CheckAchievements();
         // Stopping by name first keeps only one OpenFacebookPage running when the button is tapped
         // twice.
@@ -548,6 +548,6 @@ public class MainMenuController : BasePanel
     {
         Instance = null;
         // Unregistering keeps the notification center from calling into a destroyed menu.
-        NotificationCenter.getI.removeCallback("UPDATE_GLOBAL_TIME_COUNTER_NOTIFY", UpdateCounterHandler);
+        NotificationCenter.getI.removeCallback(Constants.UPDATE_GLOBAL_TIME_COUNTER_NOTIFY, UpdateCounterHandler);
     }
 }
