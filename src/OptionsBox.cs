@@ -47,9 +47,9 @@ public class OptionsBox : MonoBehaviour
         // signed in sees it off even with the pref true.
         bool cloudAvailable = (Social.localUser.authenticated && Application.platform == RuntimePlatform.Android) || Application.platform == RuntimePlatform.IPhonePlayer;
 
-        cloudToggle.isOn = JKPlayerPrefs.Instance.GetBool("CAN_SEND_ICLOUD_KEY") && cloudAvailable;
-        musicToggle.isOn = JKPlayerPrefs.Instance.GetBool("MUSIC_OPTION_KEY");
-        soundToggle.isOn = JKPlayerPrefs.Instance.GetBool("SOUNDS_OPTION_KEY");
+        cloudToggle.isOn = JKPlayerPrefs.Instance.GetBool(Constants.CAN_SEND_ICLOUD_KEY) && cloudAvailable;
+        musicToggle.isOn = JKPlayerPrefs.Instance.GetBool(Constants.MUSIC_OPTION_KEY);
+        soundToggle.isOn = JKPlayerPrefs.Instance.GetBool(Constants.SOUNDS_OPTION_KEY);
 
         canEventToggles = true;
     }
@@ -93,11 +93,11 @@ public class OptionsBox : MonoBehaviour
         // with events suppressed, so switching music on has no effect.
         if (!JNIController.IsIpodMusicPlaying())
         {
-            JKPlayerPrefs.Instance.SetBool("MUSIC_OPTION_KEY", musicToggle.isOn);
+            JKPlayerPrefs.Instance.SetBool(Constants.MUSIC_OPTION_KEY, musicToggle.isOn);
         }             
         else
         {
-            JKPlayerPrefs.Instance.SetBool("MUSIC_OPTION_KEY", false);
+            JKPlayerPrefs.Instance.SetBool(Constants.MUSIC_OPTION_KEY, false);
             canEventToggles = false;
             musicToggle.isOn = false;
             canEventToggles = true;
@@ -118,7 +118,7 @@ public class OptionsBox : MonoBehaviour
         JKUtils.SendAnalytic("Switch Sounds");
         baseBoxPanel.SoundClickButton();
 
-        JKPlayerPrefs.Instance.SetBool("SOUNDS_OPTION_KEY", soundToggle.isOn);
+        JKPlayerPrefs.Instance.SetBool(Constants.SOUNDS_OPTION_KEY, soundToggle.isOn);
         SoundManager.Instance.SetSoundsActivity();
         JKPlayerPrefs.Instance.Save();
     }
@@ -139,9 +139,9 @@ public class OptionsBox : MonoBehaviour
         if ((Social.localUser.authenticated && Application.platform == RuntimePlatform.Android) || Application.platform == RuntimePlatform.IPhonePlayer)
         {
             Debug.Log("Connected to google or ios platform, change can cloud setting to " + cloudToggle.isOn);
-            JKPlayerPrefs.Instance.SetBool("CAN_SEND_ICLOUD_KEY", cloudToggle.isOn);
+            JKPlayerPrefs.Instance.SetBool(Constants.CAN_SEND_ICLOUD_KEY, cloudToggle.isOn);
 
-            if (!JKPlayerPrefs.Instance.GetBool("CAN_SEND_ICLOUD_KEY"))
+            if (!JKPlayerPrefs.Instance.GetBool(Constants.CAN_SEND_ICLOUD_KEY))
             {
                 Debug.Log("Player disabled can cloud setting, make special flag for progress message false");
             }
@@ -162,8 +162,8 @@ public class OptionsBox : MonoBehaviour
                 {
                     if (success)
                     {
-                        JKPlayerPrefs.Instance.SetBool("SHOULD_TO_LOGIN_IN_SOCIAL_KEY", true);
-                        JKPlayerPrefs.Instance.SetBool("CAN_SEND_ICLOUD_KEY", true);
+                        JKPlayerPrefs.Instance.SetBool(Constants.SHOULD_TO_LOGIN_IN_SOCIAL_KEY, true);
+                        JKPlayerPrefs.Instance.SetBool(Constants.CAN_SEND_ICLOUD_KEY, true);
                         CloudController.Instance.SyncCloud();
                     }
                 }); 
@@ -183,7 +183,7 @@ public class OptionsBox : MonoBehaviour
     public void UpdateICloudButton()
     {
         canEventToggles = false;
-        cloudToggle.isOn = JKPlayerPrefs.Instance.GetBool("CAN_SEND_ICLOUD_KEY");
+        cloudToggle.isOn = JKPlayerPrefs.Instance.GetBool(Constants.CAN_SEND_ICLOUD_KEY);
         canEventToggles = true;
     }
 
