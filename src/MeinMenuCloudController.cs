@@ -39,7 +39,7 @@ public class MeinMenuCloudController : MonoBehaviour {
 			Vector2 movedPos = transform.position;
 			movedPos.x -= speed;
 			gameObject.transform.position = movedPos;
-			yield return new WaitForSeconds(0.03f);
+			yield return new WaitForSeconds(Constants.DELAY_BETWEEN_FRAMES);
 		}
 
 		StartCloud ();

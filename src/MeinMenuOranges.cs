@@ -98,7 +98,7 @@ public class MeinMenuOranges : MonoBehaviour
 				StopFly ();
 			}
 
-			yield return new WaitForSeconds(0.03f);
+			yield return new WaitForSeconds(Constants.DELAY_BETWEEN_FRAMES);
 
 		}
 
