@@ -161,43 +161,43 @@ public class GarderobController : BasePanel
 		itemPoint = 0;
 		subjectPoint = 0;
 
-		string tmpCap = JKPlayerPrefs.Instance.GetString("CAP_FOR_ORANGE_KEY");
+		string tmpCap = JKPlayerPrefs.Instance.GetString(Constants.CAP_FOR_ORANGE_KEY);
 		if (tmpCap.Length > 0)
 			hatPoint = FindUnitInArray(hatSprites, tmpCap);
 
-		string tmpGlasses = JKPlayerPrefs.Instance.GetString("GLASSES_FOR_ORANGE_KEY");
+		string tmpGlasses = JKPlayerPrefs.Instance.GetString(Constants.GLASSES_FOR_ORANGE_KEY);
 		if (tmpGlasses.Length > 0)
 			glassesPoint = FindUnitInArray(glassesSprites, tmpGlasses);
 
-		string tmpItem = JKPlayerPrefs.Instance.GetString("BODY_FOR_ORANGE_KEY");
+		string tmpItem = JKPlayerPrefs.Instance.GetString(Constants.BODY_FOR_ORANGE_KEY);
 		if (tmpItem.Length > 0)
 			itemPoint = FindUnitInArray(itemSprites, tmpItem);
 
-		string tmpSubject = JKPlayerPrefs.Instance.GetString("SUBJECT_FOR_ORANGE_KEY");
+		string tmpSubject = JKPlayerPrefs.Instance.GetString(Constants.SUBJECT_FOR_ORANGE_KEY);
 		if (tmpSubject.Length > 0)
 			subjectPoint = FindUnitInArray(subjectSprites, tmpSubject);
 	}
 
 	private void CheckCloth()
 	{
-		if (!ArrayHasCloth(hatSprites, JKPlayerPrefs.Instance.GetString("CAP_FOR_ORANGE_KEY")))
+		if (!ArrayHasCloth(hatSprites, JKPlayerPrefs.Instance.GetString(Constants.CAP_FOR_ORANGE_KEY)))
 		{
-			JKPlayerPrefs.Instance.SetString("CAP_FOR_ORANGE_KEY", string.Empty);
+			JKPlayerPrefs.Instance.SetString(Constants.CAP_FOR_ORANGE_KEY, string.Empty);
 		}
 
-		if (!ArrayHasCloth(glassesSprites, JKPlayerPrefs.Instance.GetString("GLASSES_FOR_ORANGE_KEY")))
+		if (!ArrayHasCloth(glassesSprites, JKPlayerPrefs.Instance.GetString(Constants.GLASSES_FOR_ORANGE_KEY)))
 		{
-			JKPlayerPrefs.Instance.SetString("GLASSES_FOR_ORANGE_KEY", string.Empty);
+			JKPlayerPrefs.Instance.SetString(Constants.GLASSES_FOR_ORANGE_KEY, string.Empty);
 		}
 
-		if (!ArrayHasCloth(itemSprites, JKPlayerPrefs.Instance.GetString("BODY_FOR_ORANGE_KEY")))
+		if (!ArrayHasCloth(itemSprites, JKPlayerPrefs.Instance.GetString(Constants.BODY_FOR_ORANGE_KEY)))
 		{
-			JKPlayerPrefs.Instance.SetString("BODY_FOR_ORANGE_KEY", string.Empty);
+			JKPlayerPrefs.Instance.SetString(Constants.BODY_FOR_ORANGE_KEY, string.Empty);
 		}
 
-		if (!ArrayHasCloth(subjectSprites, JKPlayerPrefs.Instance.GetString("SUBJECT_FOR_ORANGE_KEY")))
+		if (!ArrayHasCloth(subjectSprites, JKPlayerPrefs.Instance.GetString(Constants.SUBJECT_FOR_ORANGE_KEY)))
 		{
-			JKPlayerPrefs.Instance.SetString("SUBJECT_FOR_ORANGE_KEY", string.Empty);
+			JKPlayerPrefs.Instance.SetString(Constants.SUBJECT_FOR_ORANGE_KEY, string.Empty);
 		}
 	}
 
@@ -238,8 +238,8 @@ public class GarderobController : BasePanel
 
 		if (wasChanged)
 		{
-			JKPlayerPrefs.Instance.SetBool("CLOTH_WAS_CHANGED_KEY", true);
-			JKPlayerPrefs.Instance.SetBool("CREATED_ORANGE_KEY", true);
+			JKPlayerPrefs.Instance.SetBool(Constants.CLOTH_WAS_CHANGED_KEY, true);
+			JKPlayerPrefs.Instance.SetBool(Constants.CREATED_ORANGE_KEY, true);
 		}
 
 		AnimationsStorage.ClearPrefabsWithPrefixes(new string[] { "spritesHolderGarderob" });
@@ -257,7 +257,7 @@ public class GarderobController : BasePanel
 
 	void WearOrange(bool needToStopAndSetFirstFrame = false)
 	{
-		if (JKPlayerPrefs.Instance.GetString("SUBJECT_FOR_ORANGE_KEY").Length > 0)
+		if (JKPlayerPrefs.Instance.GetString(Constants.SUBJECT_FOR_ORANGE_KEY).Length > 0)
 		{
 			orange.FillIdleAnimationsArray("regular_subject");
 			orange.frameToReturn = "first_subject";
@@ -276,22 +276,22 @@ public class GarderobController : BasePanel
 			orange.StartIdleAnimations();
 		}
 
-		orange.WearAnimation(JKPlayerPrefs.Instance.GetString("CAP_FOR_ORANGE_KEY"), "1000", JKPlayerPrefs.Instance.GetString("BODY_FOR_ORANGE_KEY"), "2000", JKPlayerPrefs.Instance.GetString("GLASSES_FOR_ORANGE_KEY"), "3000", JKPlayerPrefs.Instance.GetString("SUBJECT_FOR_ORANGE_KEY"), "4000");
+		orange.WearAnimation(JKPlayerPrefs.Instance.GetString(Constants.CAP_FOR_ORANGE_KEY), "1000", JKPlayerPrefs.Instance.GetString(Constants.BODY_FOR_ORANGE_KEY), "2000", JKPlayerPrefs.Instance.GetString(Constants.GLASSES_FOR_ORANGE_KEY), "3000", JKPlayerPrefs.Instance.GetString(Constants.SUBJECT_FOR_ORANGE_KEY), "4000");
 
-		capHolder.SetSpriteByName(JKPlayerPrefs.Instance.GetString("CAP_FOR_ORANGE_KEY"));
-		bodyHolder.SetSpriteByName(JKPlayerPrefs.Instance.GetString("BODY_FOR_ORANGE_KEY"));
-		glassesHolder.SetSpriteByName(JKPlayerPrefs.Instance.GetString("GLASSES_FOR_ORANGE_KEY"));
-		subjectHolder.SetSpriteByName(JKPlayerPrefs.Instance.GetString("SUBJECT_FOR_ORANGE_KEY"));
+		capHolder.SetSpriteByName(JKPlayerPrefs.Instance.GetString(Constants.CAP_FOR_ORANGE_KEY));
+		bodyHolder.SetSpriteByName(JKPlayerPrefs.Instance.GetString(Constants.BODY_FOR_ORANGE_KEY));
+		glassesHolder.SetSpriteByName(JKPlayerPrefs.Instance.GetString(Constants.GLASSES_FOR_ORANGE_KEY));
+		subjectHolder.SetSpriteByName(JKPlayerPrefs.Instance.GetString(Constants.SUBJECT_FOR_ORANGE_KEY));
 	}
 
 	public void ResetClothesHandler()
 	{
 		SoundClickButton();
 
-		JKPlayerPrefs.Instance.SetString("CAP_FOR_ORANGE_KEY", string.Empty);
-		JKPlayerPrefs.Instance.SetString("GLASSES_FOR_ORANGE_KEY", string.Empty);
-		JKPlayerPrefs.Instance.SetString("BODY_FOR_ORANGE_KEY", string.Empty);
-		JKPlayerPrefs.Instance.SetString("SUBJECT_FOR_ORANGE_KEY", string.Empty);
+		JKPlayerPrefs.Instance.SetString(Constants.CAP_FOR_ORANGE_KEY, string.Empty);
+		JKPlayerPrefs.Instance.SetString(Constants.GLASSES_FOR_ORANGE_KEY, string.Empty);
+		JKPlayerPrefs.Instance.SetString(Constants.BODY_FOR_ORANGE_KEY, string.Empty);
+		JKPlayerPrefs.Instance.SetString(Constants.SUBJECT_FOR_ORANGE_KEY, string.Empty);
 
 		stopToggles = true;
 		ValidateButtons();
@@ -308,7 +308,7 @@ public class GarderobController : BasePanel
 
 		SoundClickButton();
 
-		JKPlayerPrefs.Instance.SetBool("USE_GARDEROB_ORANGE_IN_LEVELS_KEY", !JKPlayerPrefs.Instance.GetBool("USE_GARDEROB_ORANGE_IN_LEVELS_KEY"));
+		JKPlayerPrefs.Instance.SetBool(Constants.USE_GARDEROB_ORANGE_IN_LEVELS_KEY, !JKPlayerPrefs.Instance.GetBool(Constants.USE_GARDEROB_ORANGE_IN_LEVELS_KEY));
 		JKPlayerPrefs.Instance.Save();
 	}
 
@@ -316,15 +316,15 @@ public class GarderobController : BasePanel
 	{
 		stopToggles = true;
 
-		useInLevelToggle.isOn = JKPlayerPrefs.Instance.GetBool("USE_GARDEROB_ORANGE_IN_LEVELS_KEY") ? true : false;
+		useInLevelToggle.isOn = JKPlayerPrefs.Instance.GetBool(Constants.USE_GARDEROB_ORANGE_IN_LEVELS_KEY) ? true : false;
 
-		hatToggle.isOn = JKPlayerPrefs.Instance.GetString("CAP_FOR_ORANGE_KEY").Length > 0 ? true : false;
+		hatToggle.isOn = JKPlayerPrefs.Instance.GetString(Constants.CAP_FOR_ORANGE_KEY).Length > 0 ? true : false;
 
-		glassesToggle.isOn = JKPlayerPrefs.Instance.GetString("GLASSES_FOR_ORANGE_KEY").Length > 0 ? true : false;
+		glassesToggle.isOn = JKPlayerPrefs.Instance.GetString(Constants.GLASSES_FOR_ORANGE_KEY).Length > 0 ? true : false;
 
-		itemToggle.isOn = JKPlayerPrefs.Instance.GetString("BODY_FOR_ORANGE_KEY").Length > 0 ? true : false;
+		itemToggle.isOn = JKPlayerPrefs.Instance.GetString(Constants.BODY_FOR_ORANGE_KEY).Length > 0 ? true : false;
 
-		subjectToggle.isOn = JKPlayerPrefs.Instance.GetString("SUBJECT_FOR_ORANGE_KEY").Length > 0 ? true : false;
+		subjectToggle.isOn = JKPlayerPrefs.Instance.GetString(Constants.SUBJECT_FOR_ORANGE_KEY).Length > 0 ? true : false;
 
 		stopToggles = false;
 	}
@@ -347,7 +347,7 @@ public class GarderobController : BasePanel
 			WearOrange();
 
 		wasChanged = true;
-		JKPlayerPrefs.Instance.SetBool("CREATED_ORANGE_KEY", true);
+		JKPlayerPrefs.Instance.SetBool(Constants.CREATED_ORANGE_KEY, true);
 	}
 
 	private void UpUnit(ref int pPoint, ref List<string> pSpriteArray, string key, bool wear = true)
@@ -368,7 +368,7 @@ public class GarderobController : BasePanel
 			WearOrange();
 
 		wasChanged = true;
-		JKPlayerPrefs.Instance.SetBool("CREATED_ORANGE_KEY", true);
+		JKPlayerPrefs.Instance.SetBool(Constants.CREATED_ORANGE_KEY, true);
 	}
 
 	public void UseHatHandler()
@@ -378,30 +378,30 @@ public class GarderobController : BasePanel
 		
 		SoundClickButton();
 
-		JKPlayerPrefs.Instance.SetString("CAP_FOR_ORANGE_KEY", JKPlayerPrefs.Instance.GetString("CAP_FOR_ORANGE_KEY").Length > 0 ? string.Empty : hatSprites[hatPoint]);
+		JKPlayerPrefs.Instance.SetString(Constants.CAP_FOR_ORANGE_KEY, JKPlayerPrefs.Instance.GetString(Constants.CAP_FOR_ORANGE_KEY).Length > 0 ? string.Empty : hatSprites[hatPoint]);
 
 		WearOrange();
 
 		wasChanged = true;
-		JKPlayerPrefs.Instance.SetBool("CREATED_ORANGE_KEY", true);
+		JKPlayerPrefs.Instance.SetBool(Constants.CREATED_ORANGE_KEY, true);
 	}
 
 	public void DownHatHandler()
 	{
 		SoundClickButton();
-		DownUnit(ref hatPoint, ref hatSprites, "CAP_FOR_ORANGE_KEY");
+		DownUnit(ref hatPoint, ref hatSprites, Constants.CAP_FOR_ORANGE_KEY);
 
 		wasChanged = true;
-		JKPlayerPrefs.Instance.SetBool("CREATED_ORANGE_KEY", true);
+		JKPlayerPrefs.Instance.SetBool(Constants.CREATED_ORANGE_KEY, true);
 	}
 
 	public void UpHatHandler()
 	{
 		SoundClickButton();
-		UpUnit(ref hatPoint, ref hatSprites, "CAP_FOR_ORANGE_KEY");
+		UpUnit(ref hatPoint, ref hatSprites, Constants.CAP_FOR_ORANGE_KEY);
 
 		wasChanged = true;
-		JKPlayerPrefs.Instance.SetBool("CREATED_ORANGE_KEY", true);
+		JKPlayerPrefs.Instance.SetBool(Constants.CREATED_ORANGE_KEY, true);
 	}
 
 	public void UseGlassesHandler()
@@ -411,31 +411,31 @@ public class GarderobController : BasePanel
 
 		SoundClickButton();
 
-		JKPlayerPrefs.Instance.SetString("GLASSES_FOR_ORANGE_KEY", JKPlayerPrefs.Instance.GetString("GLASSES_FOR_ORANGE_KEY").Length > 0 ? string.Empty : glassesSprites[glassesPoint]);
+		JKPlayerPrefs.Instance.SetString(Constants.GLASSES_FOR_ORANGE_KEY, JKPlayerPrefs.Instance.GetString(Constants.GLASSES_FOR_ORANGE_KEY).Length > 0 ? string.Empty : glassesSprites[glassesPoint]);
 
 		WearOrange();
 
 		wasChanged = true;
-		JKPlayerPrefs.Instance.SetBool("CREATED_ORANGE_KEY", true);
+		JKPlayerPrefs.Instance.SetBool(Constants.CREATED_ORANGE_KEY, true);
 	}
 
 
 	public void DownGlassesHandler()
 	{
 		SoundClickButton();
-		DownUnit(ref glassesPoint, ref glassesSprites, "GLASSES_FOR_ORANGE_KEY");
+		DownUnit(ref glassesPoint, ref glassesSprites, Constants.GLASSES_FOR_ORANGE_KEY);
 
 		wasChanged = true;
-		JKPlayerPrefs.Instance.SetBool("CREATED_ORANGE_KEY", true);
+		JKPlayerPrefs.Instance.SetBool(Constants.CREATED_ORANGE_KEY, true);
 	}
 
 	public void UpGlassesHandler()
 	{
 		SoundClickButton();
-		UpUnit(ref glassesPoint, ref glassesSprites, "GLASSES_FOR_ORANGE_KEY");
+		UpUnit(ref glassesPoint, ref glassesSprites, Constants.GLASSES_FOR_ORANGE_KEY);
 
 		wasChanged = true;
-		JKPlayerPrefs.Instance.SetBool("CREATED_ORANGE_KEY", true);
+		JKPlayerPrefs.Instance.SetBool(Constants.CREATED_ORANGE_KEY, true);
 	}
 
 	public void UseItemHandler()
@@ -445,30 +445,30 @@ public class GarderobController : BasePanel
 
 		SoundClickButton();
 
-		JKPlayerPrefs.Instance.SetString("BODY_FOR_ORANGE_KEY", JKPlayerPrefs.Instance.GetString("BODY_FOR_ORANGE_KEY").Length > 0 ? string.Empty : itemSprites[itemPoint]);
+		JKPlayerPrefs.Instance.SetString(Constants.BODY_FOR_ORANGE_KEY, JKPlayerPrefs.Instance.GetString(Constants.BODY_FOR_ORANGE_KEY).Length > 0 ? string.Empty : itemSprites[itemPoint]);
 
 		WearOrange();
 
 		wasChanged = true;
-		JKPlayerPrefs.Instance.SetBool("CREATED_ORANGE_KEY", true);
+		JKPlayerPrefs.Instance.SetBool(Constants.CREATED_ORANGE_KEY, true);
 	}
 
 	public void DownItemHandler()
 	{
 		SoundClickButton();
-		DownUnit(ref itemPoint, ref itemSprites, "BODY_FOR_ORANGE_KEY");
+		DownUnit(ref itemPoint, ref itemSprites, Constants.BODY_FOR_ORANGE_KEY);
 
 		wasChanged = true;
-		JKPlayerPrefs.Instance.SetBool("CREATED_ORANGE_KEY", true);
+		JKPlayerPrefs.Instance.SetBool(Constants.CREATED_ORANGE_KEY, true);
 	}
 
 	public void UpItemHandler()
 	{
 		SoundClickButton();
-		UpUnit(ref itemPoint, ref itemSprites, "BODY_FOR_ORANGE_KEY");
+		UpUnit(ref itemPoint, ref itemSprites, Constants.BODY_FOR_ORANGE_KEY);
 
 		wasChanged = true;
-		JKPlayerPrefs.Instance.SetBool("CREATED_ORANGE_KEY", true);
+		JKPlayerPrefs.Instance.SetBool(Constants.CREATED_ORANGE_KEY, true);
 	}
 
 	public void UseSubjectHandler()
@@ -478,81 +478,81 @@ public class GarderobController : BasePanel
 
 		SoundClickButton();
 
-		bool hadSubject = JKPlayerPrefs.Instance.GetString("SUBJECT_FOR_ORANGE_KEY").Length > 0;
+		bool hadSubject = JKPlayerPrefs.Instance.GetString(Constants.SUBJECT_FOR_ORANGE_KEY).Length > 0;
 
-		JKPlayerPrefs.Instance.SetString("SUBJECT_FOR_ORANGE_KEY", JKPlayerPrefs.Instance.GetString("SUBJECT_FOR_ORANGE_KEY").Length > 0 ? string.Empty : subjectSprites[subjectPoint]);
+		JKPlayerPrefs.Instance.SetString(Constants.SUBJECT_FOR_ORANGE_KEY, JKPlayerPrefs.Instance.GetString(Constants.SUBJECT_FOR_ORANGE_KEY).Length > 0 ? string.Empty : subjectSprites[subjectPoint]);
 
 		WearOrange(!hadSubject && orange.currentAnimation.name != null);
 
 		wasChanged = true;
-		JKPlayerPrefs.Instance.SetBool("CREATED_ORANGE_KEY", true);
+		JKPlayerPrefs.Instance.SetBool(Constants.CREATED_ORANGE_KEY, true);
 	}
 
 	public void DownSubjectHandler()
 	{
 		SoundClickButton();
 
-		bool hadSubject = JKPlayerPrefs.Instance.GetString("SUBJECT_FOR_ORANGE_KEY").Length > 0;
+		bool hadSubject = JKPlayerPrefs.Instance.GetString(Constants.SUBJECT_FOR_ORANGE_KEY).Length > 0;
 
-		DownUnit(ref subjectPoint, ref subjectSprites, "SUBJECT_FOR_ORANGE_KEY", false);
+		DownUnit(ref subjectPoint, ref subjectSprites, Constants.SUBJECT_FOR_ORANGE_KEY, false);
 
 		WearOrange(!hadSubject && orange.currentAnimation.name != null);
 
 		wasChanged = true;
-		JKPlayerPrefs.Instance.SetBool("CREATED_ORANGE_KEY", true);
+		JKPlayerPrefs.Instance.SetBool(Constants.CREATED_ORANGE_KEY, true);
 	}
 
 	public void UpSubjectHandler()
 	{
 		SoundClickButton();
 
-		bool hadSubject = JKPlayerPrefs.Instance.GetString("SUBJECT_FOR_ORANGE_KEY").Length > 0;
+		bool hadSubject = JKPlayerPrefs.Instance.GetString(Constants.SUBJECT_FOR_ORANGE_KEY).Length > 0;
 
-		UpUnit(ref subjectPoint, ref subjectSprites, "SUBJECT_FOR_ORANGE_KEY", false);
+		UpUnit(ref subjectPoint, ref subjectSprites, Constants.SUBJECT_FOR_ORANGE_KEY, false);
 
 		WearOrange(!hadSubject && orange.currentAnimation.name != null);
 
 		wasChanged = true;
-		JKPlayerPrefs.Instance.SetBool("CREATED_ORANGE_KEY", true);
+		JKPlayerPrefs.Instance.SetBool(Constants.CREATED_ORANGE_KEY, true);
 	}
 
 	private void SetFrameAndBg()
 	{
-		if (!JKPlayerPrefs.Instance.HasKey("FRAME_GARDEROB_KEY"))
-			JKPlayerPrefs.Instance.SetInt("FRAME_GARDEROB_KEY", 0);
+		if (!JKPlayerPrefs.Instance.HasKey(Constants.FRAME_GARDEROB_KEY))
+			JKPlayerPrefs.Instance.SetInt(Constants.FRAME_GARDEROB_KEY, 0);
 
-		if (!JKPlayerPrefs.Instance.HasKey("BG_GARDEROB_KEY"))
-			JKPlayerPrefs.Instance.SetInt("BG_GARDEROB_KEY", 0);
+		if (!JKPlayerPrefs.Instance.HasKey(Constants.BG_GARDEROB_KEY))
+			JKPlayerPrefs.Instance.SetInt(Constants.BG_GARDEROB_KEY, 0);
 
-		framePoint = JKPlayerPrefs.Instance.GetInt("FRAME_GARDEROB_KEY");
-		backgroundPoint = JKPlayerPrefs.Instance.GetInt("BG_GARDEROB_KEY");
+		framePoint = JKPlayerPrefs.Instance.GetInt(Constants.FRAME_GARDEROB_KEY);
+		backgroundPoint = JKPlayerPrefs.Instance.GetInt(Constants.BG_GARDEROB_KEY);
 
-		frameImg.sprite = frameSprites[JKPlayerPrefs.Instance.GetInt("FRAME_GARDEROB_KEY")];
-		backgroundImg.sprite = backgroundSprites[JKPlayerPrefs.Instance.GetInt("BG_GARDEROB_KEY")];
+		frameImg.sprite = frameSprites[JKPlayerPrefs.Instance.GetInt(Constants.FRAME_GARDEROB_KEY)];
+		backgroundImg.sprite = backgroundSprites[JKPlayerPrefs.Instance.GetInt(Constants.BG_GARDEROB_KEY)];
 	}
 
 	public void DownBgHandler()
 	{
 		SoundClickButton();
-		DownImg(ref backgroundPoint, ref backgroundSprites, "BG_GARDEROB_KEY", backgroundImg);
+		DownImg(ref backgroundPoint, ref backgroundSprites, Constants.BG_GARDEROB_KEY, backgroundImg);
 	}
 
 	public void UpBgHandler()
 	{
 		SoundClickButton();
-		UpImg(ref backgroundPoint, ref backgroundSprites, "BG_GARDEROB_KEY", backgroundImg);
+		UpImg(ref backgroundPoint, ref backgroundSprites, Constants.BG_GARDEROB_KEY, backgroundImg);
 	}
 
 	public void DownFrameHandler()
 	{
 		SoundClickButton();
-		DownImg(ref framePoint, ref frameSprites, "FRAME_GARDEROB_KEY", frameImg);
+		DownImg(ref framePoint, ref frameSprites, Constants.FRAME_GARDEROB_KEY, frameImg);
 	}
 
 	public void UpFrameHandler()
 	{
 		SoundClickButton();
-		UpImg(ref framePoint, ref frameSprites, "FRAME_GARDEROB_KEY", frameImg);
+		UpImg(ref framePoint, ref frameSprites, Constants.FRAME_GARDEROB_KEY, frameImg);
 	}
 
 	private void DownImg(ref int pPoint, ref Sprite[] pSpriteArray, string key, Image pImg)
