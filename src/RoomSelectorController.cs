@@ -56,13 +56,13 @@ public class RoomSelectorController : BasePanel
         Time.timeScale = 1;
 
         pages.GetComponent<RectTransform>().SetSizeWithCurrentAnchors(RectTransform.Axis.Horizontal, ethalonTransform.rect.width);
-        int count = 0;
+        int pagesCount = 0;
         for (int i = 0; i < pages.transform.childCount; i++)
         {
             if (pages.transform.GetChild(i).name != "comingSoon" && Convert.ToInt32(pages.transform.GetChild(i).name) <= MainFile.Instance.openedRooms)
             {
                 pages.transform.GetChild(i).gameObject.SetActive(true);
-                count++;
+                pagesCount++;
             }
             else if (pages.transform.GetChild(i).name != "comingSoon")
             {
@@ -70,12 +70,12 @@ public class RoomSelectorController : BasePanel
             }
             else if (pages.transform.GetChild(i).name == "comingSoon")
             {
-                count++;
+                pagesCount++;
             }
         }
 
 
-        pagePointsCreator.Fill(count);
+        pagePointsCreator.Fill(pagesCount);
 
         if (!JKPlayerPrefs.Instance.GetBool("IS_CURRENT_LEVEL_WAS_SET_KEY"))
         {
@@ -85,8 +85,8 @@ public class RoomSelectorController : BasePanel
             JKPlayerPrefs.Instance.SetString("Cov_Oran_CURRENT_LEVEL_KEY", firstOpenedLevel);
         }
 
-        LevelParseNum lpn = JKUtils.GetLevelParseNum(JKPlayerPrefs.Instance.GetString("Cov_Oran_CURRENT_LEVEL_KEY"));
-        snapper.startingPage = lpn.numRoom - 1;
+        LevelParseNum currentLevel = JKUtils.GetLevelParseNum(JKPlayerPrefs.Instance.GetString("Cov_Oran_CURRENT_LEVEL_KEY"));
+        snapper.startingPage = currentLevel.numRoom - 1;
 
         if (noNeedToSetToCurrentRoom)
         {
@@ -105,11 +105,11 @@ public class RoomSelectorController : BasePanel
 
         if (needToShiftToNextPage)
         {
-            snapper.startingPage = lpn.numRoom - 2;
+            snapper.startingPage = currentLevel.numRoom - 2;
 
             if (shiftToVeryLastPage)
             {
-                snapper.startingPage = count - 2;
+                snapper.startingPage = pagesCount - 2;
             }
             Invoke("ShiftToNextPage", 1.2f);
         }
@@ -117,7 +117,7 @@ public class RoomSelectorController : BasePanel
         noNeedToSetToCurrentRoom = false;
         needToShiftToNextPage = false;
         shiftToVeryLastPage = false;
-        snapper.Init(count);
+        snapper.Init(pagesCount);
         InitPanel();
 
         if (wasOpenedFromEditor)
@@ -154,11 +154,11 @@ public class RoomSelectorController : BasePanel
     {
         if (MainFile.Instance.nameGame == "CO1_Android")
         {
-            foreach (RoomButton rb in buttons)
+            foreach (RoomButton roomButton in buttons)
             {
-                HDSpriteHolder sp = rb.roomOpened.GetComponent<HDSpriteHolder>();
-                sp.sr.sprite = roomsForCOAndroid[Convert.ToInt32(rb.name) - 1];
-                sp.spriteName = sp.sr.sprite.name;
+                HDSpriteHolder spriteHolder = roomButton.roomOpened.GetComponent<HDSpriteHolder>();
+                spriteHolder.sr.sprite = roomsForCOAndroid[Convert.ToInt32(roomButton.name) - 1];
+                spriteHolder.spriteName = spriteHolder.sr.sprite.name;
             }
         }
     }
@@ -185,11 +185,11 @@ public class RoomSelectorController : BasePanel
            
         }
 
-        foreach (RoomButton b in buttons)
+        foreach (RoomButton roomButton in buttons)
         {
-            if (b.gameObject.activeSelf)
+            if (roomButton.gameObject.activeSelf)
             {
-                b.UpdateButton();
+                roomButton.UpdateButton();
             }
         }
     }
@@ -197,9 +197,9 @@ public class RoomSelectorController : BasePanel
     public void OpenRoom(string pRoom)
     {
         string key = "Open room";
-        Dictionary<string, object> dic = new Dictionary<string, object>();
-        dic.Add("room", Convert.ToInt32(pRoom));
-        JKUtils.SendAnalytic(key, dic);
+        Dictionary<string, object> analyticParams = new Dictionary<string, object>();
+        analyticParams.Add("room", Convert.ToInt32(pRoom));
+        JKUtils.SendAnalytic(key, analyticParams);
 
         SoundClickButton();
         LevelSelectorController.numRoom = Convert.ToInt32(pRoom);
@@ -259,8 +259,8 @@ public class RoomSelectorController : BasePanel
         JKUtils.SendAnalytic("Open all world message");
         SoundClickButton();
         PauseAll();
-        BaseBoxPanel bbp = Instantiate(middleMessageBoxPrefab).GetComponent<BaseBoxPanel>();
-        bbp.InitBox(LocalizationController.Instance.GetLocalizedString("_loc_sureYouWantUnlockWorldsPart"), default(LocalizationItem), null, ResumeRoomSelector, YesAboutUnlockAllWorlds);
+        BaseBoxPanel messageBox = Instantiate(middleMessageBoxPrefab).GetComponent<BaseBoxPanel>();
+        messageBox.InitBox(LocalizationController.Instance.GetLocalizedString("_loc_sureYouWantUnlockWorldsPart"), default(LocalizationItem), null, ResumeRoomSelector, YesAboutUnlockAllWorlds);
         GameManager.gameState = GameState.ROOM_SELECTOR_OPEN_ALL_WORLD_MESSAGE;
     }
 
@@ -280,9 +280,9 @@ public class RoomSelectorController : BasePanel
 
     private void SetButtonsActive(bool pActive)
     {
-        foreach (RoomButton a in buttons)
+        foreach (RoomButton roomButton in buttons)
         {
-            a.button.enabled = pActive;
+            roomButton.button.enabled = pActive;
         }
     }
 
