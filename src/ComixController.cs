@@ -89,7 +89,7 @@ public class ComixController : BasePanel
     {
         InterstitialAdScene.levelToLoadAfterAd = JKPlayerPrefs.Instance.GetString(Constants.CURRENT_LEVEL_KEY);
         InterstitialAdScene.adToShow = AdsController.AdType.INTERSTICIAL;
-        SceneManager.LoadScene("adScene");
+        SceneManager.LoadScene(Constants.AD_SCENE_NAME);
     }
 
     private void LoadLevelSelector()

@@ -44,14 +44,14 @@ public class LevelSelectorController : BasePanel {
 
 		Time.timeScale = 1f;
 		if (GameManager.highDevice) {
-			AnimationsStorage.ClearPrefabsWithPrefixes("spritesHolderCommonLevels", "spritesHolderW");
+			AnimationsStorage.ClearPrefabsWithPrefixes("spritesHolderCommonLevels", Constants.WORLDS_PREFABS_PREFIX);
 			AnimationsStorage.LoadSprites("spritesHolderMenu_HD", true);
 		}
 		else {
 			AnimationsStorage.ClearPrefabsWithPrefixes("spritesHolderCommonLevels");
 		}
 
-        LevelParseNum currentLevel = JKUtils.GetLevelParseNum(JKPlayerPrefs.Instance.GetString("Cov_Oran_CURRENT_LEVEL_KEY"));
+        LevelParseNum currentLevel = JKUtils.GetLevelParseNum(JKPlayerPrefs.Instance.GetString(Constants.CURRENT_LEVEL_KEY));
         if (numRoom == 0)
 			numRoom = currentLevel.numRoom;
 
@@ -129,10 +129,10 @@ public class LevelSelectorController : BasePanel {
 		
 		AdsController.Instance.LoadAd(AdsController.AdType.INTERSTICIAL);
 		
-		if (JKPlayerPrefs.Instance.GetBool("SHOULD_SHOW_VIDEO_IN_LEVELSELECTOR_KEY")) {
+		if (JKPlayerPrefs.Instance.GetBool(Constants.SHOULD_SHOW_VIDEO_IN_LEVELSELECTOR_KEY)) {
 			JKUtils.SendAnalytic("Show video ad");
 			PauseAll();
-			JKPlayerPrefs.Instance.SetBool("SHOULD_SHOW_VIDEO_IN_LEVELSELECTOR_KEY", false);
+			JKPlayerPrefs.Instance.SetBool(Constants.SHOULD_SHOW_VIDEO_IN_LEVELSELECTOR_KEY, false);
 			AdsController.Instance.ShowAd(AdsController.AdType.VIDEO, VideoAdDone);
 		}
 		else {
@@ -282,7 +282,7 @@ public class LevelSelectorController : BasePanel {
 
 		InterstitialAdScene.levelToLoadAfterAd = levelForStart;
 		InterstitialAdScene.adToShow = AdsController.AdType.INTERSTICIAL;
-		SceneManager.LoadScene("adScene");
+		SceneManager.LoadScene(Constants.AD_SCENE_NAME);
 	}
 
 	public void BackToTheRooms() {

@@ -35,13 +35,13 @@ public class RewardedVideoButton : MonoBehaviour
 		}
 
 		noTimerOnButton = false;
-		if(JKPlayerPrefs.Instance.GetString("LAST_TIME_REWARDED_VIDEO_KEY") == "-1"
+		if(JKPlayerPrefs.Instance.GetString(Constants.LAST_TIME_REWARDED_VIDEO_KEY) == "-1"
 		   ||
 		   GameManager.Instance.GetSecondsSinceLastStoreTimeForRewardedVideo()/21600 >= 1)
 		{
 			if(AdsController.Instance.IsRewardedVideoLoaded())
 			{
-				JKPlayerPrefs.Instance.SetString("LAST_TIME_REWARDED_VIDEO_KEY", "-1");
+				JKPlayerPrefs.Instance.SetString(Constants.LAST_TIME_REWARDED_VIDEO_KEY, "-1");
 				SetPressable();
 			}
 			else

@@ -45,7 +45,7 @@ public class RoomSelectorController : BasePanel
         Instance = this;
         if (GameManager.highDevice)
         {
-            AnimationsStorage.ClearPrefabsWithPrefixes(new string[] { "spritesHolderCommonLevels", "spritesHolderW" });
+            AnimationsStorage.ClearPrefabsWithPrefixes(new string[] { "spritesHolderCommonLevels", Constants.WORLDS_PREFABS_PREFIX });
             AnimationsStorage.LoadSprites("spritesHolderMenu_HD", true);
         }
         else
@@ -77,15 +77,15 @@ public class RoomSelectorController : BasePanel
 
         pagePointsCreator.Fill(pagesCount);
 
-        if (!JKPlayerPrefs.Instance.GetBool("IS_CURRENT_LEVEL_WAS_SET_KEY"))
+        if (!JKPlayerPrefs.Instance.GetBool(Constants.IS_CURRENT_LEVEL_WAS_SET_KEY))
         {
-            JKPlayerPrefs.Instance.SetBool("IS_CURRENT_LEVEL_WAS_SET_KEY", true);
+            JKPlayerPrefs.Instance.SetBool(Constants.IS_CURRENT_LEVEL_WAS_SET_KEY, true);
 
             string firstOpenedLevel = JKUtils.FIndFirstOpenedLevel();
-            JKPlayerPrefs.Instance.SetString("Cov_Oran_CURRENT_LEVEL_KEY", firstOpenedLevel);
+            JKPlayerPrefs.Instance.SetString(Constants.CURRENT_LEVEL_KEY, firstOpenedLevel);
         }
 
-        LevelParseNum currentLevel = JKUtils.GetLevelParseNum(JKPlayerPrefs.Instance.GetString("Cov_Oran_CURRENT_LEVEL_KEY"));
+        LevelParseNum currentLevel = JKUtils.GetLevelParseNum(JKPlayerPrefs.Instance.GetString(Constants.CURRENT_LEVEL_KEY));
         snapper.startingPage = currentLevel.numRoom - 1;
 
         if (noNeedToSetToCurrentRoom)
@@ -94,7 +94,7 @@ public class RoomSelectorController : BasePanel
         }
 
         if (!needToShiftToNextPage &&
-            JKPlayerPrefs.Instance.GetInt("TIMES_GAME_STARTED_KEY") == 3 &&
+            JKPlayerPrefs.Instance.GetInt(Constants.TIMES_GAME_STARTED_KEY) == 3 &&
             !JKPlayerPrefs.Instance.GetBool("SYS_DEBUG_ER39_KEY_") &&
             GameManager.Instance.isDeviceCanShowNativeRating)
         {
@@ -133,7 +133,7 @@ public class RoomSelectorController : BasePanel
             GameManager.Instance.ManageUnlockingAllWorlds();
         }
 
-        NotificationCenter.getI.addCallback("ICLOUD_CHANGED_NOTIFY", UpdateRoomSelector);
+        NotificationCenter.getI.addCallback(Constants.ICLOUD_CHANGED_NOTIFY, UpdateRoomSelector);
 
         FadeIn(true);
         AdsController.Instance.LoadAd(AdsController.AdType.VIDEO);
@@ -341,6 +341,6 @@ public class RoomSelectorController : BasePanel
     private void OnDestroy()
     {
         Instance = null;
-        NotificationCenter.getI.removeCallback("ICLOUD_CHANGED_NOTIFY", UpdateRoomSelector);
+        NotificationCenter.getI.removeCallback(Constants.ICLOUD_CHANGED_NOTIFY, UpdateRoomSelector);
     }
 }

@@ -28,7 +28,7 @@ public class ShopController : MonoBehaviour {
 		if (!Purchaser.purchaserObject.IsInitialized()) {
 			Purchaser.purchaserObject.InitializePurchasing();
 		}
-		NotificationCenter.getI.addCallback("UPDATE_GLOBAL_TIME_COUNTER_NOTIFY", new NotificationCenter.callback(UpdateShop));
+		NotificationCenter.getI.addCallback(Constants.UPDATE_GLOBAL_TIME_COUNTER_NOTIFY, new NotificationCenter.callback(UpdateShop));
 	}
 
 	public void UpdateShop(object sender = null) {
@@ -88,7 +88,7 @@ public class ShopController : MonoBehaviour {
 	}
 
 	void OnDestroy() {
-		NotificationCenter.getI.removeCallback("UPDATE_GLOBAL_TIME_COUNTER_NOTIFY", new NotificationCenter.callback(UpdateShop));
+		NotificationCenter.getI.removeCallback(Constants.UPDATE_GLOBAL_TIME_COUNTER_NOTIFY, new NotificationCenter.callback(UpdateShop));
 		Instance = null;
 	}
 }
