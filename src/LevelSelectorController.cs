@@ -91,16 +91,16 @@ public class LevelSelectorController : BasePanel {
 		pagePointsCreator.Fill(pages.transform.childCount);
 
 		if (!noNeedToSelectPageWithCurrentLevel) {
-			int num = currentLevel.numLevel;
+			int levelToShow = currentLevel.numLevel;
 			if (currentLevel.numRoom != numRoom) {
-				int res = JKUtils.FindOpenedLevelInRoom(numRoom);
-				if (res != 0)
-					num = res;
+				int openedLevel = JKUtils.FindOpenedLevelInRoom(numRoom);
+				if (openedLevel != 0)
+					levelToShow = openedLevel;
 				else
-					num = 1;
+					levelToShow = 1;
 			}
 
-			snapper.startingPage = (int)Math.Ceiling(num / 20d) - 1;
+			snapper.startingPage = (int)Math.Ceiling(levelToShow / 20d) - 1;
 			if (levelToSet != null) {
 				snapper.startingPage = (int)Math.Ceiling(JKUtils.GetLevelParseNum(levelToSet).numLevel / 20d) - 1;
 			}
@@ -148,17 +148,17 @@ public class LevelSelectorController : BasePanel {
 	
 	private void AddAdditionalPagesIfNeed() {
 		string prefix = MainFile.Instance.prefixLevel + numRoom + "-";
-		int num = 1;
+		int levelsCount = 1;
 		while (true) {
-			if (!JKPlayerPrefs.Instance.HasKey(prefix + num)) {
-				num -= 1;
+			if (!JKPlayerPrefs.Instance.HasKey(prefix + levelsCount)) {
+				levelsCount -= 1;
 				break;
 			}
 			
-			num++;
+			levelsCount++;
 		}
 
-		for (int i = 0; i < num / 20; i++) {
+		for (int i = 0; i < levelsCount / 20; i++) {
 			GameObject page = Instantiate(pageSample, pages.transform);
 			page.name = (i + 1).ToString();
 			page.GetComponent<RectTransform>().SetSizeWithCurrentAnchors(RectTransform.Axis.Horizontal, ethalonTransform.rect.width);
@@ -182,22 +182,22 @@ public class LevelSelectorController : BasePanel {
 	}
 
 	private void InitButtons() {
-		bool flag = false;
+		bool comixButtonInited = false;
 		for (int i = 0; i < pages.transform.childCount; i++) {
-			Transform t1 = pages.transform.GetChild(i);
-			for (int j = 0; j < t1.childCount; j++) {
-				Transform t2 = t1.GetChild(j);
-				if (t2.name == "comixButton") {
-					if (flag) {
-						t2.gameObject.SetActive(false);
+			Transform page = pages.transform.GetChild(i);
+			for (int j = 0; j < page.childCount; j++) {
+				Transform buttonTransform = page.GetChild(j);
+				if (buttonTransform.name == "comixButton") {
+					if (comixButtonInited) {
+						buttonTransform.gameObject.SetActive(false);
 					}
 					else {
-						InitComixButton(t2);
-						flag = true;
+						InitComixButton(buttonTransform);
+						comixButtonInited = true;
 					}
 				}
 				else {
-					LevelButtonController levelButton = t2.GetComponent<LevelButtonController>();
+					LevelButtonController levelButton = buttonTransform.GetComponent<LevelButtonController>();
 					levelButton.InitLevelButton();
 				}
 			}
@@ -227,13 +227,13 @@ public class LevelSelectorController : BasePanel {
 
 	private void InitComixButton(Transform pComixButton) {
 		for (int i = 0; i < pComixButton.childCount; i++) {
-			Transform t = pComixButton.GetChild(i);
-			if (t.name == numRoom.ToString()) {
+			Transform roomImage = pComixButton.GetChild(i);
+			if (roomImage.name == numRoom.ToString()) {
 				if (GameManager.highDevice)
-					t.GetComponent<HDSpriteHolder>().SetSprite();
-				pComixButton.GetComponent<Image>().sprite = t.GetComponent<Image>().sprite;
+					roomImage.GetComponent<HDSpriteHolder>().SetSprite();
+				pComixButton.GetComponent<Image>().sprite = roomImage.GetComponent<Image>().sprite;
 			}
-			t.gameObject.SetActive(false);
+			roomImage.gameObject.SetActive(false);
 		}
 	}
 
@@ -250,7 +250,7 @@ public class LevelSelectorController : BasePanel {
 		//для кнопок в страницах
 		float posX = minX;
 		float posY = minY;
-		int co = 2;
+		int column = 2;
 		for (int i = 1; i < 20; i++) {
 			posX += deltaX;
 			
@@ -258,9 +258,9 @@ public class LevelSelectorController : BasePanel {
 			clonedObject.GetComponent<RectTransform>().anchoredPosition = new Vector2(posX, posY);
 			clonedObject.name = 
 				(i + 1 + 20 * (Convert.ToInt32(pPage.name) - 1)).ToString();
-			co++;
-			if (co > 5) {
-				co = 1;
+			column++;
+			if (column > 5) {
+				column = 1;
 				posX = minX - deltaX;
 				posY -= deltaY;
 			}
@@ -325,14 +325,14 @@ public class LevelSelectorController : BasePanel {
 
 	private void SetButtonsActive(bool pActive) {
 		for (int i = 0; i < pages.transform.childCount; i++) {
-			Transform t1 = pages.transform.GetChild(i);
-			for (int j = 0; j < t1.childCount; j++) {
-				Transform t2 = t1.GetChild(j);
-				if (t2.name == "comixButton") {
-					t2.gameObject.GetComponent<Button>().enabled = pActive;
+			Transform page = pages.transform.GetChild(i);
+			for (int j = 0; j < page.childCount; j++) {
+				Transform buttonTransform = page.GetChild(j);
+				if (buttonTransform.name == "comixButton") {
+					buttonTransform.gameObject.GetComponent<Button>().enabled = pActive;
 				}
 				else {
-					LevelButtonController levelButton = t2.GetComponent<LevelButtonController>();
+					LevelButtonController levelButton = buttonTransform.GetComponent<LevelButtonController>();
 					if (!levelButton.locked) {
 						levelButton.button.enabled = pActive;
 					}
