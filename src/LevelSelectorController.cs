@@ -254,7 +254,7 @@ public class LevelSelectorController : BasePanel {
 		for (int i = 1; i < 20; i++) {
 			posX += deltaX;
 			
-			GameObject clonedObject = (GameObject)Instantiate(pPage.GetChild(0).gameObject, pPage);
+			GameObject clonedObject = Instantiate(pPage.GetChild(0).gameObject, pPage);
 			clonedObject.GetComponent<RectTransform>().anchoredPosition = new Vector2(posX, posY);
 			clonedObject.name = 
 				(i + 1 + 20 * (Convert.ToInt32(pPage.name) - 1)).ToString();

@@ -21,12 +21,12 @@ public class PagePointsCreator : MonoBehaviour
 		float x = pointSample.anchoredPosition.x;
 		for(int i=0; i< pCount; i++)
 		{
-			t = (RectTransform)Instantiate(pointSample.gameObject, pointSample.parent).GetComponent<RectTransform>();
+			t = Instantiate(pointSample.gameObject, pointSample.parent).GetComponent<RectTransform>();
 			t.anchoredPosition = new Vector2(x - delta, pointSample.anchoredPosition.y);
 			points.Add(t);
 			x += pointSample.rect.width + indent;
 		}
-		RectTransform _pointWhite = (RectTransform)Instantiate(pointWhite.gameObject, pointSample.parent).GetComponent<RectTransform>();
+		RectTransform _pointWhite = Instantiate(pointWhite.gameObject, pointSample.parent).GetComponent<RectTransform>();
 		scrollSnapRef.points = points.ToArray();
 		scrollSnapRef.pointOfSelection = _pointWhite;
 		Destroy(pointWhite.gameObject);
