@@ -11,24 +11,24 @@ public class PagePointsCreator : MonoBehaviour
 
 	public void Fill(int pCount)
 	{
-		RectTransform t;
+		RectTransform point;
 		int indent = 0;
 		if(MainFile.Instance.part == 2)
 		{
 			indent = 5;
 		}
-		float delta = (pointSample.rect.width + indent)*(pCount-1)/2;
+		float halfRowWidth = (pointSample.rect.width + indent)*(pCount-1)/2;
 		float x = pointSample.anchoredPosition.x;
 		for(int i=0; i< pCount; i++)
 		{
-			t = Instantiate(pointSample.gameObject, pointSample.parent).GetComponent<RectTransform>();
-			t.anchoredPosition = new Vector2(x - delta, pointSample.anchoredPosition.y);
-			points.Add(t);
+			point = Instantiate(pointSample.gameObject, pointSample.parent).GetComponent<RectTransform>();
+			point.anchoredPosition = new Vector2(x - halfRowWidth, pointSample.anchoredPosition.y);
+			points.Add(point);
 			x += pointSample.rect.width + indent;
 		}
-		RectTransform _pointWhite = Instantiate(pointWhite.gameObject, pointSample.parent).GetComponent<RectTransform>();
+		RectTransform selectionPoint = Instantiate(pointWhite.gameObject, pointSample.parent).GetComponent<RectTransform>();
 		scrollSnapRef.points = points.ToArray();
-		scrollSnapRef.pointOfSelection = _pointWhite;
+		scrollSnapRef.pointOfSelection = selectionPoint;
 		Destroy(pointWhite.gameObject);
 		Destroy(pointSample.gameObject);
 	}
