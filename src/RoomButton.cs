@@ -151,7 +151,7 @@ public class RoomButton : MonoBehaviour
             if (animationController != null)
             {
                 animationController.StopFinalAnimation(true);
-                if (roomState > 0)
+                if (roomState > RoomState.CLOSED)
                 {//if unlocked
                     animationController.StartIdleAnimations();
                 }
@@ -161,7 +161,7 @@ public class RoomButton : MonoBehaviour
 
     public void RoomPressed()
     {
-        if (roomState > 0)
+        if (roomState > RoomState.CLOSED)
         {
             RoomSelectorController.Instance.OpenRoom(button.transform.parent.name);
         }
