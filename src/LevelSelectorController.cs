@@ -158,7 +158,7 @@ public class LevelSelectorController : BasePanel {
 			levelsCount++;
 		}
 
-		for (int i = 0; i < levelsCount / 20; i++) {
+		for (int i = 0; i < levelsCount / Constants.LEVELS_ON_PAGE; i++) {
 			GameObject page = Instantiate(pageSample, pages.transform);
 			page.name = (i + 1).ToString();
 			page.GetComponent<RectTransform>().SetSizeWithCurrentAnchors(RectTransform.Axis.Horizontal, ethalonTransform.rect.width);
@@ -245,19 +245,19 @@ public class LevelSelectorController : BasePanel {
 		
 		//Первую кнопку оставляем
 		pPage.GetChild(0).gameObject.name =
-			(1 + 20 * (Convert.ToInt32(pPage.name) - 1)).ToString();
+			(1 + Constants.LEVELS_ON_PAGE * (Convert.ToInt32(pPage.name) - 1)).ToString();
 		
 		//для кнопок в страницах
 		float posX = minX;
 		float posY = minY;
 		int column = 2;
-		for (int i = 1; i < 20; i++) {
+		for (int i = 1; i < Constants.LEVELS_ON_PAGE; i++) {
 			posX += deltaX;
 			
 			GameObject clonedObject = Instantiate(pPage.GetChild(0).gameObject, pPage);
 			clonedObject.GetComponent<RectTransform>().anchoredPosition = new Vector2(posX, posY);
 			clonedObject.name = 
-				(i + 1 + 20 * (Convert.ToInt32(pPage.name) - 1)).ToString();
+				(i + 1 + Constants.LEVELS_ON_PAGE * (Convert.ToInt32(pPage.name) - 1)).ToString();
 			column++;
 			if (column > 5) {
 				column = 1;

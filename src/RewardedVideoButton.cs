@@ -37,7 +37,7 @@ public class RewardedVideoButton : MonoBehaviour
 		noTimerOnButton = false;
 		if(JKPlayerPrefs.Instance.GetString(Constants.LAST_TIME_REWARDED_VIDEO_KEY) == "-1"
 		   ||
-		   GameManager.Instance.GetSecondsSinceLastStoreTimeForRewardedVideo()/21600 >= 1)
+		   GameManager.Instance.GetSecondsSinceLastStoreTimeForRewardedVideo()/Constants.SECONDS_BETWEEN_REWARDED_VIDEO >= 1)
 		{
 			if(AdsController.Instance.IsRewardedVideoLoaded())
 			{
@@ -81,7 +81,7 @@ public class RewardedVideoButton : MonoBehaviour
 		shakingAlreadyStarted = false;
 		iTween.Stop(rewardedVideoButton.gameObject);
 
-		int totalSeconds = 21600 - GameManager.Instance.GetSecondsSinceLastStoreTimeForRewardedVideo();
+		int totalSeconds = Constants.SECONDS_BETWEEN_REWARDED_VIDEO - GameManager.Instance.GetSecondsSinceLastStoreTimeForRewardedVideo();
 		int hours = Mathf.FloorToInt(totalSeconds/3600.0f);
 		int mins = Mathf.FloorToInt((totalSeconds - hours * 3600)/60);
 		int secs = totalSeconds - hours * 3600 - mins * 60;

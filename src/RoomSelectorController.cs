@@ -111,7 +111,7 @@ public class RoomSelectorController : BasePanel
             {
                 snapper.startingPage = pagesCount - 2;
             }
-            Invoke("ShiftToNextPage", 1.2f);
+            Invoke("ShiftToNextPage", Constants.DELAY_BEFORE_NEXT_ROOM_SLIDE);
         }
 
         noNeedToSetToCurrentRoom = false;
