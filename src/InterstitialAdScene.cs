@@ -17,7 +17,7 @@ public class InterstitialAdScene : MonoBehaviour
 				levelToLoadAfterAd != MainFile.Instance.prefixLevel + "1-3" &&
 				AdsController.instance.IsPossibleToShowAd(AdsController.AdType.INTERSTICIAL))
 		{
-			AdsController.Instance.ShowAd(adToShow, AfterAdInsterstitialWithForceStopMusic);
+			AdsController.Instance.ShowAd(adToShow, AfterAdShown);
 		}
 		else
 		{
@@ -25,7 +25,7 @@ public class InterstitialAdScene : MonoBehaviour
 		}
 	}
 
-	void AfterAdInsterstitialWithForceStopMusic()
+	void AfterAdShown()
 	{
 		Debug.Log("Start level sfter ads");
 		LoadLevel();
