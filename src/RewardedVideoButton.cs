@@ -21,7 +21,7 @@ public class RewardedVideoButton : MonoBehaviour
 	{
 		while(true)
 		{
-			loadingIndicator.transform.Rotate(0, 0, -7);
+			loadingIndicator.transform.Rotate(0, 0, -Constants.LOADING_INDICATOR_SPEED);
 			yield return null;
 		}
 	}

@@ -21,7 +21,7 @@ public class ShopButtonController : MonoBehaviour {
 
 	IEnumerator SpinWaiter() {
 		while (true) {
-			waiter.transform.Rotate(new Vector3(0, 0, -7f));
+			waiter.transform.Rotate(new Vector3(0, 0, -Constants.LOADING_INDICATOR_SPEED));
 			yield return null;
 		}
 	}
