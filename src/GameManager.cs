@@ -35,8 +35,8 @@ string[] gameTextures = {
 
 System.Action tempAction;
 
-	bool debugNotifyesWasSat;
-	bool registeredLocalNotifys;
+	bool debugNotifyWasSet;
+	bool localNotifiesRegistered;
 
 /***	---	***/
 
@@ -101,7 +101,7 @@ void ContinueLoadGameManager1(){
     AnimationsStorage.LoadAnimation("orange");
     JNIController.RegisterLocalNotifications();
     JNIController.CancelAllLocalNotify();
-    registeredLocalNotifys = true;
+    localNotifiesRegistered = true;
     CreditsController.FillCreditData(creditsFile.text);
     JKGameServices.Instance.InitGameServices();
     CloudController.Instance.HandleCloudHelmetsSync(false);
@@ -330,13 +330,13 @@ public void EmptyMethod(){
 }
 
 public void SetLocalNotifycations(bool debug){
-	if (debugNotifyesWasSat)
+	if (debugNotifyWasSet)
 		return;
 	JNIController.CancelAllLocalNotify ();
 	int timer = 60 * 60 * 24;
 	if (debug) {
 		timer = 60;
-		debugNotifyesWasSat = true;
+		debugNotifyWasSet = true;
 	}
     JNIController.SetShceduledNotify("Cover Orange", LocalizationController.Instance.GetLocalizedString("_loc_notification1").text, timer *3, 1);
 }
@@ -346,13 +346,13 @@ void OnApplicationPause(bool pause){
 		if (gameState == GameState.LEVEL) {
 			LevelControllerCO2.Instance.PauseLevel (true);
 		}
-		if (registeredLocalNotifys) {
+		if (localNotifiesRegistered) {
 			SetLocalNotifycations (false);
-			debugNotifyesWasSat = false;
+			debugNotifyWasSet = false;
 		}
 	} else {
 		JNIController.CancelAllLocalNotify ();
-		debugNotifyesWasSat = false;
+		debugNotifyWasSet = false;
 		if(LevelControllerCO2.Instance!=null&&LevelControllerCO2.returnInGameToShowThanksForRating)
 			LevelControllerCO2.Instance.ThanksForRating ();
 		Invoke ("DelayedChekingPlayerMusic",2f);
