@@ -66,7 +66,7 @@ void Awake()
 	deviceParams.Add ("height", Screen.height);
 	JKUtils.SendAnalytic ("Device Screen", deviceParams);
 
-	if (SystemInfo.maxTextureSize == 2048 || (Screen.width<1334f&&Screen.height<1334f)) {
+	if (SystemInfo.maxTextureSize == 2048 || (Screen.width<Constants.LOW_DEVICE_FRONTIER&&Screen.height<Constants.LOW_DEVICE_FRONTIER)) {
 		Debug.Log ("this is low device");
 		JKUtils.SendAnalytic ("Low Device");
 		highDevice = false;
@@ -126,10 +126,10 @@ void ContinueLoadGameManager1(){
 
 void DealWithOldSaves(System.Action _action){
 	Debug.Log ("Try to deal with old saves");
-	if (!JKPlayerPrefs.Instance.HasKey ("OLD_SAVES_IMPORTED_KEY")) {
+	if (!JKPlayerPrefs.Instance.HasKey (Constants.OLD_SAVES_IMPORTED_KEY)) {
 		tempAction = _action;
 		Debug.Log ("Old saves was not imported. Importing");
-		JKPlayerPrefs.Instance.SetBool ("OLD_SAVES_IMPORTED_KEY", true);
+		JKPlayerPrefs.Instance.SetBool (Constants.OLD_SAVES_IMPORTED_KEY, true);
         if (MainFile.Instance.nameGame == "CO1_Android") {
             JNIController.GetSavesStringAndroid ("GotStringFromAndroid", "GameManager", MainFile.Instance.androidSavesFileName, "NoOldSaves");
 		}
@@ -175,7 +175,7 @@ void GotStringFromIOSCO2(string txt){
 
 IEnumerator RealTimeCounter(){
 	while (true) {
-		NotificationCenter.getI.postNotification ("UPDATE_GLOBAL_TIME_COUNTER_NOTIFY", gameObject);
+		NotificationCenter.getI.postNotification (Constants.UPDATE_GLOBAL_TIME_COUNTER_NOTIFY, gameObject);
 		yield return new WaitForSecondsRealtime (1);
 	}
 }
@@ -183,7 +183,7 @@ IEnumerator RealTimeCounter(){
 public void InitSaves()
 {
     Debug.Log("Try to initialize saves");
-    if (!PlayerPrefs.HasKey("INITED_KEY" + 559))
+    if (!PlayerPrefs.HasKey(Constants.INITED_KEY + Constants.DEBUG_VERSION))
     {
         Debug.Log("No saves. Create one");
 		JKPlayerPrefs.Instance.EraseProgress();
@@ -191,48 +191,48 @@ public void InitSaves()
     }else
     {
         Debug.Log("Game already has saves");
-		JKPlayerPrefs.Instance.SetBool ("GAME_WAS_STARTED_SECOND_TIME_KEY", true);
-		JKPlayerPrefs.Instance.IncreaseValue ("TIMES_GAME_STARTED_KEY", 1);
+		JKPlayerPrefs.Instance.SetBool (Constants.GAME_WAS_STARTED_SECOND_TIME_KEY, true);
+		JKPlayerPrefs.Instance.IncreaseValue (Constants.TIMES_GAME_STARTED_KEY, 1);
     }
 		JKPlayerPrefs.Instance.Save ();
 }
 
 public void InitialSaves()
 {
-    PlayerPrefs.SetInt("INITED_KEY" + 559,1);
+    PlayerPrefs.SetInt(Constants.INITED_KEY + Constants.DEBUG_VERSION,1);
     JKPlayerPrefs.Instance.SetString(MainFile.Instance.firstLevel, 0 + "#" + 1);
-    JKPlayerPrefs.Instance.SetString("Cov_Oran_CURRENT_LEVEL_KEY", MainFile.Instance.firstLevel);
-    JKPlayerPrefs.Instance.SetBool("USE_GARDEROB_ORANGE_IN_LEVELS_KEY", false);
-    JKPlayerPrefs.Instance.SetBool("FIRST_PRESS_PLAY_BUTTON", false);
+    JKPlayerPrefs.Instance.SetString(Constants.CURRENT_LEVEL_KEY, MainFile.Instance.firstLevel);
+    JKPlayerPrefs.Instance.SetBool(Constants.USE_GARDEROB_ORANGE_IN_LEVELS_KEY, false);
+    JKPlayerPrefs.Instance.SetBool(Constants.FIRST_PRESS_PLAY_BUTTON, false);
     JKPlayerPrefs.Instance.SetInt("SYSTEM_ERASE_FUNCTION", 0);
     JKPlayerPrefs.Instance.SetBool("SYSTEM_ERASE_FUNCTION_VERSION_2", false);
 		JKPlayerPrefs.Instance.SetBool("SYSTEM_ERASE_FUNCTION_CRITICAL_3", false);
     JKPlayerPrefs.Instance.SetBool("SYSTEM_ERASE_FUNCTION_INTEL_41", (!MainFile.Instance.withAd));
-    JKPlayerPrefs.Instance.SetBool("MESSAGE_ABOUT_HELMETS_WHEN_ONLY_ONE_HELMET_WAS_KEY", false);
-    JKPlayerPrefs.Instance.SetString("CAP_FOR_ORANGE_KEY", string.Empty);
-    JKPlayerPrefs.Instance.SetString("BODY_FOR_ORANGE_KEY", string.Empty);
-    JKPlayerPrefs.Instance.SetString("GLASSES_FOR_ORANGE_KEY", string.Empty);
-    JKPlayerPrefs.Instance.SetString("SUBJECT_FOR_ORANGE_KEY", string.Empty);
-    JKPlayerPrefs.Instance.SetBool("WAS_SHOWED_TUTOR_ABOUT_STAR_KEY", false);
-    JKPlayerPrefs.Instance.SetBool("MUSIC_OPTION_KEY", true);
-    JKPlayerPrefs.Instance.SetBool("SOUNDS_OPTION_KEY", true);
-    JKPlayerPrefs.Instance.SetString("LAST_TIME_REWARDED_VIDEO_KEY", "-1");
-    JKPlayerPrefs.Instance.SetInt("TOTAL_ANIMAL_STARS_KEY", 0);
-    JKPlayerPrefs.Instance.SetInt("TOTAL_TIME_STARS_KEY", 0);
+    JKPlayerPrefs.Instance.SetBool(Constants.MESSAGE_ABOUT_HELMETS_WHEN_ONLY_ONE_HELMET_WAS_KEY, false);
+    JKPlayerPrefs.Instance.SetString(Constants.CAP_FOR_ORANGE_KEY, string.Empty);
+    JKPlayerPrefs.Instance.SetString(Constants.BODY_FOR_ORANGE_KEY, string.Empty);
+    JKPlayerPrefs.Instance.SetString(Constants.GLASSES_FOR_ORANGE_KEY, string.Empty);
+    JKPlayerPrefs.Instance.SetString(Constants.SUBJECT_FOR_ORANGE_KEY, string.Empty);
+    JKPlayerPrefs.Instance.SetBool(Constants.WAS_SHOWED_TUTOR_ABOUT_STAR_KEY, false);
+    JKPlayerPrefs.Instance.SetBool(Constants.MUSIC_OPTION_KEY, true);
+    JKPlayerPrefs.Instance.SetBool(Constants.SOUNDS_OPTION_KEY, true);
+    JKPlayerPrefs.Instance.SetString(Constants.LAST_TIME_REWARDED_VIDEO_KEY, "-1");
+    JKPlayerPrefs.Instance.SetInt(Constants.TOTAL_ANIMAL_STARS_KEY, 0);
+    JKPlayerPrefs.Instance.SetInt(Constants.TOTAL_TIME_STARS_KEY, 0);
     JKPlayerPrefs.Instance.SetBool("SYS_DEBUG_ER39_KEY_", false);
     JKPlayerPrefs.Instance.SetBool("SYS_DEBUG_ER391_KEY_", false);
     JKPlayerPrefs.Instance.SetBool("GOT_FREE_NOTIFY_HELMET_KEY", false);
-		JKPlayerPrefs.Instance.SetBool ("CAN_SEND_ICLOUD_KEY", true);
-		JKPlayerPrefs.Instance.SetBool ("SPECIAL_ICLOUD_KEY", false);
-		JKPlayerPrefs.Instance.SetBool ("WAS_SYNCED_ONCE_KEY", false);
-		JKPlayerPrefs.Instance.SetBool ("SHOULD_SHOW_VIDEO_IN_LEVELSELECTOR_KEY", false);
-		JKPlayerPrefs.Instance.SetBool ("OTHER_VERSION_BUTTON_WAS_PRESSED_KEY", false);
-		JKPlayerPrefs.Instance.SetBool ("RPM_VERSION_BUTTON_WAS_PRESSED_KEY", false);
+		JKPlayerPrefs.Instance.SetBool (Constants.CAN_SEND_ICLOUD_KEY, true);
+		JKPlayerPrefs.Instance.SetBool (Constants.WAS_ASKED_ABOUT_PROGRESS_FLAG, false);
+		JKPlayerPrefs.Instance.SetBool (Constants.WAS_SYNCED_ONCE_KEY, false);
+		JKPlayerPrefs.Instance.SetBool (Constants.SHOULD_SHOW_VIDEO_IN_LEVELSELECTOR_KEY, false);
+		JKPlayerPrefs.Instance.SetBool (Constants.OTHER_VERSION_BUTTON_WAS_PRESSED_KEY, false);
+		JKPlayerPrefs.Instance.SetBool (Constants.RPM_VERSION_BUTTON_WAS_PRESSED_KEY, false);
 		JKPlayerPrefs.Instance.SetInt ("SYSTEM_SG_ERASE_FUNCTIONs", 0);
 		JKPlayerPrefs.Instance.SetInt ("SYSTEM_S_ERASE_FUNCTION", 0);
-		JKPlayerPrefs.Instance.SetInt ("TIMES_GAME_STARTED_KEY", 1);
-		JKPlayerPrefs.Instance.SetBool ("WAS_ASKED_ABOUT_PROGRESS_INCLOUD_KEY", false);
-		JKPlayerPrefs.Instance.SetBool ("CLOTH_WAS_CHANGED_KEY", false);
+		JKPlayerPrefs.Instance.SetInt (Constants.TIMES_GAME_STARTED_KEY, 1);
+		JKPlayerPrefs.Instance.SetBool (Constants.WAS_ASKED_ABOUT_PROGRESS_INCLOUD, false);
+		JKPlayerPrefs.Instance.SetBool (Constants.CLOTH_WAS_CHANGED_KEY, false);
 }
 
 public void SmallPackBought(){
@@ -302,8 +302,8 @@ public void RemoveAdsBought(){
 public int GetSecondsSinceLastStoreTimeForRewardedVideo(){
 		System.DateTime now = System.DateTime.Now;
 		long prevTime = 0;
-		if (JKPlayerPrefs.Instance.HasKey ("LAST_TIME_REWARDED_VIDEO_KEY")) {
-			prevTime = Convert.ToInt64 (JKPlayerPrefs.Instance.GetString ("LAST_TIME_REWARDED_VIDEO_KEY"));
+		if (JKPlayerPrefs.Instance.HasKey (Constants.LAST_TIME_REWARDED_VIDEO_KEY)) {
+			prevTime = Convert.ToInt64 (JKPlayerPrefs.Instance.GetString (Constants.LAST_TIME_REWARDED_VIDEO_KEY));
         }
         System.DateTime prev = System.DateTime.FromBinary(prevTime);
 		var spanny = now.Subtract (prev);
