@@ -306,7 +306,6 @@ public int GetSecondsSinceLastStoreTimeForRewardedVideo(){
 			prevTime = Convert.ToInt64 (JKPlayerPrefs.Instance.GetString (Constants.LAST_TIME_REWARDED_VIDEO_KEY));
         }
         System.DateTime prev = System.DateTime.FromBinary(prevTime);
-		var spanny = now.Subtract (prev);
 		return (int)(now.Subtract (prev)).TotalSeconds;
 }
 
