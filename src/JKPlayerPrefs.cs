@@ -45,17 +45,17 @@ public class JKPlayerPrefs
 		List<string> scenesAsList = MainFile.Instance.GetScenesAsList();
 		for (int i = 0; i < scenesAsList.Count; i++)
 		{
-			string text = scenesAsList[i];
-			if (text.StartsWith(MainFile.Instance.prefixLevel))
+			string sceneName = scenesAsList[i];
+			if (sceneName.StartsWith(MainFile.Instance.prefixLevel))
 			{
-				if (JKUtils.GetLevelParseNum(text).numRoom <= MainFile.Instance.openedRooms && !this.data.ContainsKey(text))
+				if (JKUtils.GetLevelParseNum(sceneName).numRoom <= MainFile.Instance.openedRooms && !this.data.ContainsKey(sceneName))
 				{
-					this.data[text] = "0#0";
+					this.data[sceneName] = "0#0";
 				}
 			}
 			else
 			{
-				this.data[text] = "present";
+				this.data[sceneName] = "present";
 			}
 		}
 	}
@@ -74,25 +74,25 @@ public class JKPlayerPrefs
 	public string  GetOldCO2ICloudString()
 	{
 		string text = string.Empty;
-		List<string> list = new List<string>();
-		foreach (string str in this.data.Keys)
+		List<string> otherDeviceIds = new List<string>();
+		foreach (string key in this.data.Keys)
 		{
-			if (str.StartsWith("prih_") && !(str == "prih_initdebugsession"))
+			if (key.StartsWith("prih_") && !(key == "prih_initdebugsession"))
 			{
-				string item = str.Split(new char[]
+				string deviceId = key.Split(new char[]
 				{
 					'_'
 				})[1];
-				if (!list.Contains(item) && !item.Contains("debugsession"))
+				if (!otherDeviceIds.Contains(deviceId) && !deviceId.Contains("debugsession"))
 				{
-					list.Add(item);
+					otherDeviceIds.Add(deviceId);
 				}
 				continue;
 			}
-			if (str.StartsWith(MainFile.Instance.prefixLevel))
+			if (key.StartsWith(MainFile.Instance.prefixLevel))
 			{
-				LevelFromSave levelFromPrefs = JKUtils.GetLevelFromPrefs(str);
-				LevelParseNum levelParseNum = JKUtils.GetLevelParseNum(str);
+				LevelFromSave levelFromPrefs = JKUtils.GetLevelFromPrefs(key);
+				LevelParseNum levelParseNum = JKUtils.GetLevelParseNum(key);
 				if (levelFromPrefs.state == LevelSaveState.CLOSED)
 				{
 					text = text + "stateOfLevel_" + levelParseNum.numRoom + "_" + levelParseNum.numLevel + "$closed@&@";
@@ -211,62 +211,62 @@ public class JKPlayerPrefs
 				}
 				continue;
 			}
-			if (str == "FIRST_PRESS_PLAY_BUTTON")
+			if (key == "FIRST_PRESS_PLAY_BUTTON")
 			{
-				text = text + "isFirstPlayOfGameKey$" + ((!this.GetBool(str)) ? "no" : "yes") + "@&@";
+				text = text + "isFirstPlayOfGameKey$" + ((!this.GetBool(key)) ? "no" : "yes") + "@&@";
 				continue;
 			}
-			if (str == "SYS_DEBUG_ER39_KEY_")
+			if (key == "SYS_DEBUG_ER39_KEY_")
 			{
-				text = text + "isAskedRateMeKey$" + ((!this.GetBool(str)) ? "no" : "yes") + "@&@";
+				text = text + "isAskedRateMeKey$" + ((!this.GetBool(key)) ? "no" : "yes") + "@&@";
 				continue;
 			}
-			if (str == "GOT_FREE_NOTIFY_HELMET_KEY")
+			if (key == "GOT_FREE_NOTIFY_HELMET_KEY")
 			{
-				text = text + "GotFreeHelmetAfter10DaysKey$" + ((!this.GetBool(str)) ? "no" : "yes") + "@&@";
+				text = text + "GotFreeHelmetAfter10DaysKey$" + ((!this.GetBool(key)) ? "no" : "yes") + "@&@";
 				continue;
 			}
-			if (str == "TOTAL_TIME_STARS_KEY")
+			if (key == "TOTAL_TIME_STARS_KEY")
 			{
-				text = text + "countOfGottenTimeStars$" + this.data[str] + "@&@";
+				text = text + "countOfGottenTimeStars$" + this.data[key] + "@&@";
 				continue;
 			}
-			if (str == "TOTAL_ANIMAL_STARS_KEY")
+			if (key == "TOTAL_ANIMAL_STARS_KEY")
 			{
-				text = text + "countOfGottenAnimalStars$" + this.data[str] + "@&@";
+				text = text + "countOfGottenAnimalStars$" + this.data[key] + "@&@";
 				continue;
 			}
-			if (str == "SAVED_ORANGES_KEY")
+			if (key == "SAVED_ORANGES_KEY")
 			{
-				text = text + "countofSavedOranges$" + this.data[str] + "@&@";
+				text = text + "countofSavedOranges$" + this.data[key] + "@&@";
 				continue;
 			}
-			if (str == "SYSTEM_ERASE_FUNCTION_VERSION_2")
+			if (key == "SYSTEM_ERASE_FUNCTION_VERSION_2")
 			{
-				text = text + "isUnlimitedHelmetsAvailableKey$" + ((!this.GetBool(str)) ? "no" : "yes") + "@&@";
+				text = text + "isUnlimitedHelmetsAvailableKey$" + ((!this.GetBool(key)) ? "no" : "yes") + "@&@";
 				continue;
 			}
-			if (str == "SYSTEM_ERASE_FUNCTION_CRITICAL_3")
+			if (key == "SYSTEM_ERASE_FUNCTION_CRITICAL_3")
 			{
-				text = text + "isUnlockAllWorldsAvailableKey$" + ((!this.GetBool(str)) ? "no" : "yes") + "@&@";
+				text = text + "isUnlockAllWorldsAvailableKey$" + ((!this.GetBool(key)) ? "no" : "yes") + "@&@";
 				continue;
 			}
-			if (str == "SYSTEM_ERASE_FUNCTION_INTEL_41")
+			if (key == "SYSTEM_ERASE_FUNCTION_INTEL_41")
 			{
-				text = text + "isRemoveAdsAvailableKey$" + ((!this.GetBool(str)) ? "no" : "yes") + "@&@";
+				text = text + "isRemoveAdsAvailableKey$" + ((!this.GetBool(key)) ? "no" : "yes") + "@&@";
 			}
 		}
-		string str2 = "{";
-		foreach (string str3 in list)
+		string deviceDict = "{";
+		foreach (string otherDeviceId in otherDeviceIds)
 		{
-			str2 = str2 + "\"" + str3 + "\" = \"" + this.data["prih_" + str3] + "#" + this.data["rash_" + str3] + "\";";
+			deviceDict = deviceDict + "\"" + otherDeviceId + "\" = \"" + this.data["prih_" + otherDeviceId] + "#" + this.data["rash_" + otherDeviceId] + "\";";
 		}
-		if (str2[str2.Length - 1] == ';')
+		if (deviceDict[deviceDict.Length - 1] == ';')
 		{
-			str2 = str2.Remove(str2.Length - 1);
+			deviceDict = deviceDict.Remove(deviceDict.Length - 1);
 		}
-		str2 += "}";
-		text = text + "dictWithOPENUDIDKey$" + str2 + "@&@";
+		deviceDict += "}";
+		text = text + "dictWithOPENUDIDKey$" + deviceDict + "@&@";
 		JKPlayerPrefs.ProceedWorldForOldCloud("knights", 1, ref text);
 		JKPlayerPrefs.ProceedWorldForOldCloud("pirates", 2, ref text);
 		JKPlayerPrefs.ProceedWorldForOldCloud("wildwest", 3, ref text);
@@ -294,10 +294,10 @@ public class JKPlayerPrefs
 	public static string GetStringForSaveFromDict(Dictionary<string, string> _data)
 	{
 		string text = string.Empty;
-		foreach (string str in _data.Keys)
+		foreach (string key in _data.Keys)
 		{
-			string str2 = str+ "$" + _data[str];
-			text = text + str2 + "@";
+			string entry = key+ "$" + _data[key];
+			text = text + entry + "@";
 		}
 		if (text.Length > 0)
 		{
