@@ -322,10 +322,9 @@ public class JKPlayerPrefs
 		{
 			'@'
 		});
-		string[] array = dictLines;
-		foreach (string str in array)
+		foreach (string entry in dictLines)
 		{
-			string[] values = str.Split(new char[]
+			string[] values = entry.Split(new char[]
 			{
 				'$'
 			});
@@ -344,8 +343,7 @@ public class JKPlayerPrefs
 
 	public void SetBool(string pKey, bool pValue)
 	{
-		int pValue2 = (!pValue) ? 0 : 1;
-		this.SetInt(pKey, pValue2);
+		this.SetInt(pKey, (!pValue) ? 0 : 1);
 	}
 
 	public void SetString(string pKey, string pValue)
