@@ -14,11 +14,11 @@ public struct LevelFromSave
 
 	public static LevelFromSave CreateStruct(string txt)
 	{
-		string[] array = txt.Split(new char[]
+		string[] parts = txt.Split(new char[]
 		{
 			'#'
 		});
-		return new LevelFromSave(Convert.ToInt32(array[0]), (LevelSaveState)Convert.ToInt32(array[1]));
+		return new LevelFromSave(Convert.ToInt32(parts[0]), (LevelSaveState)Convert.ToInt32(parts[1]));
 	}
 
 	public static string CreateString(LevelFromSave lfs)

@@ -318,7 +318,7 @@ public class SavesManager
 
 		// Holds the enable-button flag for each costume slot until every pair is read, so a
 		// disabled slot is cleared even if its costume value appears later in the dump.
-		Dictionary<string, bool> tmpDict = new Dictionary<string, bool> ();
+		Dictionary<string, bool> costumeSlotEnabled = new Dictionary<string, bool> ();
 
 		foreach(var pair in pairs) {
 			if(pair.Length == 0)
@@ -396,26 +396,26 @@ public class SavesManager
 				JKPlayerPrefs.Instance.SetString ("SUBJECT_FOR_ORANGE_KEY", val + "_garderob_staticMovieClip");
 			} else if(key == "enableCapBtnStateKey") {
 				if(val == "yes")
-					tmpDict ["CAP_FOR_ORANGE_KEY"] = true;
+					costumeSlotEnabled ["CAP_FOR_ORANGE_KEY"] = true;
 				else
-					tmpDict ["CAP_FOR_ORANGE_KEY"] = false;
+					costumeSlotEnabled ["CAP_FOR_ORANGE_KEY"] = false;
 			} else if(key == "enableBodyBtnStateKey") {
 				if(val == "yes")
-					tmpDict ["BODY_FOR_ORANGE_KEY"] = true;
+					costumeSlotEnabled ["BODY_FOR_ORANGE_KEY"] = true;
 				else
-					tmpDict ["BODY_FOR_ORANGE_KEY"] = false;
+					costumeSlotEnabled ["BODY_FOR_ORANGE_KEY"] = false;
 			} else if(key == "enableGlassesBtnStateKey") {
 				if(val == "yes")
-					tmpDict ["GLASSES_FOR_ORANGE_KEY"] = true;
+					costumeSlotEnabled ["GLASSES_FOR_ORANGE_KEY"] = true;
 				else
-					tmpDict ["GLASSES_FOR_ORANGE_KEY"] = false;
+					costumeSlotEnabled ["GLASSES_FOR_ORANGE_KEY"] = false;
 			} else {
 			}
 		}
 		// A false flag blanks the costume key for that slot, even though a value may have been
 		// written above; a true flag leaves the written value as it is.
-		foreach(var item in tmpDict.Keys) {
-			if(!tmpDict [item])
+		foreach(var item in costumeSlotEnabled.Keys) {
+			if(!costumeSlotEnabled [item])
 				JKPlayerPrefs.Instance.SetString (item, string.Empty);
 		}
 		// The same priority as the cloud pass (helmet, explicit state, then stars), except the
@@ -552,7 +552,7 @@ public class SavesManager
 			// as integers.
 			var parts = level.Attributes ["w"].Value.Split ('$');
 			int savedScore = Convert.ToInt32 (parts [0]);
-			int savedPrize2 = Convert.ToInt32 (parts [1]);
+			int savedPrize = Convert.ToInt32 (parts [1]);
 			int savedState = Convert.ToInt32 (parts [2]);
 
 			// The level already stored under this key is the starting point, so the old save can
@@ -569,11 +569,11 @@ public class SavesManager
 			// When MainFile.Instance.part is 2, a prize of 1–3 sets the matching star state and
 			// overrides the state chosen above; a prize outside 1–3 leaves that state unchanged.
 			if(MainFile.Instance.part == 2) {
-				if(savedPrize2 == 1)
+				if(savedPrize == 1)
 					state = LevelSaveState.STAR_1;
-				else if(savedPrize2 == 2)
+				else if(savedPrize == 2)
 					state = LevelSaveState.STAR_2;
-				else if(savedPrize2 == 3)
+				else if(savedPrize == 3)
 					state = LevelSaveState.STAR_3;
 			} else {
 				// For other parts, state 2 means the level was completed and becomes STAR_3.
