@@ -472,7 +472,7 @@ public class SavesManager
 		foreach(char item in pTxt.ToCharArray()) {
 			// Each character is moved down by 3 code points. For example, 'd' (100) becomes 'a'
 			// (97).
-			int charNum = ((int)item) - 3;
+			int charNum = item - 3;
 			// Any result below 10, including characters whose codes are below 13 to begin with,
 			// becomes char 10, so no output character is ever lower than 10.
 			if(charNum < 10)
