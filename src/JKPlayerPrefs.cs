@@ -211,7 +211,7 @@ public class JKPlayerPrefs
 				}
 				continue;
 			}
-			if (key == "FIRST_PRESS_PLAY_BUTTON")
+			if (key == Constants.FIRST_PRESS_PLAY_BUTTON)
 			{
 				text = text + "isFirstPlayOfGameKey$" + ((!this.GetBool(key)) ? "no" : "yes") + "@&@";
 				continue;
@@ -226,17 +226,17 @@ public class JKPlayerPrefs
 				text = text + "GotFreeHelmetAfter10DaysKey$" + ((!this.GetBool(key)) ? "no" : "yes") + "@&@";
 				continue;
 			}
-			if (key == "TOTAL_TIME_STARS_KEY")
+			if (key == Constants.TOTAL_TIME_STARS_KEY)
 			{
 				text = text + "countOfGottenTimeStars$" + this.data[key] + "@&@";
 				continue;
 			}
-			if (key == "TOTAL_ANIMAL_STARS_KEY")
+			if (key == Constants.TOTAL_ANIMAL_STARS_KEY)
 			{
 				text = text + "countOfGottenAnimalStars$" + this.data[key] + "@&@";
 				continue;
 			}
-			if (key == "SAVED_ORANGES_KEY")
+			if (key == Constants.SAVED_ORANGES_KEY)
 			{
 				text = text + "countofSavedOranges$" + this.data[key] + "@&@";
 				continue;
