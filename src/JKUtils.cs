@@ -31,11 +31,11 @@ public class JKUtils : MonoBehaviour
 
     public static bool CheckIfBodyToichingAnotherBody(BaseActor pBody)
     {
-	    Collider2D[] array = Physics2D.OverlapCircleAll(pBody.transform.position, pBody.widthMovieClip);
-	    Collider2D component = pBody.GetComponent<Collider2D>();
-	    foreach (Collider2D collider2D in array)
+	    Collider2D[] nearbyColliders = Physics2D.OverlapCircleAll(pBody.transform.position, pBody.widthMovieClip);
+	    Collider2D bodyCollider = pBody.GetComponent<Collider2D>();
+	    foreach (Collider2D otherCollider in nearbyColliders)
 	    {
-		    if (collider2D != component && !collider2D.isTrigger && Physics2D.IsTouching(collider2D, component))
+		    if (otherCollider != bodyCollider && !otherCollider.isTrigger && Physics2D.IsTouching(otherCollider, bodyCollider))
 		    {
 			    return true;
 		    }
@@ -43,13 +43,13 @@ public class JKUtils : MonoBehaviour
 	    return false;
     }
 
-    public static PolygonCollider2D GetPolygonColliderForSprite(GameObject[] array, string pName)
+    public static PolygonCollider2D GetPolygonColliderForSprite(GameObject[] pPolygonObjects, string pName)
     {
-	    foreach (GameObject gameObject in array)
+	    foreach (GameObject polygonObject in pPolygonObjects)
 	    {
-		    if (gameObject.name == pName)
+		    if (polygonObject.name == pName)
 		    {
-			    return gameObject.GetComponent<PolygonCollider2D>();
+			    return polygonObject.GetComponent<PolygonCollider2D>();
 		    }
 	    }
 	    return null;
