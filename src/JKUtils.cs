@@ -72,12 +72,12 @@ public class JKUtils : MonoBehaviour
 		    {
 			    '_'
 		    })[1];
-		    string[] array = result.roomLevel.Split(new char[]
+		    string[] roomAndLevel = result.roomLevel.Split(new char[]
 		    {
 			    '-'
 		    });
-		    result.numRoom = Convert.ToInt32(array[0]);
-		    result.numLevel = Convert.ToInt32(array[1]);
+		    result.numRoom = Convert.ToInt32(roomAndLevel[0]);
+		    result.numLevel = Convert.ToInt32(roomAndLevel[1]);
 	    }
 	    return result;
     }
@@ -94,58 +94,58 @@ public class JKUtils : MonoBehaviour
     public static string GetNextByCountLevelNameInRoom(string pCurrentLevel)
     {
 	    LevelParseNum levelParseNum = JKUtils.GetLevelParseNum(pCurrentLevel);
-	    string text = MainFile.Instance.prefixLevel + levelParseNum.numRoom + "-" + (levelParseNum.numLevel + 1);
-	    if (JKPlayerPrefs.Instance.HasKey(text))
+	    string nextLevelKey = MainFile.Instance.prefixLevel + levelParseNum.numRoom + "-" + (levelParseNum.numLevel + 1);
+	    if (JKPlayerPrefs.Instance.HasKey(nextLevelKey))
 	    {
-		    return text;
+		    return nextLevelKey;
 	    }
 	    return null;
     }
 
     public static int GetTotalScores()
     {
-	    int num = 0;
-	    foreach (string text in JKPlayerPrefs.Instance.GetData().Keys)
+	    int totalScores = 0;
+	    foreach (string levelKey in JKPlayerPrefs.Instance.GetData().Keys)
 	    {
-		    if (text.StartsWith(MainFile.Instance.prefixLevel))
+		    if (levelKey.StartsWith(MainFile.Instance.prefixLevel))
 		    {
-			    num += LevelFromSave.CreateStruct(JKPlayerPrefs.Instance.GetString(text)).score;
+			    totalScores += LevelFromSave.CreateStruct(JKPlayerPrefs.Instance.GetString(levelKey)).score;
 		    }
 	    }
-	    if (num > MainFile.Instance.maxScores)
+	    if (totalScores > MainFile.Instance.maxScores)
 	    {
-		    num = 0;
+		    totalScores = 0;
 	    }
-	    return num;
+	    return totalScores;
     }
 
     public static int GetPassedLevels()
     {
-	    int num = 0;
-	    foreach (string text in JKPlayerPrefs.Instance.GetData().Keys)
+	    int passedCount = 0;
+	    foreach (string levelKey in JKPlayerPrefs.Instance.GetData().Keys)
 	    {
-		    if (text.StartsWith(MainFile.Instance.prefixLevel))
+		    if (levelKey.StartsWith(MainFile.Instance.prefixLevel))
 		    {
-			    if (LevelFromSave.CreateStruct(JKPlayerPrefs.Instance.GetString(text)).state > LevelSaveState.OPENED)
+			    if (LevelFromSave.CreateStruct(JKPlayerPrefs.Instance.GetString(levelKey)).state > LevelSaveState.OPENED)
 			    {
-				    num++;
+				    passedCount++;
 			    }
 		    }
 	    }
-	    return num;
+	    return passedCount;
     }
 
     public static int GetTotalLevels()
     {
-	    int num = 0;
-	    foreach (string text in JKPlayerPrefs.Instance.GetData().Keys)
+	    int levelCount = 0;
+	    foreach (string levelKey in JKPlayerPrefs.Instance.GetData().Keys)
 	    {
-		    if (text.StartsWith(MainFile.Instance.prefixLevel))
+		    if (levelKey.StartsWith(MainFile.Instance.prefixLevel))
 		    {
-			    num++;
+			    levelCount++;
 		    }
 	    }
-	    return num;
+	    return levelCount;
     }
 
     public static string FIndFirstOpenedLevel()
@@ -175,40 +175,40 @@ public class JKUtils : MonoBehaviour
 
     public static int GetTotalCollectedStars()
     {
-	    int num = 0;
-	    foreach (string text in JKPlayerPrefs.Instance.GetData().Keys)
+	    int collectedStars = 0;
+	    foreach (string levelKey in JKPlayerPrefs.Instance.GetData().Keys)
 	    {
-		    if (text.StartsWith(MainFile.Instance.prefixLevel))
+		    if (levelKey.StartsWith(MainFile.Instance.prefixLevel))
 		    {
-			    LevelFromSave levelFromSave = LevelFromSave.CreateStruct(JKPlayerPrefs.Instance.GetString(text));
+			    LevelFromSave levelFromSave = LevelFromSave.CreateStruct(JKPlayerPrefs.Instance.GetString(levelKey));
 			    if (levelFromSave.state == LevelSaveState.STAR_1)
 			    {
-				    num++;
+				    collectedStars++;
 			    }
 			    else if (levelFromSave.state == LevelSaveState.STAR_2)
 			    {
-				    num += 2;
+				    collectedStars += 2;
 			    }
 			    else if (levelFromSave.state == LevelSaveState.STAR_3)
 			    {
-				    num += 3;
+				    collectedStars += 3;
 			    }
 		    }
 	    }
-	    return num;
+	    return collectedStars;
     }
 
     public static int GetLevelCountInRoom(int pRoom)
     {
-        int num = 0;
-        foreach (string text in JKPlayerPrefs.Instance.GetData().Keys)
+        int levelCount = 0;
+        foreach (string levelKey in JKPlayerPrefs.Instance.GetData().Keys)
         {
-            if (text.Contains(MainFile.Instance.prefixLevel + pRoom + "-"))
+            if (levelKey.Contains(MainFile.Instance.prefixLevel + pRoom + "-"))
             {
-                num++;
+                levelCount++;
             }
         }
-        return num;
+        return levelCount;
     }
 
     public static int GetTotalStarsForRoom(int pRoom)
@@ -218,40 +218,40 @@ public class JKUtils : MonoBehaviour
 
     public static int FindOpenedLevelInRoom(int pRoom)
     {
-        int num = 1;
+        int levelNumber = 1;
         for (;;)
         {
-            string pLevelKey = MainFile.Instance.prefixLevel + pRoom + "-" + num;
-            if (JKUtils.GetLevelFromPrefs(pLevelKey).state == LevelSaveState.OPENED)
+            string levelKey = MainFile.Instance.prefixLevel + pRoom + "-" + levelNumber;
+            if (JKUtils.GetLevelFromPrefs(levelKey).state == LevelSaveState.OPENED)
             {
-                return num;
+                return levelNumber;
             }
-            if (!JKPlayerPrefs.Instance.HasKey(pLevelKey))
+            if (!JKPlayerPrefs.Instance.HasKey(levelKey))
             {
                 break;
             }
-            num++;
+            levelNumber++;
         }
         return 0;
     }
 
     public static void KeepSomeLevelsOpened(int room)
     {
-        int num = 5;
-        int num2 = 0;
+        int maxOpenedLevels = 5;
+        int openedCount = 0;
         int levelCountInRoom = JKUtils.GetLevelCountInRoom(room);
         for (int i = 1; i < levelCountInRoom + 1; i++)
         {
-            string text = MainFile.Instance.prefixLevel + room + "-" + i;
-            LevelFromSave levelFromPrefs = JKUtils.GetLevelFromPrefs(text);
+            string levelKey = MainFile.Instance.prefixLevel + room + "-" + i;
+            LevelFromSave levelFromPrefs = JKUtils.GetLevelFromPrefs(levelKey);
             if (levelFromPrefs.state == LevelSaveState.OPENED)
             {
-                num2++;
+                openedCount++;
             }
-            else if (levelFromPrefs.state == LevelSaveState.CLOSED && num2 < num)
+            else if (levelFromPrefs.state == LevelSaveState.CLOSED && openedCount < maxOpenedLevels)
             {
-                JKPlayerPrefs.Instance.SetString(text, 0 + "#" + 1);
-                num2++;
+                JKPlayerPrefs.Instance.SetString(levelKey, 0 + "#" + 1);
+                openedCount++;
             }
         }
     }
@@ -271,36 +271,36 @@ public class JKUtils : MonoBehaviour
 
     public static int GetTotalCollectedStarsForRoom(int pRoom)
     {
-        int num = 0;
-        foreach (string text in JKPlayerPrefs.Instance.GetData().Keys)
+        int collectedStars = 0;
+        foreach (string levelKey in JKPlayerPrefs.Instance.GetData().Keys)
         {
-            if (text.StartsWith(MainFile.Instance.prefixLevel + pRoom + "-"))
+            if (levelKey.StartsWith(MainFile.Instance.prefixLevel + pRoom + "-"))
             {
-                LevelFromSave levelFromPrefs = JKUtils.GetLevelFromPrefs(text);
+                LevelFromSave levelFromPrefs = JKUtils.GetLevelFromPrefs(levelKey);
                 if (levelFromPrefs.state == LevelSaveState.STAR_1)
                 {
-                    num++;
+                    collectedStars++;
                 }
                 else if (levelFromPrefs.state == LevelSaveState.STAR_2)
                 {
-                    num += 2;
+                    collectedStars += 2;
                 }
                 else if (levelFromPrefs.state == LevelSaveState.STAR_3)
                 {
-                    num += 3;
+                    collectedStars += 3;
                 }
             }
         }
-        return num;
+        return collectedStars;
     }
 
     public static bool IsLevelsOrWorldWithState(int pRoom, LevelSaveState pState)
     {
-        foreach (string text in JKPlayerPrefs.Instance.GetData().Keys)
+        foreach (string levelKey in JKPlayerPrefs.Instance.GetData().Keys)
         {
-            if (text.StartsWith(MainFile.Instance.prefixLevel + pRoom + "-"))
+            if (levelKey.StartsWith(MainFile.Instance.prefixLevel + pRoom + "-"))
             {
-                if (JKUtils.GetLevelFromPrefs(text).state != pState)
+                if (JKUtils.GetLevelFromPrefs(levelKey).state != pState)
                 {
                     return false;
                 }
@@ -362,20 +362,20 @@ public class JKUtils : MonoBehaviour
 
     public static int GetLastRoomNumber()
     {
-        int num = 1;
+        int roomNumber = 1;
         for (;;)
         {
-            if (JKPlayerPrefs.Instance.GetData().ContainsKey(MainFile.Instance.prefixLevel + num + "-1"))
+            if (JKPlayerPrefs.Instance.GetData().ContainsKey(MainFile.Instance.prefixLevel + roomNumber + "-1"))
             {
-                num++;
+                roomNumber++;
             }
             else
             {
-                num--;
+                roomNumber--;
                 break;
             }
         }
-        return num;
+        return roomNumber;
     }
 
     public static string ProcessString(string pString)
