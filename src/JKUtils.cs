@@ -311,35 +311,35 @@ public class JKUtils : MonoBehaviour
 
     public static RoomState GetRoomState(int pNumRoom)
     {
-        bool flag = false;
-        bool flag2 = true;
-        bool flag3 = true;
-        foreach (string text in JKPlayerPrefs.Instance.GetData().Keys)
+        bool anyLevelWithHelmet = false;
+        bool allLevelsPassed = true;
+        bool allLevelsClosed = true;
+        foreach (string levelKey in JKPlayerPrefs.Instance.GetData().Keys)
         {
-            if (text.Contains(MainFile.Instance.prefixLevel + pNumRoom + "-"))
+            if (levelKey.Contains(MainFile.Instance.prefixLevel + pNumRoom + "-"))
             {
-                LevelFromSave levelFromPrefs = JKUtils.GetLevelFromPrefs(text);
+                LevelFromSave levelFromPrefs = JKUtils.GetLevelFromPrefs(levelKey);
                 if (levelFromPrefs.state > LevelSaveState.CLOSED)
                 {
-                    flag3 = false;
+                    allLevelsClosed = false;
                 }
                 if (levelFromPrefs.state == LevelSaveState.HELMET)
                 {
-                    flag = true;
+                    anyLevelWithHelmet = true;
                 }
                 if (levelFromPrefs.state <= LevelSaveState.OPENED)
                 {
-                    flag2 = false;
+                    allLevelsPassed = false;
                 }
             }
         }
-        if (flag3)
+        if (allLevelsClosed)
         {
             return RoomState.CLOSED;
         }
-        if (flag2)
+        if (allLevelsPassed)
         {
-            if (flag)
+            if (anyLevelWithHelmet)
             {
                 return RoomState.COMPLETE_WITH_HELMET;
             }
@@ -347,7 +347,7 @@ public class JKUtils : MonoBehaviour
         }
         else
         {
-            if (flag)
+            if (anyLevelWithHelmet)
             {
                 return RoomState.OPENED_WITH_HELMET;
             }
