@@ -380,8 +380,7 @@ public class JKUtils : MonoBehaviour
 
     public static string ProcessString(string pString)
     {
-        string text = pString.Replace("jopajopa", "\n");
-        return text;
+        return pString.Replace("jopajopa", "\n");
     }
 
 
@@ -389,8 +388,7 @@ public class JKUtils : MonoBehaviour
     {
         if (!JKPlayerPrefs.Instance.HasKey("DEVICE_ID_KEY"))
         {
-            string text = Guid.NewGuid().ToString();
-            JKPlayerPrefs.Instance.SetString("DEVICE_ID_KEY", text);
+            JKPlayerPrefs.Instance.SetString("DEVICE_ID_KEY", Guid.NewGuid().ToString());
         }
         return JKPlayerPrefs.Instance.GetString("DEVICE_ID_KEY");
     }
