@@ -250,7 +250,7 @@ public class JKUtils : MonoBehaviour
             }
             else if (levelFromPrefs.state == LevelSaveState.CLOSED && openedCount < maxOpenedLevels)
             {
-                JKPlayerPrefs.Instance.SetString(levelKey, 0 + "#" + 1);
+                JKPlayerPrefs.Instance.SetString(levelKey, 0 + "#" + (int)LevelSaveState.OPENED);
                 openedCount++;
             }
         }
@@ -386,10 +386,10 @@ public class JKUtils : MonoBehaviour
 
     public static string DeviceID()
     {
-        if (!JKPlayerPrefs.Instance.HasKey("DEVICE_ID_KEY"))
+        if (!JKPlayerPrefs.Instance.HasKey(Constants.DEVICE_ID_KEY))
         {
-            JKPlayerPrefs.Instance.SetString("DEVICE_ID_KEY", Guid.NewGuid().ToString());
+            JKPlayerPrefs.Instance.SetString(Constants.DEVICE_ID_KEY, Guid.NewGuid().ToString());
         }
-        return JKPlayerPrefs.Instance.GetString("DEVICE_ID_KEY");
+        return JKPlayerPrefs.Instance.GetString(Constants.DEVICE_ID_KEY);
     }
 }
