@@ -22,8 +22,8 @@ public class AchievementsController
         {
             return;
         }
-        CheckAchievement(RPMGP.achievement_test_achievement_1, JKPlayerPrefs.Instance.GetBool("FACEBOOK_PRESSED_KEY"));
-        CheckAchievement(RPMGP.achievement_test_achievement_2, JKPlayerPrefs.Instance.GetBool("CREATED_ORANGE_KEY"));
+        CheckAchievement(RPMGP.achievement_test_achievement_1, JKPlayerPrefs.Instance.GetBool(Constants.FACEBOOK_PRESSED_KEY));
+        CheckAchievement(RPMGP.achievement_test_achievement_2, JKPlayerPrefs.Instance.GetBool(Constants.CREATED_ORANGE_KEY));
         CheckAchievement(RPMGP.achievement_test_achievement_3, JKUtils.GetPassedLevels() > 0);
         CheckAchievement(RPMGP.achievement_test_achievement_4, JKUtils.GetRoomState(1) >= RoomState.COMPLETE_WITH_HELMET);
         CheckAchievement(RPMGP.achievement_test_achievement_5, JKUtils.GetTotalCollectedStars() >= JKUtils.GetTotalStars());

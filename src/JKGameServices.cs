@@ -38,12 +38,12 @@ public class JKGameServices
 	
     public void CheckAndLogin()
     {
-        if (!JKPlayerPrefs.Instance.HasKey("WAS_TRIED_TO_LOGIN_IN_SOCIAL_KEY"))
+        if (!JKPlayerPrefs.Instance.HasKey(Constants.WAS_TRIED_TO_LOGIN_IN_SOCIAL_KEY))
         {
-            JKPlayerPrefs.Instance.SetBool("WAS_TRIED_TO_LOGIN_IN_SOCIAL_KEY", true);
+            JKPlayerPrefs.Instance.SetBool(Constants.WAS_TRIED_TO_LOGIN_IN_SOCIAL_KEY, true);
             AutenticateInSocial();
         }
-        else if (JKPlayerPrefs.Instance.GetBool("SHOULD_TO_LOGIN_IN_SOCIAL_KEY"))
+        else if (JKPlayerPrefs.Instance.GetBool(Constants.SHOULD_TO_LOGIN_IN_SOCIAL_KEY))
         {
             AutenticateInSocial();
         }
@@ -58,7 +58,7 @@ public class JKGameServices
         {
             if (success)
             {
-                JKPlayerPrefs.Instance.SetBool("SHOULD_TO_LOGIN_IN_SOCIAL_KEY", true);
+                JKPlayerPrefs.Instance.SetBool(Constants.SHOULD_TO_LOGIN_IN_SOCIAL_KEY, true);
                 Debug.Log("Logged in Social " + System.DateTime.Now);
                 CloudController.Instance.SyncCloud();
             }
@@ -79,7 +79,7 @@ public class JKGameServices
             {
                 if (success)
                 {
-                    JKPlayerPrefs.Instance.SetBool("SHOULD_TO_LOGIN_IN_SOCIAL_KEY", true);
+                    JKPlayerPrefs.Instance.SetBool(Constants.SHOULD_TO_LOGIN_IN_SOCIAL_KEY, true);
                     ShowAchievementsActual();
                 }
             });
@@ -109,7 +109,7 @@ public class JKGameServices
             {
                 if (success)
                 {
-                    JKPlayerPrefs.Instance.SetBool("SHOULD_TO_LOGIN_IN_SOCIAL_KEY", true);
+                    JKPlayerPrefs.Instance.SetBool(Constants.SHOULD_TO_LOGIN_IN_SOCIAL_KEY, true);
                     ShowLeaderBoardActual();
                 }
             });
