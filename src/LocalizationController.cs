@@ -47,7 +47,7 @@ public class LocalizationController {
 
 		JKUtils.SendAnalytic("Game Language", new Dictionary<string, object> { { "language", gameLanguage } });
 
-		string resourcePath = "localization/" + gameLanguage;
+		string resourcePath = Constants.LOCALIZATION_DIR_PATH + gameLanguage;
 		Debug.Log("Try to load language file " + resourcePath);
 
 		//loading gameLanguage.xml file from Resources/localization
@@ -80,6 +80,6 @@ public class LocalizationController {
 	}
 
 	public Sprite GetSpriteForSubTitle() {
-		return Resources.Load<Sprite>("localization/titles/title_journey_" + gameLanguage);
+		return Resources.Load<Sprite>(Constants.SUB_TITLE_IMG_PATH + gameLanguage);
 	}
 }
