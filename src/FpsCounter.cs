@@ -2,7 +2,7 @@ using UnityEngine;
 
 public class FpsCounter : MonoBehaviour
 {
-    private float timeA;
+    private float intervalStartTime;
 
     private int fps;
     private int lastFPS;
@@ -16,13 +16,13 @@ public class FpsCounter : MonoBehaviour
 
     void Awake()
     {
-        timeA = Time.timeSinceLevelLoad;
+        intervalStartTime = Time.timeSinceLevelLoad;
         textStyle.fontStyle = FontStyle.Bold;
         textStyle.normal.textColor = Color.black;
     }
     void Update()
     {
-        if (Time.timeSinceLevelLoad - timeA <= 1)
+        if (Time.timeSinceLevelLoad - intervalStartTime <= 1)
         {
             fps++;
         }
@@ -30,7 +30,7 @@ public class FpsCounter : MonoBehaviour
         {
             lastFPS = fps+1;
 
-            timeA = Time.timeSinceLevelLoad;
+            intervalStartTime = Time.timeSinceLevelLoad;
             fps = 0;
         }
     }
