@@ -4,7 +4,7 @@ public class FpsCounter : MonoBehaviour
 {
     private float intervalStartTime;
 
-    private int fps;
+    private int frameCount;
     private int lastFPS;
 
     GUIStyle textStyle = new GUIStyle();
@@ -24,14 +24,14 @@ public class FpsCounter : MonoBehaviour
     {
         if (Time.timeSinceLevelLoad - intervalStartTime <= 1)
         {
-            fps++;
+            frameCount++;
         }
         else
         {
-            lastFPS = fps+1;
+            lastFPS = frameCount+1;
 
             intervalStartTime = Time.timeSinceLevelLoad;
-            fps = 0;
+            frameCount = 0;
         }
     }
 }
