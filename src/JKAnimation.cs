@@ -98,7 +98,7 @@ public class JKAnimation : MovieClipBase {
 		if (_animation.isPlaying || !idleAnimating) {
 			return;
 		}
-		if (UnityEngine.Random.Range (0, (int)regularGroupDelay) != 0) {
+		if (UnityEngine.Random.Range (0, regularGroupDelay) != 0) {
 			return;
 		}
 
