@@ -85,11 +85,11 @@ public class JKAnimation : MovieClipBase {
 	}
 
 
-	public void StopFinalAnimation (bool immidiatly = false, System.Action pActionAfterCurrentAnimationStopped = null)  {
+	public void StopFinalAnimation (bool pImmediately = false, System.Action pActionAfterCurrentAnimationStopped = null)  {
 		idleAnimating = false;
 		actionAfterAnimationOrStop = pActionAfterCurrentAnimationStopped;
-		_animation.StopAnimation (immidiatly);
-		if (immidiatly || !_animation.isPlaying) {
+		_animation.StopAnimation (pImmediately);
+		if (pImmediately || !_animation.isPlaying) {
 			InvokeActionAfterEndingCurrentAnimation ();
 		}
 	}
@@ -228,15 +228,15 @@ public class JKAnimation : MovieClipBase {
 	public void WearAnimation (string pCap, string pCapPart, string pBody, string pBodyPart, string pGlasses, string pGlassesPart, string pSubject, string pSubjectPart, bool wear = true) {
 
 		//zero stage of vearing - we are hiding all things
-		Transform partsGameObject = transform.GetChild(0);
-		HidePartsFrom(partsGameObject, System.Convert.ToInt16(pCapPart), false);
-		HidePartsFrom(partsGameObject, System.Convert.ToInt16(pBodyPart), false);
-		HidePartsFrom(partsGameObject, System.Convert.ToInt16(pGlassesPart), false);
-		HidePartsFrom(partsGameObject, System.Convert.ToInt16(pSubjectPart), false);
-		HidePart(partsGameObject, pCapPart, false);
-		HidePart(partsGameObject, pBodyPart, false);
-		HidePart(partsGameObject, pGlassesPart, false);
-		HidePart(partsGameObject, pSubjectPart, false);
+		Transform partsParent = transform.GetChild(0);
+		HidePartsFrom(partsParent, System.Convert.ToInt16(pCapPart), false);
+		HidePartsFrom(partsParent, System.Convert.ToInt16(pBodyPart), false);
+		HidePartsFrom(partsParent, System.Convert.ToInt16(pGlassesPart), false);
+		HidePartsFrom(partsParent, System.Convert.ToInt16(pSubjectPart), false);
+		HidePart(partsParent, pCapPart, false);
+		HidePart(partsParent, pBodyPart, false);
+		HidePart(partsParent, pGlassesPart, false);
+		HidePart(partsParent, pSubjectPart, false);
 		WearItems(pCapPart, pCap, pBodyPart, pBody, pGlassesPart, pGlasses, pSubjectPart, pSubject, wear);
 	} 
 
@@ -282,8 +282,8 @@ public class JKAnimation : MovieClipBase {
 		for (int i = 0; i < count; i++) {
 			Transform part = pObjectWithParts.GetChild(i);
 			double number = System.Convert.ToDouble(part.name);
-			double deff = number / pStartPart;
-			if (number < pStartPart + 1000 && deff > 1 && deff < 2) {
+			double ratio = number / pStartPart;
+			if (number < pStartPart + 1000 && ratio > 1 && ratio < 2) {
 				part.gameObject.SetActive(!hide);
 			}
         }

@@ -27,10 +27,10 @@ public class JKAnimationWithCoin : JKAnimation {
 	
 	// it looks at parts of body, searching for a star. also it sets some params for star.
 	public void FindAndProcessStar (float pRadius) {
-		Transform starGameObject = transform.GetChild(0);
-		int count = starGameObject.childCount;
+		Transform partsParent = transform.GetChild(0);
+		int count = partsParent.childCount;
 		for (int i = 0; i < count; i++) {
-			Transform part = starGameObject.GetChild(i);
+			Transform part = partsParent.GetChild(i);
 			if (part.name == "9000") {		//star body part name, preseted in the SOLLAZO model (unity asset bundle) also with layer - star, if you change something in unity layer, it should be changed also here
 				part.gameObject.layer = LayerMask.NameToLayer ("piece");
 				GameObject star = part.gameObject;
