@@ -34,8 +34,8 @@ public class BaseActor : MonoBehaviour {
 		
 		InitExplosionsPoints();
 
-		NotificationCenter.getI.addCallback("ANIMATION_PAUSE_NOTIFY", PauseActorHandler);
-		NotificationCenter.getI.addCallback("ANIMATION_RESUME_NOTIFY", ResumeActorHandler);
+		NotificationCenter.getI.addCallback(Constants.ANIMATION_PAUSE_NOTIFY, PauseActorHandler);
+		NotificationCenter.getI.addCallback(Constants.ANIMATION_RESUME_NOTIFY, ResumeActorHandler);
 	}
 
 	protected void InitExplosionsPoints()
@@ -96,7 +96,7 @@ public class BaseActor : MonoBehaviour {
 	}
 
 	protected virtual void OnDestroy() {
-		NotificationCenter.getI.removeCallback("ANIMATION_PAUSE_NOTIFY", PauseActorHandler);
-		NotificationCenter.getI.removeCallback("ANIMATION_RESUME_NOTIFY", ResumeActorHandler);
+		NotificationCenter.getI.removeCallback(Constants.ANIMATION_PAUSE_NOTIFY, PauseActorHandler);
+		NotificationCenter.getI.removeCallback(Constants.ANIMATION_RESUME_NOTIFY, ResumeActorHandler);
 	}
 }

@@ -23,13 +23,13 @@ public class BasePanel : MonoBehaviour {
 	}
 
 	public void PauseAll() {
-		NotificationCenter.getI.postNotification("ANIMATION_PAUSE_NOTIFY", this);
+		NotificationCenter.getI.postNotification(Constants.ANIMATION_PAUSE_NOTIFY, this);
 		this.isPaused = true;
 		Time.timeScale = 0.0f;
 	}
 
 	public void ResumeAll() {
-		NotificationCenter.getI.postNotification("ANIMATION_RESUME_NOTIFY", this);
+		NotificationCenter.getI.postNotification(Constants.ANIMATION_RESUME_NOTIFY, this);
 		this.isPaused = false;
 		Time.timeScale = 1.0f;
 	}

@@ -188,7 +188,7 @@ public class SoundManager : MonoBehaviour
 
 	public void SetMusicActivity() {
 		float volume = 0f;
-		if ( !JKPlayerPrefs.Instance.GetBool("MUSIC_OPTION_KEY") ) {
+		if ( !JKPlayerPrefs.Instance.GetBool(Constants.MUSIC_OPTION_KEY) ) {
 			volume = -80f;
 			musicHolder.musicFader.audioSource.Stop();
 		}else {
@@ -201,7 +201,7 @@ public class SoundManager : MonoBehaviour
 
 	public void SetSoundsActivity() {
 		float volume = 0f;
-		if ( !JKPlayerPrefs.Instance.GetBool("SOUNDS_OPTION_KEY") ) {
+		if ( !JKPlayerPrefs.Instance.GetBool(Constants.SOUNDS_OPTION_KEY) ) {
 			volume = -80f;
 		}
 		mainMixer.SetFloat("soundsMixerVolume", volume);
@@ -248,7 +248,7 @@ public class SoundManager : MonoBehaviour
 
 	public void SetMusicSettingByIpodMusic(bool withSetState = false) {
 		if (JNIController.IsIpodMusicPlaying()) {
-			JKPlayerPrefs.Instance.SetBool("MUSIC_OPTION_KEY", false);
+			JKPlayerPrefs.Instance.SetBool(Constants.MUSIC_OPTION_KEY, false);
 			if ( withSetState ) {
 				this.SetMusicActivity();
 				if (OptionsBox.Instance != null) {
