@@ -107,7 +107,7 @@ public class SoundManager : MonoBehaviour
 
 
 	public void InstantMuteMaster() {
-		this.mainMixer.SetFloat("masterVolume", -80f);
+		this.mainMixer.SetFloat("masterVolume", Constants.MIN_VOLUME);
 	}
 
 	public void InstantUnMuteMaster() {
@@ -132,7 +132,7 @@ public class SoundManager : MonoBehaviour
 	IEnumerator FadingOutMaster() {
 		float masterVolume = 0f;
 		this.mainMixer.GetFloat("masterVolume", out masterVolume);
-		while (masterVolume > -80f) {
+		while (masterVolume > Constants.MIN_VOLUME) {
 			masterVolume -= 5f;
 			this.mainMixer.SetFloat("masterVolume", masterVolume);
 			yield return new WaitForSecondsRealtime(0.03f);
@@ -189,7 +189,7 @@ public class SoundManager : MonoBehaviour
 	public void SetMusicActivity() {
 		float volume = 0f;
 		if ( !JKPlayerPrefs.Instance.GetBool(Constants.MUSIC_OPTION_KEY) ) {
-			volume = -80f;
+			volume = Constants.MIN_VOLUME;
 			musicHolder.musicFader.audioSource.Stop();
 		}else {
 			if (!musicHolder.musicFader.audioSource.isPlaying) {
@@ -202,7 +202,7 @@ public class SoundManager : MonoBehaviour
 	public void SetSoundsActivity() {
 		float volume = 0f;
 		if ( !JKPlayerPrefs.Instance.GetBool(Constants.SOUNDS_OPTION_KEY) ) {
-			volume = -80f;
+			volume = Constants.MIN_VOLUME;
 		}
 		mainMixer.SetFloat("soundsMixerVolume", volume);
 	}
