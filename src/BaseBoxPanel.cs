@@ -60,7 +60,7 @@ public class BaseBoxPanel : MonoBehaviour {
 		actionByPressNo = pActionByPressNo;
 
 		Vector2 pos = panel.anchoredPosition;
-		pos.y = 610;
+		pos.y = Constants.topPosPanelY;
 		panel.anchoredPosition = pos;
 
 		if(pLi.arial)
@@ -156,7 +156,7 @@ public class BaseBoxPanel : MonoBehaviour {
 		while (panel.anchoredPosition.y > 55f) {
 			
 			Vector2 pos = panel.anchoredPosition;
-			pos.y -= 55;
+			pos.y -= Constants.speedPanelOpening;
 			panel.anchoredPosition = pos;
 			yield return new WaitForEndOfFrame();
 		}
@@ -182,7 +182,7 @@ public class BaseBoxPanel : MonoBehaviour {
 
 	IEnumerator ClosingPanel()
 	{
-		while (panel.anchoredPosition.y < 610)
+		while (panel.anchoredPosition.y < Constants.topPosPanelY)
 		{
 			
 			Vector2 pos = panel.anchoredPosition;
@@ -192,7 +192,7 @@ public class BaseBoxPanel : MonoBehaviour {
 		}
 		
 		Vector2 posFinal = panel.anchoredPosition;
-		posFinal.y = 610;
+		posFinal.y = Constants.topPosPanelY;
 		panel.anchoredPosition = posFinal;
 
 		if(stateBox == StateActionMessageBox.NO && actionWhenNo != null)

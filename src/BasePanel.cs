@@ -80,10 +80,10 @@ public class BasePanel : MonoBehaviour {
 	{
 		while (panelController.image.color.a > 0.0f) {
 			Color col = panelController.image.color;
-			col.a -= 0.045f;
+			col.a -= Constants.fadingSpeed;
 			panelController.image.color = col;
 			col = panelController.loadingLabel.color;
-			col.a -= 0.045f;
+			col.a -= Constants.fadingSpeed;
 			panelController.loadingLabel.color = col;
 			yield return new WaitForEndOfFrame();
 		}
