@@ -46,11 +46,8 @@ public class SoundManager : MonoBehaviour
 
         var sounds = doc.GetElementsByTagName("sound");
 
-        List<SoundsGroup> groupList = new List<SoundsGroup>();
         foreach (XmlNode node in sounds)
         {
-            var name = node.Attributes["name"].Value;
-            var file = node.Attributes["file"].Value;
             var path = string.Empty;
             if (node.Attributes["path"] != null)
                 path = node.Attributes["path"].Value;
@@ -60,11 +57,8 @@ public class SoundManager : MonoBehaviour
 
         sounds = doc.GetElementsByTagName("music");
 
-        groupList = new List<SoundsGroup>();
         foreach (XmlNode node in sounds)
         {
-            var name = node.Attributes["name"].Value;
-            var file = node.Attributes["file"].Value;
             var path = string.Empty;
             if (node.Attributes["path"] != null)
                 path = node.Attributes["path"].Value;
