@@ -201,10 +201,10 @@ public class SoundManager : MonoBehaviour
 		mainMixer.SetFloat("soundsMixerVolume", volume);
 	}
 
-	public void PlayMusic(int num, bool withoutChecking = true) {
+	public void PlayMusic(int pMusicNumber, bool withoutChecking = true) {
 		if ( MainFile.Instance.part == 2 ) {
-			if (num > 5) { num -= 5; }
-			string musicName = "music_" + num.ToString();
+			if (pMusicNumber > 5) { pMusicNumber -= 5; }
+			string musicName = "music_" + pMusicNumber.ToString();
 			if ( musicHolder.musicFader.audioSource.clip != null && musicHolder.musicFader.audioSource.clip.name == musicName && withoutChecking ) {
 				return;
 			}
@@ -219,14 +219,14 @@ public class SoundManager : MonoBehaviour
 		musicHolder.StopMusic(withFade, actionAfter);
 	}
 
-	int tempNameMusic = -1;
+	int nextMusicNumber = -1;
 	public void StopMusicAndPlayAfter(int pNewMusic) {
-		tempNameMusic = pNewMusic;
+		nextMusicNumber = pNewMusic;
 		StopMusic(StartMusicAfter);
 	}
 
 	void StartMusicAfter() {
-		PlayMusic(tempNameMusic);
+		PlayMusic(nextMusicNumber);
 	}
 
     AudioClipData tempACD = null;
