@@ -91,8 +91,7 @@ public class SoundManager : MonoBehaviour
 
     public AudioClip LoadAudioClip(string _name)
     {
-        var clip = Resources.Load<AudioClip>(clipFiles[_name]);
-        return clip; 
+        return Resources.Load<AudioClip>(clipFiles[_name]);
 	}
 
 
@@ -229,10 +228,8 @@ public class SoundManager : MonoBehaviour
 		PlayMusic(nextMusicNumber);
 	}
 
-    AudioClipData tempACD = null;
 	public AudioClipData PlaySound( string pName, bool loop = false, bool withFade = false, bool putInCache = true) {
-        tempACD = soundHolder.PlaySound(pName, loop, withFade, null, putInCache);
-		return tempACD;
+        return soundHolder.PlaySound(pName, loop, withFade, null, putInCache);
 	}
 
 	public void StopSound(AudioClipData ACD, bool withFade = true, Action actionAfter = null, bool killClipAfterStop = true) {
