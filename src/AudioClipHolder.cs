@@ -58,11 +58,11 @@ public class AudioClipHolder : MonoBehaviour
 
     public void PlayMusic(string pName)
     {
-        var clip = GetClipBySoundName(pName);
-        clip.audioSourceFader = musicFader;
+        var clipData = GetClipBySoundName(pName);
+        clipData.audioSourceFader = musicFader;
         musicFader.audioSource.clip = SoundManager.Instance.LoadAudioClip(pName);
         musicFader.audioSource.loop = true;
-        musicFader.FadeInSound(false, clip.volume);
+        musicFader.FadeInSound(false, clipData.volume);
     }
 
     public void StopMusic(bool withFade, Action actionAfter)
@@ -76,22 +76,22 @@ public class AudioClipHolder : MonoBehaviour
 
         if (freeAudioFader != null)
         {
-            var clip = GetClipBySoundName(pName);
-            clip.audioSourceFader = freeAudioFader;
-            var SmClip = SoundManager.Instance.GetClipFromCache(pName);
-            if (SmClip == null)
+            var clipData = GetClipBySoundName(pName);
+            clipData.audioSourceFader = freeAudioFader;
+            var audioClip = SoundManager.Instance.GetClipFromCache(pName);
+            if (audioClip == null)
             {
-                SmClip = SoundManager.Instance.LoadAudioClip(pName);
+                audioClip = SoundManager.Instance.LoadAudioClip(pName);
                 if (putInCache)
                 {
-                    SoundManager.Instance.PutClipInCache(pName, SmClip);
+                    SoundManager.Instance.PutClipInCache(pName, audioClip);
                 }
             }
 
-            freeAudioFader.audioSource.clip = SmClip;
+            freeAudioFader.audioSource.clip = audioClip;
             freeAudioFader.audioSource.loop = pLoop;
-            freeAudioFader.FadeInSound(!withFadeIn, clip.volume);
-            return clip;
+            freeAudioFader.FadeInSound(!withFadeIn, clipData.volume);
+            return clipData;
         }
         return null;
     }
@@ -107,7 +107,7 @@ public class AudioClipHolder : MonoBehaviour
         XmlDocument soundsXML = new XmlDocument();
         soundsXML.LoadXml(xmlForImport.text);
         var soundsNodeList = soundsXML.GetElementsByTagName(nodeNameForSound);
-        List<SoundsGroup> grSounds = new List<SoundsGroup>();
+        List<SoundsGroup> groups = new List<SoundsGroup>();
         foreach (XmlNode node in soundsNodeList)
         {
             string nodeName = node.Attributes["name"].Value;
@@ -118,28 +118,28 @@ public class AudioClipHolder : MonoBehaviour
             {
                 volume = node.Attributes["volume"].Value;
             }
-            var acd = new AudioClipData((float)Convert.ToDouble(volume, CultureInfo.InvariantCulture), null, node.Attributes["name"].Value);
-            importArray.Add(acd);
+            var clipData = new AudioClipData((float)Convert.ToDouble(volume, CultureInfo.InvariantCulture), null, node.Attributes["name"].Value);
+            importArray.Add(clipData);
 
             if (node.Attributes["isAmbient"] != null)
             {
-                SoundsGroup gr;
-                gr.name = nodeName;
+                SoundsGroup group;
+                group.name = nodeName;
 
-                List<string> sl = new List<string>();
+                List<string> groupSoundNames = new List<string>();
                 foreach (XmlNode childNode in node)
                 {
-                    string s = childNode.Attributes["name"].Value;
+                    string soundName = childNode.Attributes["name"].Value;
                     int frequency = Convert.ToInt32(childNode.Attributes["freq"].Value);
                     for (var i = 0; i < frequency; i++)
                     {
-                        sl.Add(s);
+                        groupSoundNames.Add(soundName);
                     }
                 }
-                gr.array = sl.ToArray();
-                grSounds.Add(gr);
+                group.array = groupSoundNames.ToArray();
+                groups.Add(group);
             }
-            groupedSounds = grSounds.ToArray();
+            groupedSounds = groups.ToArray();
         }
         audioClips = importArray.ToArray();
     }
