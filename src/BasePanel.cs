@@ -16,8 +16,8 @@ public class BasePanel : MonoBehaviour {
 	public Action actionAfterFadeIn;
 
 	public void InitPanel() {
-		GameObject _panelController = GameObject.Instantiate(darkPanelPrefab) as GameObject;
-		panelController = _panelController.GetComponent<DarkPanelController>();
+		GameObject darkPanel = GameObject.Instantiate(darkPanelPrefab);
+		panelController = darkPanel.GetComponent<DarkPanelController>();
 		panelController.canvas.worldCamera = Camera.main;
 		panelController.gameObject.SetActive(false);
 	}
