@@ -6,7 +6,7 @@ public class HDUIPosition : MonoBehaviour
 	public float x;
 	public float y;
 
-	private bool satted = false;
+	private bool positionSet = false;
 
 	// Use this for initialization
 	void Start ()
@@ -16,9 +16,9 @@ public class HDUIPosition : MonoBehaviour
 	
 	public void SetUIElement ()
 	{
-		if (!satted && GameManager.highDevice)
+		if (!positionSet && GameManager.highDevice)
 		{
-			satted = true;
+			positionSet = true;
 			Vector2 pos = uiElement.anchoredPosition;
 
 			pos.x = x != 0 ? x : pos.x;
