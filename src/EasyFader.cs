@@ -378,12 +378,12 @@ public class EasyFader : MonoBehaviour
     }
     #endregion
 
-    static void FadeInOut(int Fade, Color color, float duration, bool startOver, 
+    static void FadeInOut(int fadeDirection, Color color, float duration, bool startOver, 
     	Callback callback, CallbackObj callbackObj, Texture texture, bool ignoreTimeDelta){
     	
         instance.uicolor = color;
         instance.duration = duration;
-        instance.fadeDir = Fade;
+        instance.fadeDir = fadeDirection;
         instance.ignoreTimeDelta = ignoreTimeDelta;
 
         if (ignoreTimeDelta) {
@@ -400,7 +400,7 @@ public class EasyFader : MonoBehaviour
         }
         instance.Started = true;
         if(startOver){
-        	if(Fade == -1) instance.alpha = 1;
+        	if(fadeDirection == -1) instance.alpha = 1;
         	else instance.alpha = 0;
         }
         if(callback != null){
@@ -447,13 +447,13 @@ public class EasyFader : MonoBehaviour
     }
 
     static Texture2D CreateTexture(){
-    	Texture2D t = new Texture2D(1,1);
-        t.SetPixel(0,0, Color.white);
-        t.SetPixel(1,0, Color.white);
-        t.SetPixel(0,1, Color.white);
-        t.SetPixel(1,1, Color.white);
-        t.Apply();
-        return t;
+    	Texture2D whiteTexture = new Texture2D(1,1);
+        whiteTexture.SetPixel(0,0, Color.white);
+        whiteTexture.SetPixel(1,0, Color.white);
+        whiteTexture.SetPixel(0,1, Color.white);
+        whiteTexture.SetPixel(1,1, Color.white);
+        whiteTexture.Apply();
+        return whiteTexture;
     }
 
     static void CreateFader() {
