@@ -22,11 +22,11 @@ public class AudioClipHolder : MonoBehaviour
 
     public string GetGroupedSound(string pKey)
     {
-        foreach (var element in groupedSounds)
+        foreach (var group in groupedSounds)
         {
-            if (element.name == pKey)
+            if (group.name == pKey)
             {
-                return element.array[UnityEngine.Random.Range(0, element.array.Length)];
+                return group.array[UnityEngine.Random.Range(0, group.array.Length)];
             }
         }
         return null;
@@ -34,11 +34,11 @@ public class AudioClipHolder : MonoBehaviour
 
     public AudioClipData GetClipBySoundName(string pName)
     {
-        foreach (var element in audioClips)
+        foreach (var clipData in audioClips)
         {
-            if (element.name == pName)
+            if (clipData.name == pName)
             {
-                return element;
+                return clipData;
             }
         }
         return null;
@@ -46,11 +46,11 @@ public class AudioClipHolder : MonoBehaviour
 
     public AudioSourceFader GetFreeAudioFader()
     {
-        foreach (var element in audioSourceFaders)
+        foreach (var fader in audioSourceFaders)
         {
-            if (element.audioSource.clip == null)
+            if (fader.audioSource.clip == null)
             {
-                return element;
+                return fader;
             }
         }
         return null;
@@ -96,9 +96,9 @@ public class AudioClipHolder : MonoBehaviour
         return null;
     }
 
-    public void StopSound(AudioClipData pACD, bool withFade, Action actionAfter, bool killClipAfterStop)
+    public void StopSound(AudioClipData pClipData, bool withFade, Action actionAfter, bool killClipAfterStop)
     {
-        pACD.audioSourceFader.FadeOutSound(!withFade, actionAfter, killClipAfterStop);
+        pClipData.audioSourceFader.FadeOutSound(!withFade, actionAfter, killClipAfterStop);
     }
 
     public void ImportSoundsFromXML()

@@ -232,9 +232,9 @@ public class SoundManager : MonoBehaviour
         return soundHolder.PlaySound(pName, loop, withFade, null, putInCache);
 	}
 
-	public void StopSound(AudioClipData ACD, bool withFade = true, Action actionAfter = null, bool killClipAfterStop = true) {
-		if (ACD == null) { return; }
-		soundHolder.StopSound(ACD, withFade, actionAfter, killClipAfterStop);
+	public void StopSound(AudioClipData pClipData, bool withFade = true, Action actionAfter = null, bool killClipAfterStop = true) {
+		if (pClipData == null) { return; }
+		soundHolder.StopSound(pClipData, withFade, actionAfter, killClipAfterStop);
 	}
 
 	public void SetMusicSettingByIpodMusic(bool withSetState = false) {
