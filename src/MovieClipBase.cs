@@ -19,7 +19,7 @@ public class MovieClipBase : BaseActor {
 			this.InitMovieClipBase(0);
 	}
 	
-	public void InitMovieClipBase(int __order = 0)
+	public void InitMovieClipBase(int pOrder = 0)
 	{
 		if (this._isBaseInited)
 			return;
@@ -28,7 +28,7 @@ public class MovieClipBase : BaseActor {
 		this.InitMainChildAndBaseNotify();
 		
 		this._animation = this.__mainChild.GetComponent<AnimationMovieClipController>();
-		this._animation.Init(__order);
+		this._animation.Init(pOrder);
 		
 		// GetComponent returns null when these components are absent, so either field may stay
 		// null.
