@@ -221,7 +221,7 @@ public void InitialSaves()
     JKPlayerPrefs.Instance.SetInt(Constants.TOTAL_TIME_STARS_KEY, 0);
     JKPlayerPrefs.Instance.SetBool("SYS_DEBUG_ER39_KEY_", false);
     JKPlayerPrefs.Instance.SetBool("SYS_DEBUG_ER391_KEY_", false);
-    JKPlayerPrefs.Instance.SetBool("GOT_FREE_NOTIFY_HELMET_KEY", false);
+    JKPlayerPrefs.Instance.SetBool(Constants.GOT_FREE_NOTIFY_HELMET, false);
 		JKPlayerPrefs.Instance.SetBool (Constants.CAN_SEND_ICLOUD_KEY, true);
 		JKPlayerPrefs.Instance.SetBool (Constants.WAS_ASKED_ABOUT_PROGRESS_FLAG, false);
 		JKPlayerPrefs.Instance.SetBool (Constants.WAS_SYNCED_ONCE_KEY, false);

@@ -221,7 +221,7 @@ public class JKPlayerPrefs
 				text = text + "isAskedRateMeKey$" + ((!this.GetBool(key)) ? "no" : "yes") + "@&@";
 				continue;
 			}
-			if (key == "GOT_FREE_NOTIFY_HELMET_KEY")
+			if (key == Constants.GOT_FREE_NOTIFY_HELMET)
 			{
 				text = text + "GotFreeHelmetAfter10DaysKey$" + ((!this.GetBool(key)) ? "no" : "yes") + "@&@";
 				continue;

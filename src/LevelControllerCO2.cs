@@ -1263,10 +1263,10 @@ public class LevelControllerCO2 : BasePanel
         GameManager.gameState = GameState.LEVEL;
 
         if (JKPlayerPrefs.Instance.GetInt("SYSTEM_ERASE_FUNCTION") == 1 &&
-            !JKPlayerPrefs.Instance.GetBool("MESSAGE_ABOUT_HELMETS_WHEN_ONLY_ONE_HELMET_WAS_KEY") &&
+            !JKPlayerPrefs.Instance.GetBool(Constants.MESSAGE_ABOUT_HELMETS_WHEN_ONLY_ONE_HELMET_WAS_KEY) &&
             !JKPlayerPrefs.Instance.GetBool("SYSTEM_ERASE_FUNCTION_VERSION_2"))
         {
-            JKPlayerPrefs.Instance.SetBool("MESSAGE_ABOUT_HELMETS_WHEN_ONLY_ONE_HELMET_WAS_KEY", true);
+            JKPlayerPrefs.Instance.SetBool(Constants.MESSAGE_ABOUT_HELMETS_WHEN_ONLY_ONE_HELMET_WAS_KEY, true);
             JKPlayerPrefs.Instance.Save();
 
             ShowMessageAboutWherePlayerCangetMoreHelmets();

@@ -89,9 +89,9 @@ public class SavesManager
 			} else if(key.StartsWith ("musicOn")) {
 				// StartsWith means any key that begins with "musicOn" also matches; "0" turns the
 				// option off and every other value turns it on.
-				JKPlayerPrefs.Instance.SetBool ("MUSIC_OPTION_KEY", val != "0");
+				JKPlayerPrefs.Instance.SetBool (Constants.MUSIC_OPTION_KEY, val != "0");
 			} else if(key.StartsWith ("soundOn")) {
-				JKPlayerPrefs.Instance.SetBool ("SOUNDS_OPTION_KEY", val != "0");
+				JKPlayerPrefs.Instance.SetBool (Constants.SOUNDS_OPTION_KEY, val != "0");
 			} else if(key == "systemError") {
 				// The stored count is split against MainFile.Instance.initialHelmets. With
 				// initialHelmets 3, a value of 5 stores 2 under the "SG" key, while a value of 1
@@ -215,17 +215,17 @@ public class SavesManager
 			} else if(key == "isFirstPlayOfGameKey") {
 				// Booleans are stored as the strings "1" and "0", because the dictionary holds
 				// only strings.
-				dict ["FIRST_PRESS_PLAY_BUTTON"] = (val == "yes" ? "1" : "0");
+				dict [Constants.FIRST_PRESS_PLAY_BUTTON] = (val == "yes" ? "1" : "0");
 			} else if(key == "isAskedRateMeKey") {
 				dict ["SYS_DEBUG_ER39_KEY_"] = (val == "yes" ? "1" : "0");
 			} else if(key == "countOfGottenTimeStars") {
-				dict ["TOTAL_TIME_STARS_KEY"] = val;
+				dict [Constants.TOTAL_TIME_STARS_KEY] = val;
 			} else if(key == "countOfGottenAnimalStars") {
-				dict ["TOTAL_ANIMAL_STARS_KEY"] = val;
+				dict [Constants.TOTAL_ANIMAL_STARS_KEY] = val;
 			} else if(key == "countofSavedOranges") {
-				dict ["SAVED_ORANGES_KEY"] = val;
+				dict [Constants.SAVED_ORANGES_KEY] = val;
 			} else if(key == "GotFreeHelmetAfter10DaysKey") {
-				dict ["GOT_FREE_NOTIFY_HELMET_KEY"] = (val == "yes" ? "1" : "0");
+				dict [Constants.GOT_FREE_NOTIFY_HELMET] = (val == "yes" ? "1" : "0");
 			} else if(key == "dictWithOPENUDIDKey") {
 				// The value is a braced list of entries like "id" = "a#b"; with the braces
 				// replaced by spaces and the ends trimmed, only the entries separated by ';'
@@ -355,21 +355,21 @@ public class SavesManager
 			} else if(key == "isFirstPlayOfGameKey") {
 				// Unlike the cloud converter, this method writes every setting straight into prefs
 				// as it is read.
-				JKPlayerPrefs.Instance.SetBool ("FIRST_PRESS_PLAY_BUTTON", val == "yes");
+				JKPlayerPrefs.Instance.SetBool (Constants.FIRST_PRESS_PLAY_BUTTON, val == "yes");
 			} else if(key == "isAskedRateMeKey") {
 				JKPlayerPrefs.Instance.SetBool ("SYS_DEBUG_ER39_KEY_", val == "yes");
 			} else if(key == "countOfGottenTimeStars") {
-				JKPlayerPrefs.Instance.SetInt ("TOTAL_TIME_STARS_KEY", Convert.ToInt32 (val));
+				JKPlayerPrefs.Instance.SetInt (Constants.TOTAL_TIME_STARS_KEY, Convert.ToInt32 (val));
 			} else if(key == "countOfGottenAnimalStars") {
-				JKPlayerPrefs.Instance.SetInt ("TOTAL_ANIMAL_STARS_KEY", Convert.ToInt32 (val));
+				JKPlayerPrefs.Instance.SetInt (Constants.TOTAL_ANIMAL_STARS_KEY, Convert.ToInt32 (val));
 			} else if(key.StartsWith ("isIcloudEnableKey")) { // notify can send to icloud
-				JKPlayerPrefs.Instance.SetBool ("CAN_SEND_ICLOUD_KEY", val == "yes");
+				JKPlayerPrefs.Instance.SetBool (Constants.CAN_SEND_ICLOUD_KEY, val == "yes");
 			} else if(key == "isAskedAboutICloudKey") {
-				JKPlayerPrefs.Instance.SetBool ("SPECIAL_ICLOUD_KEY", val == "yes");
+				JKPlayerPrefs.Instance.SetBool (Constants.WAS_ASKED_ABOUT_PROGRESS_FLAG, val == "yes");
 			} else if(key == "countofSavedOranges") {
-				JKPlayerPrefs.Instance.SetInt ("SAVED_ORANGES_KEY", Convert.ToInt32 (val));
+				JKPlayerPrefs.Instance.SetInt (Constants.SAVED_ORANGES_KEY, Convert.ToInt32 (val));
 			} else if(key == "isUseCustomOrangeInLevelsKey") {
-				JKPlayerPrefs.Instance.SetBool ("USE_GARDEROB_ORANGE_IN_LEVELS_KEY", val == "yes");
+				JKPlayerPrefs.Instance.SetBool (Constants.USE_GARDEROB_ORANGE_IN_LEVELS_KEY, val == "yes");
 			} else if(key == "countOfAvailableHelmets") {
 				// The same split as in the CO1 "systemError" branch; both branches set one of the
 				// two keys, never add to them.
@@ -379,36 +379,36 @@ public class SavesManager
 				else
 					JKPlayerPrefs.Instance.SetInt ("SYSTEM_S_ERASE_FUNCTION", Math.Abs (remained));
 			} else if(key == "GotFreeHelmetAfter10DaysKey") {
-				JKPlayerPrefs.Instance.SetBool ("GOT_FREE_NOTIFY_HELMET_KEY", val == "yes");
+				JKPlayerPrefs.Instance.SetBool (Constants.GOT_FREE_NOTIFY_HELMET, val == "yes");
 			} else if(key == "isSoundCanPlay") {
-				JKPlayerPrefs.Instance.SetBool ("SOUNDS_OPTION_KEY", val == "yes");
+				JKPlayerPrefs.Instance.SetBool (Constants.SOUNDS_OPTION_KEY, val == "yes");
 			} else if(key == "isMusicCanPlay") {
-				JKPlayerPrefs.Instance.SetBool ("MUSIC_OPTION_KEY", val == "yes");
+				JKPlayerPrefs.Instance.SetBool (Constants.MUSIC_OPTION_KEY, val == "yes");
 			} else if(key == "bigOrangeCap") {
 				// Costume values get the "_garderob_staticMovieClip" suffix, while the Android
 				// path uses "_staticMovieClip".
-				JKPlayerPrefs.Instance.SetString ("CAP_FOR_ORANGE_KEY", val + "_garderob_staticMovieClip");
+				JKPlayerPrefs.Instance.SetString (Constants.CAP_FOR_ORANGE_KEY, val + "_garderob_staticMovieClip");
 			} else if(key == "bigOrangeBody") {
-				JKPlayerPrefs.Instance.SetString ("BODY_FOR_ORANGE_KEY", val + "_garderob_staticMovieClip");
+				JKPlayerPrefs.Instance.SetString (Constants.BODY_FOR_ORANGE_KEY, val + "_garderob_staticMovieClip");
 			} else if(key == "bigOrangeGlasses") {
-				JKPlayerPrefs.Instance.SetString ("GLASSES_FOR_ORANGE_KEY", val + "_garderob_staticMovieClip");
+				JKPlayerPrefs.Instance.SetString (Constants.GLASSES_FOR_ORANGE_KEY, val + "_garderob_staticMovieClip");
 			} else if(key == "bigOrangeSubject") {
-				JKPlayerPrefs.Instance.SetString ("SUBJECT_FOR_ORANGE_KEY", val + "_garderob_staticMovieClip");
+				JKPlayerPrefs.Instance.SetString (Constants.SUBJECT_FOR_ORANGE_KEY, val + "_garderob_staticMovieClip");
 			} else if(key == "enableCapBtnStateKey") {
 				if(val == "yes")
-					costumeSlotEnabled ["CAP_FOR_ORANGE_KEY"] = true;
+					costumeSlotEnabled [Constants.CAP_FOR_ORANGE_KEY] = true;
 				else
-					costumeSlotEnabled ["CAP_FOR_ORANGE_KEY"] = false;
+					costumeSlotEnabled [Constants.CAP_FOR_ORANGE_KEY] = false;
 			} else if(key == "enableBodyBtnStateKey") {
 				if(val == "yes")
-					costumeSlotEnabled ["BODY_FOR_ORANGE_KEY"] = true;
+					costumeSlotEnabled [Constants.BODY_FOR_ORANGE_KEY] = true;
 				else
-					costumeSlotEnabled ["BODY_FOR_ORANGE_KEY"] = false;
+					costumeSlotEnabled [Constants.BODY_FOR_ORANGE_KEY] = false;
 			} else if(key == "enableGlassesBtnStateKey") {
 				if(val == "yes")
-					costumeSlotEnabled ["GLASSES_FOR_ORANGE_KEY"] = true;
+					costumeSlotEnabled [Constants.GLASSES_FOR_ORANGE_KEY] = true;
 				else
-					costumeSlotEnabled ["GLASSES_FOR_ORANGE_KEY"] = false;
+					costumeSlotEnabled [Constants.GLASSES_FOR_ORANGE_KEY] = false;
 			} else {
 			}
 		}
@@ -501,17 +501,17 @@ public class SavesManager
 			string val = node.Attributes [0].Value;
 			if(key == "music") {
 				// Any value containing a 'y' turns the option on.
-				JKPlayerPrefs.Instance.SetBool ("MUSIC_OPTION_KEY", val.Contains ("y"));
+				JKPlayerPrefs.Instance.SetBool (Constants.MUSIC_OPTION_KEY, val.Contains ("y"));
 			} else if(key == "sounds") {
-				JKPlayerPrefs.Instance.SetBool ("SOUNDS_OPTION_KEY", val.Contains ("y"));
+				JKPlayerPrefs.Instance.SetBool (Constants.SOUNDS_OPTION_KEY, val.Contains ("y"));
 			} else if(key == "COUNT_OF_GOTTEN_ANIMAL_STARS_KEY") {
 				// IncreaseValue adds to the stored total instead of replacing it, so applying the
 				// same file twice counts its stars twice.
-				JKPlayerPrefs.Instance.IncreaseValue ("TOTAL_ANIMAL_STARS_KEY", Convert.ToInt32 (val));
+				JKPlayerPrefs.Instance.IncreaseValue (Constants.TOTAL_ANIMAL_STARS_KEY, Convert.ToInt32 (val));
 			} else if(key == "COUNT_OF_GOTTEN_TIME_STARS_KEY") {
-				JKPlayerPrefs.Instance.IncreaseValue ("TOTAL_TIME_STARS_KEY", Convert.ToInt32 (val));
+				JKPlayerPrefs.Instance.IncreaseValue (Constants.TOTAL_TIME_STARS_KEY, Convert.ToInt32 (val));
 			} else if(key == "COUNT_OF_SAVED_ORANGES_KEY") {
-				JKPlayerPrefs.Instance.IncreaseValue ("SAVED_ORANGES_KEY", Convert.ToInt32 (val));
+				JKPlayerPrefs.Instance.IncreaseValue (Constants.SAVED_ORANGES_KEY, Convert.ToInt32 (val));
 			} else if(key == "countHelmetsKey") {
 				// The same initialHelmets split as on iOS, but the difference is added to the
 				// value already stored under the chosen key.
@@ -521,22 +521,22 @@ public class SavesManager
 				else
 					JKPlayerPrefs.Instance.SetInt ("SYSTEM_S_ERASE_FUNCTION", JKPlayerPrefs.Instance.GetInt ("SYSTEM_S_ERASE_FUNCTION") + Mathf.Abs (remainError));
 			} else if(key == "frstPlay") { // notify fp
-				JKPlayerPrefs.Instance.SetBool ("FIRST_PRESS_PLAY_BUTTON", val.Contains ("y"));
+				JKPlayerPrefs.Instance.SetBool (Constants.FIRST_PRESS_PLAY_BUTTON, val.Contains ("y"));
 			} else if(key == "useInLevelKey") {
-				JKPlayerPrefs.Instance.SetBool ("USE_GARDEROB_ORANGE_IN_LEVELS_KEY", val.Contains ("y"));
+				JKPlayerPrefs.Instance.SetBool (Constants.USE_GARDEROB_ORANGE_IN_LEVELS_KEY, val.Contains ("y"));
 			} else if(key == "grdrBody") {
 				Debug.Log ("old co2 android body: ");
 				// The Debug.Log lines print only a label, not the value being stored.
-				JKPlayerPrefs.Instance.SetString ("BODY_FOR_ORANGE_KEY", val + "_staticMovieClip");
+				JKPlayerPrefs.Instance.SetString (Constants.BODY_FOR_ORANGE_KEY, val + "_staticMovieClip");
 			} else if(key == "grdrCap") {
 				Debug.Log ("old co2 android cap: ");
-				JKPlayerPrefs.Instance.SetString ("CAP_FOR_ORANGE_KEY", val + "_staticMovieClip");
+				JKPlayerPrefs.Instance.SetString (Constants.CAP_FOR_ORANGE_KEY, val + "_staticMovieClip");
 			} else if(key == "grdrGlasses") {
 				Debug.Log ("old co2 android glasses: ");
-				JKPlayerPrefs.Instance.SetString ("GLASSES_FOR_ORANGE_KEY", val + "_staticMovieClip");
+				JKPlayerPrefs.Instance.SetString (Constants.GLASSES_FOR_ORANGE_KEY, val + "_staticMovieClip");
 			} else if(key == "grdrSubject") {
 				Debug.Log ("old co2 android subject: ");
-				JKPlayerPrefs.Instance.SetString ("SUBJECT_FOR_ORANGE_KEY", val + "_staticMovieClip");
+				JKPlayerPrefs.Instance.SetString (Constants.SUBJECT_FOR_ORANGE_KEY, val + "_staticMovieClip");
 			}
 		}
 
