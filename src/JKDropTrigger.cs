@@ -13,6 +13,6 @@ public class JKDropTrigger : MonoBehaviour {
 
     public void CheckTrigger()
     {
-        canBeDropped = !JKUtils.CheckIfBodyToichingAnotherBody(_body);
+        canBeDropped = !JKUtils.CheckIfBodyTouchingAnotherBody(_body);
     }
 }

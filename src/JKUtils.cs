@@ -29,7 +29,7 @@ public class JKUtils : MonoBehaviour
 	    }
     }
 
-    public static bool CheckIfBodyToichingAnotherBody(BaseActor pBody)
+    public static bool CheckIfBodyTouchingAnotherBody(BaseActor pBody)
     {
 	    Collider2D[] nearbyColliders = Physics2D.OverlapCircleAll(pBody.transform.position, pBody.widthMovieClip);
 	    Collider2D bodyCollider = pBody.GetComponent<Collider2D>();
@@ -148,7 +148,7 @@ public class JKUtils : MonoBehaviour
 	    return levelCount;
     }
 
-    public static string FIndFirstOpenedLevel()
+    public static string FindFirstOpenedLevel()
     {
 	    for (int i = 0; i < MainFile.Instance.openedRooms; i++)
 	    {

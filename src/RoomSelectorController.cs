@@ -81,7 +81,7 @@ public class RoomSelectorController : BasePanel
         {
             JKPlayerPrefs.Instance.SetBool(Constants.IS_CURRENT_LEVEL_WAS_SET_KEY, true);
 
-            string firstOpenedLevel = JKUtils.FIndFirstOpenedLevel();
+            string firstOpenedLevel = JKUtils.FindFirstOpenedLevel();
             JKPlayerPrefs.Instance.SetString(Constants.CURRENT_LEVEL_KEY, firstOpenedLevel);
         }
 
