@@ -122,7 +122,7 @@ public class GarderobController : BasePanel
 
 	void Start ()
 	{
-		orange.InitJKAinmation();
+		orange.InitJKAnimation();
 		orange._animation.SetConcreteFrame("first", 0);
 		orange.StartIdleAnimations();
 

@@ -43,7 +43,7 @@ public class JKAnimation : MovieClipBase {
 
 	private float speedForFading;
 	
-	public void InitJKAinmation () {	
+	public void InitJKAnimation () {	
 		if (delayBetweenFrames == 0) {
 			delayBetweenFrames = MainFile.Instance.frameDelay;
 		}

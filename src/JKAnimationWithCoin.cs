@@ -14,7 +14,7 @@ public class JKAnimationWithCoin : JKAnimation {
 	private StarController starController;
 	
 	void Start () {
-		InitJKAinmation();
+		InitJKAnimation();
 		StartIdleAnimations();
 
 		if (MainFile.Instance.part == 2) {

@@ -3,7 +3,7 @@ using UnityEngine;
 public class JKBatut : JKAnimation {
 
 	void Start () {
-		InitJKAinmation();
+		InitJKAnimation();
 	}
 	
 	//if physics object land to batut - make jump animation

@@ -11,7 +11,7 @@ public class JKBirdie : JKAnimation {
 	private bool flying;
 
 	void Start () {
-		InitJKAinmation ();
+		InitJKAnimation ();
 		if (MainFile.Instance.part == 2) {
 			delayBetweenFrames = MainFile.Instance.frameDelay * 1.4f;
 		} else {

@@ -38,7 +38,7 @@ public class JKBomb : JKAnimation
 
     protected void InitBomb()
     {
-        InitJKAinmation();
+        InitJKAnimation();
         xmlForce = force;
         if (MainFile.Instance.part == 1)
         {

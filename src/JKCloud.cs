@@ -39,7 +39,7 @@ public class JKCloud : JKAnimation
 
     void Start()
     {
-        InitJKAinmation();
+        InitJKAnimation();
         limitFlying = Screen.width * Constants.SCALE_FOR_OBJECTS + width;
         limitFlying = -LevelControllerCO2.Instance.levelUIController.cloudPosition.position.x;
         transform.position = new Vector3(-limitFlying, yCloud, 0f);

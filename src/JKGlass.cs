@@ -19,7 +19,7 @@ public class JKGlass : JKAnimation {
     }
 
     protected void InitGlass() {
-        InitJKAinmation();
+        InitJKAnimation();
     }
 
     public void CreateGlass(GameObject[] polygonArray) {

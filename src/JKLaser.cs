@@ -30,7 +30,7 @@ public class JKLaser : JKAnimation {
     private bool addedNotifyForSound;
     
     void Start() {
-        InitJKAinmation();
+        InitJKAnimation();
         AnimateLaser();
         firstDirection = new Vector2(end.x, end.y);
         firstDirection = Quaternion.Euler(0, 0, transform.eulerAngles.z) * firstDirection;

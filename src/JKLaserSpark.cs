@@ -3,7 +3,7 @@ using UnityEngine;
 public class JKLaserSpark : JKAnimation {
 
     void Start () {
-        InitJKAinmation ();
+        InitJKAnimation ();
         AnimateSparkle ();
     }
 

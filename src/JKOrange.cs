@@ -70,7 +70,7 @@ public class JKOrange : JKAnimation
 	
 	protected void InitOrange()
 	{
-		InitJKAinmation();
+		InitJKAnimation();
 		angelSpeed = Random.Range(0.06f,0.07f);
 		orangeState = OrangeState.IDLE;
 		InvokeRepeating("CheckOrangeRoutines",1f,1f);

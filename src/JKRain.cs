@@ -4,7 +4,7 @@ public class JKRain : JKAnimation
 {
   void Start ()
   {
-	this.InitJKAinmation ();
+	this.InitJKAnimation ();
 	this.StartRain ();
 	base.transform.eulerAngles = new Vector3 (0f, 0f, 21f);
 	base.transform.localScale = new Vector3 (base.transform.localScale.x * 1.19f, base.transform.localScale.y * 1.19f, 1f);

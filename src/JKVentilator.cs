@@ -55,7 +55,7 @@ public class JKVentilator : JKAnimation
 
 private void Start()
 {
-	this.InitJKAinmation();
+	this.InitJKAnimation();
 	this.StartVent();
 	this.layerDynamic = LayerMask.NameToLayer("dynamic");
 	this.veterLayer = (1 << LayerMask.NameToLayer("dynamic") | 1 << LayerMask.NameToLayer("static") | 1 << LayerMask.NameToLayer("bombStatic"));

@@ -35,7 +35,7 @@ public class MeinMenuOranges : MonoBehaviour
 	void Start () 
 	{
 		animationController = GetComponent<JKAnimation> ();
-		animationController.InitJKAinmation ();
+		animationController.InitJKAnimation ();
 	}
 
 	public void Fly()

@@ -23,7 +23,7 @@ public class RoomButton : MonoBehaviour
         button.GetComponent<Image>().color = new Color(0, 0, 0, 0);
         if (animationController != null && MainFile.Instance != null && MainFile.Instance.part == 2)
         {//if is orange create animations
-            animationController.InitJKAinmation();
+            animationController.InitJKAnimation();
         }
     }
     public void UpdateButton()
