@@ -1,16 +1,3 @@
-using UnityEngine;
-using System.Runtime.CompilerServices;
-using UnityEngine.UI;
-using UnityEngine.SceneManagement;
-
-public enum MainMenuOrangeDirection
-{
-    UP,
-    DOWN,
-    RIGHT,
-    LEFT
-}
-
 public static class RPMGP
 {
 
