@@ -63,29 +63,29 @@ public class SavesManager
 			string val = parts [1];
 						
 			if(key.StartsWith ("LevelState_")) { // closed //opened
-				string num = key.Split ('_') [1];
+				string levelKey = key.Split ('_') [1];
 				// The number after "LevelState_" is a flat level index, which is mapped to the
 				// part-and-level key and gets a record created if needed.
-				num = ProceedNumLevelCO1IOS (num);
-				var data = iosSavesDataLevelArray [num];
+				levelKey = ProceedNumLevelCO1IOS (levelKey);
+				var data = iosSavesDataLevelArray [levelKey];
 				// Each field is read, changed and stored back under the same key, so a level's
 				// state, score and helmet can arrive in any order and still end up in one record.
 				data.state = Convert.ToInt32 (val);
-				iosSavesDataLevelArray [num] = data;
+				iosSavesDataLevelArray [levelKey] = data;
 			} else if(key.StartsWith ("LevelScore_")) {
-				string num = key.Split ('_') [1];
-				num = ProceedNumLevelCO1IOS (num);
+				string levelKey = key.Split ('_') [1];
+				levelKey = ProceedNumLevelCO1IOS (levelKey);
 				int score = Convert.ToInt32 (val);
-				var data = iosSavesDataLevelArray [num];
+				var data = iosSavesDataLevelArray [levelKey];
 				data.scores = score;
-				iosSavesDataLevelArray [num] = data;
+				iosSavesDataLevelArray [levelKey] = data;
 			} else if(key.StartsWith ("LevelHel_")) {
-				string num = key.Split ('_') [1];
-				num = ProceedNumLevelCO1IOS (num);
-				var data = iosSavesDataLevelArray [num];
+				string levelKey = key.Split ('_') [1];
+				levelKey = ProceedNumLevelCO1IOS (levelKey);
+				var data = iosSavesDataLevelArray [levelKey];
 				// Any non-zero value counts as a used helmet.
 				data.helmet = Convert.ToInt32 (val) == 0 ? false : true;
-				iosSavesDataLevelArray [num] = data;
+				iosSavesDataLevelArray [levelKey] = data;
 			} else if(key.StartsWith ("musicOn")) {
 				// StartsWith means any key that begins with "musicOn" also matches; "0" turns the
 				// option off and every other value turns it on.
@@ -188,30 +188,30 @@ public class SavesManager
 				// Replace removes the prefix, leaving "part_level", which
 				// ProceedNumLevelCO2IOSCloud turns into "part-level".
 				key = key.Replace ("stateOfLevel_", string.Empty);
-				string num = ProceedNumLevelCO2IOSCloud (key);
-				var data = iosCloudDataLevelArray [num];
+				string levelKey = ProceedNumLevelCO2IOSCloud (key);
+				var data = iosCloudDataLevelArray [levelKey];
 				data.stateSTR = val;
-				iosCloudDataLevelArray [num] = data;
+				iosCloudDataLevelArray [levelKey] = data;
 			} else if(key.StartsWith ("starsOfLevel_")) {
 				key = key.Replace ("starsOfLevel_", string.Empty);
-				string num = ProceedNumLevelCO2IOSCloud (key);
-				var data = iosCloudDataLevelArray [num];
+				string levelKey = ProceedNumLevelCO2IOSCloud (key);
+				var data = iosCloudDataLevelArray [levelKey];
 				data.stars = Convert.ToInt32 (val);
-				iosCloudDataLevelArray [num] = data;
+				iosCloudDataLevelArray [levelKey] = data;
 			} else if(key.StartsWith ("scoresOfLevel_")) {
 				key = key.Replace ("scoresOfLevel_", string.Empty);
-				string num = ProceedNumLevelCO2IOSCloud (key);
-				var data = iosCloudDataLevelArray [num];
+				string levelKey = ProceedNumLevelCO2IOSCloud (key);
+				var data = iosCloudDataLevelArray [levelKey];
 				data.scores = Convert.ToInt32 (val);
-				iosCloudDataLevelArray [num] = data;
+				iosCloudDataLevelArray [levelKey] = data;
 			} else if(key.StartsWith ("levelUsedHelmet_")) {
 				key = key.Replace ("levelUsedHelmet_", string.Empty);
-				string num = ProceedNumLevelCO2IOSCloud (key);
-				var data = iosCloudDataLevelArray [num];
+				string levelKey = ProceedNumLevelCO2IOSCloud (key);
+				var data = iosCloudDataLevelArray [levelKey];
 				// Only the exact value "no" means no helmet; any other value, including an empty
 				// one, counts as used.
 				data.helmet = val == "no" ? false : true;
-				iosCloudDataLevelArray [num] = data;
+				iosCloudDataLevelArray [levelKey] = data;
 			} else if(key == "isFirstPlayOfGameKey") {
 				// Booleans are stored as the strings "1" and "0", because the dictionary holds
 				// only strings.
@@ -330,28 +330,28 @@ public class SavesManager
 						
 			if(key.StartsWith ("stateOfLevel_")) { // closed //opened
 				key = key.Replace ("stateOfLevel_", string.Empty);
-				string num = ProceedNumLevelCO2IOS (key);
-				var data = iosSavesDataLevelArray [num];
+				string levelKey = ProceedNumLevelCO2IOS (key);
+				var data = iosSavesDataLevelArray [levelKey];
 				data.stateSTR = val;
-				iosSavesDataLevelArray [num] = data;
+				iosSavesDataLevelArray [levelKey] = data;
 			} else if(key.StartsWith ("starsOfLevel_")) {
 				key = key.Replace ("starsOfLevel_", string.Empty);
-				string num = ProceedNumLevelCO2IOS (key);
-				var data = iosSavesDataLevelArray [num];
+				string levelKey = ProceedNumLevelCO2IOS (key);
+				var data = iosSavesDataLevelArray [levelKey];
 				data.stars = Convert.ToInt32 (val);
-				iosSavesDataLevelArray [num] = data;
+				iosSavesDataLevelArray [levelKey] = data;
 			} else if(key.StartsWith ("scoresOfLevel_")) {
 				key = key.Replace ("scoresOfLevel_", string.Empty);
-				string num = ProceedNumLevelCO2IOS (key);
-				var data = iosSavesDataLevelArray [num];
+				string levelKey = ProceedNumLevelCO2IOS (key);
+				var data = iosSavesDataLevelArray [levelKey];
 				data.scores = Convert.ToInt32 (val);
-				iosSavesDataLevelArray [num] = data;
+				iosSavesDataLevelArray [levelKey] = data;
 			} else if(key.StartsWith ("levelUsedHelmet_")) {
 				key = key.Replace ("levelUsedHelmet_", string.Empty);
-				string num = ProceedNumLevelCO2IOS (key);
-				var data = iosSavesDataLevelArray [num];
+				string levelKey = ProceedNumLevelCO2IOS (key);
+				var data = iosSavesDataLevelArray [levelKey];
 				data.helmet = val == "no" ? false : true;
-				iosSavesDataLevelArray [num] = data;
+				iosSavesDataLevelArray [levelKey] = data;
 			} else if(key == "isFirstPlayOfGameKey") {
 				// Unlike the cloud converter, this method writes every setting straight into prefs
 				// as it is read.
