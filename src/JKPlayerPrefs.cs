@@ -73,7 +73,7 @@ public class JKPlayerPrefs
 
 	public string  GetOldCO2ICloudString()
 	{
-		string text = string.Empty;
+		string icloudString = string.Empty;
 		List<string> otherDeviceIds = new List<string>();
 		foreach (string key in this.data.Keys)
 		{
@@ -95,17 +95,17 @@ public class JKPlayerPrefs
 				LevelParseNum levelParseNum = JKUtils.GetLevelParseNum(key);
 				if (levelFromPrefs.state == LevelSaveState.CLOSED)
 				{
-					text = text + "stateOfLevel_" + levelParseNum.numRoom + "_" + levelParseNum.numLevel + "$closed@&@";
+					icloudString = icloudString + "stateOfLevel_" + levelParseNum.numRoom + "_" + levelParseNum.numLevel + "$closed@&@";
 				}
 				else if (levelFromPrefs.state == LevelSaveState.OPENED)
 				{
-					text = text + "stateOfLevel_" + levelParseNum.numRoom + "_" + levelParseNum.numLevel + "$opened@&@";
+					icloudString = icloudString + "stateOfLevel_" + levelParseNum.numRoom + "_" + levelParseNum.numLevel + "$opened@&@";
 				}
 				else if (levelFromPrefs.state == LevelSaveState.HELMET)
 				{
-					text = string.Concat(new object[]
+					icloudString = string.Concat(new object[]
 					{
-						text,
+						icloudString,
 						"starsOfLevel_",
 						levelParseNum.numRoom,
 						"_",
@@ -114,9 +114,9 @@ public class JKPlayerPrefs
 						0,
 						"@&@"
 					});
-					text = string.Concat(new object[]
+					icloudString = string.Concat(new object[]
 					{
-						text,
+						icloudString,
 						"scoresOfLevel_",
 						levelParseNum.numRoom,
 						"_",
@@ -125,14 +125,14 @@ public class JKPlayerPrefs
 						0,
 						"@&@"
 					});
-					text = text + "stateOfLevel_" + levelParseNum.numRoom + "_" + levelParseNum.numLevel + "$passed@&@";
-					text = text + "levelUsedHelmet_" + levelParseNum.numRoom + "_" + levelParseNum.numLevel + "$yes@&@";
+					icloudString = icloudString + "stateOfLevel_" + levelParseNum.numRoom + "_" + levelParseNum.numLevel + "$passed@&@";
+					icloudString = icloudString + "levelUsedHelmet_" + levelParseNum.numRoom + "_" + levelParseNum.numLevel + "$yes@&@";
 				}
 				else if (levelFromPrefs.state == LevelSaveState.STAR_1)
 				{
-					text = string.Concat(new object[]
+					icloudString = string.Concat(new object[]
 					{
-						text,
+						icloudString,
 						"starsOfLevel_",
 						levelParseNum.numRoom,
 						"_",
@@ -141,9 +141,9 @@ public class JKPlayerPrefs
 						1,
 						"@&@"
 					});
-					text = string.Concat(new object[]
+					icloudString = string.Concat(new object[]
 					{
-						text,
+						icloudString,
 						"scoresOfLevel_",
 						levelParseNum.numRoom,
 						"_",
@@ -152,14 +152,14 @@ public class JKPlayerPrefs
 						levelFromPrefs.score.ToString(),
 						"@&@"
 					});
-					text = text + "stateOfLevel_" + levelParseNum.numRoom + "_" + levelParseNum.numLevel + "$passed@&@";
-					text = text + "levelUsedHelmet_" + levelParseNum.numRoom + "_" + levelParseNum.numLevel + "$no@&@";
+					icloudString = icloudString + "stateOfLevel_" + levelParseNum.numRoom + "_" + levelParseNum.numLevel + "$passed@&@";
+					icloudString = icloudString + "levelUsedHelmet_" + levelParseNum.numRoom + "_" + levelParseNum.numLevel + "$no@&@";
 				}
 				else if (levelFromPrefs.state == LevelSaveState.STAR_2)
 				{
-					text = string.Concat(new object[]
+					icloudString = string.Concat(new object[]
 					{
-						text,
+						icloudString,
 						"starsOfLevel_",
 						levelParseNum.numRoom,
 						"_",
@@ -168,9 +168,9 @@ public class JKPlayerPrefs
 						2,
 						"@&@"
 					});
-					text = string.Concat(new object[]
+					icloudString = string.Concat(new object[]
 					{
-						text,
+						icloudString,
 						"scoresOfLevel_",
 						levelParseNum.numRoom,
 						"_",
@@ -179,14 +179,14 @@ public class JKPlayerPrefs
 						levelFromPrefs.score.ToString(),
 						"@&@"
 					});
-					text = text + "stateOfLevel_" + levelParseNum.numRoom + "_" + levelParseNum.numLevel + "$passed@&@";
-					text = text + "levelUsedHelmet_" + levelParseNum.numRoom + "_" + levelParseNum.numLevel + "$no@&@";
+					icloudString = icloudString + "stateOfLevel_" + levelParseNum.numRoom + "_" + levelParseNum.numLevel + "$passed@&@";
+					icloudString = icloudString + "levelUsedHelmet_" + levelParseNum.numRoom + "_" + levelParseNum.numLevel + "$no@&@";
 				}
 				else if (levelFromPrefs.state == LevelSaveState.STAR_3)
 				{
-					text = string.Concat(new object[]
+					icloudString = string.Concat(new object[]
 					{
-						text,
+						icloudString,
 						"starsOfLevel_",
 						levelParseNum.numRoom,
 						"_",
@@ -195,9 +195,9 @@ public class JKPlayerPrefs
 						3,
 						"@&@"
 					});
-					text = string.Concat(new object[]
+					icloudString = string.Concat(new object[]
 					{
-						text,
+						icloudString,
 						"scoresOfLevel_",
 						levelParseNum.numRoom,
 						"_",
@@ -206,54 +206,54 @@ public class JKPlayerPrefs
 						levelFromPrefs.score.ToString(),
 						"@&@"
 					});
-					text = text + "stateOfLevel_" + levelParseNum.numRoom + "_" + levelParseNum.numLevel + "$passed@&@";
-					text = text + "levelUsedHelmet_" + levelParseNum.numRoom + "_" + levelParseNum.numLevel + "$no@&@";
+					icloudString = icloudString + "stateOfLevel_" + levelParseNum.numRoom + "_" + levelParseNum.numLevel + "$passed@&@";
+					icloudString = icloudString + "levelUsedHelmet_" + levelParseNum.numRoom + "_" + levelParseNum.numLevel + "$no@&@";
 				}
 				continue;
 			}
 			if (key == Constants.FIRST_PRESS_PLAY_BUTTON)
 			{
-				text = text + "isFirstPlayOfGameKey$" + ((!this.GetBool(key)) ? "no" : "yes") + "@&@";
+				icloudString = icloudString + "isFirstPlayOfGameKey$" + ((!this.GetBool(key)) ? "no" : "yes") + "@&@";
 				continue;
 			}
 			if (key == "SYS_DEBUG_ER39_KEY_")
 			{
-				text = text + "isAskedRateMeKey$" + ((!this.GetBool(key)) ? "no" : "yes") + "@&@";
+				icloudString = icloudString + "isAskedRateMeKey$" + ((!this.GetBool(key)) ? "no" : "yes") + "@&@";
 				continue;
 			}
 			if (key == Constants.GOT_FREE_NOTIFY_HELMET)
 			{
-				text = text + "GotFreeHelmetAfter10DaysKey$" + ((!this.GetBool(key)) ? "no" : "yes") + "@&@";
+				icloudString = icloudString + "GotFreeHelmetAfter10DaysKey$" + ((!this.GetBool(key)) ? "no" : "yes") + "@&@";
 				continue;
 			}
 			if (key == Constants.TOTAL_TIME_STARS_KEY)
 			{
-				text = text + "countOfGottenTimeStars$" + this.data[key] + "@&@";
+				icloudString = icloudString + "countOfGottenTimeStars$" + this.data[key] + "@&@";
 				continue;
 			}
 			if (key == Constants.TOTAL_ANIMAL_STARS_KEY)
 			{
-				text = text + "countOfGottenAnimalStars$" + this.data[key] + "@&@";
+				icloudString = icloudString + "countOfGottenAnimalStars$" + this.data[key] + "@&@";
 				continue;
 			}
 			if (key == Constants.SAVED_ORANGES_KEY)
 			{
-				text = text + "countofSavedOranges$" + this.data[key] + "@&@";
+				icloudString = icloudString + "countofSavedOranges$" + this.data[key] + "@&@";
 				continue;
 			}
 			if (key == "SYSTEM_ERASE_FUNCTION_VERSION_2")
 			{
-				text = text + "isUnlimitedHelmetsAvailableKey$" + ((!this.GetBool(key)) ? "no" : "yes") + "@&@";
+				icloudString = icloudString + "isUnlimitedHelmetsAvailableKey$" + ((!this.GetBool(key)) ? "no" : "yes") + "@&@";
 				continue;
 			}
 			if (key == "SYSTEM_ERASE_FUNCTION_CRITICAL_3")
 			{
-				text = text + "isUnlockAllWorldsAvailableKey$" + ((!this.GetBool(key)) ? "no" : "yes") + "@&@";
+				icloudString = icloudString + "isUnlockAllWorldsAvailableKey$" + ((!this.GetBool(key)) ? "no" : "yes") + "@&@";
 				continue;
 			}
 			if (key == "SYSTEM_ERASE_FUNCTION_INTEL_41")
 			{
-				text = text + "isRemoveAdsAvailableKey$" + ((!this.GetBool(key)) ? "no" : "yes") + "@&@";
+				icloudString = icloudString + "isRemoveAdsAvailableKey$" + ((!this.GetBool(key)) ? "no" : "yes") + "@&@";
 			}
 		}
 		string deviceDict = "{";
@@ -266,13 +266,13 @@ public class JKPlayerPrefs
 			deviceDict = deviceDict.Remove(deviceDict.Length - 1);
 		}
 		deviceDict += "}";
-		text = text + "dictWithOPENUDIDKey$" + deviceDict + "@&@";
-		JKPlayerPrefs.ProceedWorldForOldCloud("knights", 1, ref text);
-		JKPlayerPrefs.ProceedWorldForOldCloud("pirates", 2, ref text);
-		JKPlayerPrefs.ProceedWorldForOldCloud("wildwest", 3, ref text);
-		JKPlayerPrefs.ProceedWorldForOldCloud("gangsters", 4, ref text);
-		JKPlayerPrefs.ProceedWorldForOldCloud("space", 5, ref text);
-		return text;
+		icloudString = icloudString + "dictWithOPENUDIDKey$" + deviceDict + "@&@";
+		JKPlayerPrefs.ProceedWorldForOldCloud("knights", 1, ref icloudString);
+		JKPlayerPrefs.ProceedWorldForOldCloud("pirates", 2, ref icloudString);
+		JKPlayerPrefs.ProceedWorldForOldCloud("wildwest", 3, ref icloudString);
+		JKPlayerPrefs.ProceedWorldForOldCloud("gangsters", 4, ref icloudString);
+		JKPlayerPrefs.ProceedWorldForOldCloud("space", 5, ref icloudString);
+		return icloudString;
 	}
 
 	private static void ProceedWorldForOldCloud(string oldNameWorld, int numNewRoom, ref string icloudString)
